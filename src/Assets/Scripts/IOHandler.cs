@@ -1,0 +1,16 @@
+using System.Xml.Serialization;
+using Platforms;
+using Platforms.Steam.Client;
+using UnityEngine;
+
+
+namespace MelteLor.Platforms {
+    public interface IIOHandler<T> {
+        void save(T obj);
+        void load();
+        void deleteFile();
+        T file { get; }
+        bool done { get; }
+        string filename { get; }
+    }
+}

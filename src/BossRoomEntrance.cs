@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class BossRoomEntrance : MonoBehaviour
+{
+	void Start ()
+	{
+		
+	}
+
+	void Update ()
+	{
+		
+	}
+
+	void destroy ()
+	{
+		Destroy(gameObject);
+	}
+}

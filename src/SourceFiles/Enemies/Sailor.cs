@@ -1,0 +1,79 @@
+using UnityEngine;
+using GryphonKnight;
+
+namespace Enemy
+{
+    public class Sailor : MonoBehaviour
+    {
+        public GameObject smokeFX;
+        private GameObject root;
+        private bool isSwingingSword;
+        private GameObject shotPivot;
+        private bool dead;
+
+        // Use this for initialization
+        void Start()
+        {
+            shotPivot = transform.Find("ShotPivot").gameObject;
+            root = GameObject.Find("Root");
+        }
+
+        // Update is called once per frame
+        void Update()
+        {
+
+        }
+
+        void OnShootAnimationEnd()
+        {
+            if (GetComponent<Renderer>().isVisible)
+            {
+                root.GetComponent<MelteLor.SFXManager>().playSound("Sailor_Shot", this.gameObject);
+            }
+            GameObject FX = Instantiate(smokeFX, shotPivot.transform.position, shotPivot.transform.rotation) as GameObject;
+        }
+
+        void OnDeath()
+        {
+            dead = true;
+        }
+
+        void OnDeathAnimationEventStrong()
+        {
+            if (GetComponent<Renderer>().isVisible)
+            {
+                root.GetComponent<MelteLor.SFXManager>().playSound("Sailor_StrongDeath", this.gameObject);
+            }
+        }
+
+        void OnDeathAnimationEventWeak()
+        {
+            if (GetComponent<Renderer>().isVisible)
+            {
+                root.GetComponent<MelteLor.SFXManager>().playSound("Sailor_WeakDeath", this.gameObject);
+            }
+        }
+
+        void OnTriggerEnter2D(Collider2D other)
+        {
+            if (this.gameObject != null && other.tag == "Player" && !isSwingingSword && !dead)
+            {
+                transform.GetComponent<Animator>().SetTrigger("Sword");
+                isSwingingSword = true;
+            }
+        }
+
+        void onSwordSwingEnd()
+        {
+            isSwingingSword = false;
+        }
+
+        void OnSailorSwordSFX()
+        {
+            if (GetComponent<Renderer>().isVisible)
+            {
+                root.GetComponent<MelteLor.SFXManager>().playSound("Sailor_Sword", this.gameObject);
+            }
+        }
+    }
+}
