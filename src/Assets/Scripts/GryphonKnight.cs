@@ -963,7 +963,7 @@ namespace GryphonKnight
 			} else {
 				root.transform.Find("GlobalSFX").GetComponent<SFXManager>().playSound("GryphonKnight_Hit", gameObject);
 				root.BroadcastMessage("OnBlinkColor", new object[]{ 0.05f, 0.02f, 0.02f, 0.2f, new Color( 1, 0, 0, 0) } );
-				mainCamera.shake( 0.2f, Players.Taltelio );
+				mainCamera.shake( 0.2f, Players.Oliver );
 				anim.SetTrigger("Hit");
 				
 				activateInvulnerability();
@@ -1056,7 +1056,7 @@ namespace GryphonKnight
 			moveX = 0;
 			moveY = 0;
 			Time.timeScale = 0.3f;
-			mainCamera.shake( 0.6f, Players.Taltelio );
+			mainCamera.shake( 0.6f, Players.Oliver );
 			root.BroadcastMessage( "OnBlink", new object[]{ 0.0f, 0.2f, 0.4f, 0.5f } );
 			if (revive == false) {
 				saveDeath();

@@ -1,6 +1,4 @@
 using System.Xml.Serialization;
-using Platforms;
-using Platforms.Steam.Client;
 using UnityEngine;
 
 

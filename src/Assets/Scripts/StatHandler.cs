@@ -1,4 +1,3 @@
-using Platforms.Steam.Client;
 using UnityEngine;
 
 namespace MelteLor.Platforms

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MelteLor.GUI;
-using GUI = MelteLor.GUI;
+using GUI;
 using MelteLor;
 
 public class Bestiary : MonoBehaviour

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// The allied knights fighting the vikings; each child carries a Knight
+public class KnightGroup : MonoBehaviour
+{
+}

@@ -1,6 +1,0 @@
-public enum GameDifficulty
-{
-	Squire,
-	Knight,
-	Epic
-}

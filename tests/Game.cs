@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using System.IO;
+using MelteLor;
+using MelteLor.Platforms;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Test helpers: a fresh engine and game state for each test, and the objects the game looks up.
+public static class Game
+{
+	// A fresh engine, empty game state and an empty save folder.
+	public static void Fresh()
+	{
+		Engine.Reset();
+		Engine.echo = false;
+		Rewired.ReInput.Reset();
+		Steamworks.SteamUserStats.Stats.Clear();
+		Steamworks.SteamUserStats.Achievements.Clear();
+		Steamworks.SteamUserStats.LeaderboardScores.Clear();
+		GameState.Clear();
+		string folder = Path.Combine(Path.GetTempPath(), "gryphon-tests");
+		if (Directory.Exists(folder)) Directory.Delete(folder, true);
+		Directory.CreateDirectory(folder);
+		Application.persistentDataPath = folder;
+	}
+
+	// The Steam platform object as MainMenu makes it; its Start loads the permanent keys.
+	public static Steam Platform()
+	{
+		new GameObject("PlatformAssets").AddComponent<PlatformAssets>().assetList = new List<PlatformAssets.Asset>();
+		Steam steam = new GameObject("PlatformAPI").AddComponent<Steam>();
+		Engine.Step(2);
+		return steam;
+	}
+}
