@@ -26,6 +26,14 @@ public static class Game
 		Application.persistentDataPath = folder;
 	}
 
+	// A new object under parent (or at the top when parent is null) with the given components.
+	public static GameObject Obj(string name, Transform parent, params System.Type[] components)
+	{
+		GameObject go = new GameObject(name, components);
+		if (parent != null) go.transform.SetParent(parent, false);
+		return go;
+	}
+
 	// The Steam platform object as MainMenu makes it; its Start loads the permanent keys.
 	public static Steam Platform()
 	{

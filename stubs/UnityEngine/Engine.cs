@@ -90,7 +90,7 @@ namespace UnityEngine
 				return;
 			}
 			foreach (GameObject go in objects.ToArray())
-				if (go.transform.parent == null && !go.dontDestroyOnLoad && !go.destroyed) DestroyNow(go);
+				if (go.transform.parent == null && !go.dontDestroyOnLoad && !go.isPrefabRoot && !go.destroyed) DestroyNow(go);
 			pendingDestroy.RemoveAll(p => p.Key.destroyed);
 			contacts.Clear();
 			Application.loadedLevelName = name;
