@@ -10,7 +10,7 @@ public class SquirePowerUpPotion : MonoBehaviour
         GryphonKnight.GryphonKnight knight = GryphonKnight.GryphonKnight.instance;
         Squire squire = knight.currentSquire;
 
-        if (squire.level == squire.powerLevels.Count || squire.gameObject.name.Contains("Duck"))
+        if (squire == null || squire.level == squire.powerLevels.Count || squire.gameObject.name.Contains("Duck"))
         {
             knight.potionWasntEffective(4);
             Destroy(gameObject);

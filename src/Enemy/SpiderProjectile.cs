@@ -50,7 +50,7 @@ namespace Enemy
 
         private bool IsCoopAvatarAndInvulnerable(Collider2D collider)
         {
-            var coopAvatar = collider.transform.GetComponent<CoopAvatar>();
+            var coopAvatar = collider.transform.parent.GetComponent<CoopAvatar>();
             return coopAvatar != null && coopAvatar.IsInvulnerable;
         }
 

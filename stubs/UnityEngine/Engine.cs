@@ -164,14 +164,14 @@ namespace UnityEngine
 		{
 			frameCount++;
 			Time.advance(frameStep);
-			foreach (Rigidbody2D body in all<Rigidbody2D>()) body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
-			triggers();
 			foreach (MonoBehaviour mb in behaviours())
 			{
 				if (mb.started || !mb.enabledField || mb.destroyed || !mb.gameObject.activeInHierarchy) continue;
 				mb.started = true;
 				callMagic(mb, "Start");
 			}
+			foreach (Rigidbody2D body in all<Rigidbody2D>()) body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
+			triggers();
 			foreach (MonoBehaviour mb in behaviours()) if (mb.started && mb.enabledField && !mb.destroyed && mb.gameObject.activeInHierarchy) callMagic(mb, "Update");
 			runInvokes();
 			runRoutines(false);

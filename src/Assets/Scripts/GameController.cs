@@ -62,14 +62,14 @@ public class GameController : MonoBehaviour {
 	void OnPopUp(GameObject popUpMenu) {
 		openMenu(popUpMenu);
 		CurrentMenuInstance.transform.position -= new Vector3(0f, 0f, 8.5f);
-		// under Root, so that the lore slideshow's OnSlideShowFinish reaches it
-		CurrentMenuInstance.transform.parent = transform;
 	}
 
 	void openMenu(GameObject menu) {
 		GameRunning = false;
 		Platform.instance.TryPause();
 		CurrentMenuInstance = Instantiate(menu, transform.position, transform.rotation);
+		// under Root, so that Root's broadcasts (OnItemChosen, the lore slideshow's OnSlideShowFinish) reach it
+		CurrentMenuInstance.transform.parent = transform;
 		SendMessage("setFocus", CurrentMenuInstance);
 	}
 
@@ -111,6 +111,13 @@ public class GameController : MonoBehaviour {
 		SendMessage("stopAllMusic", time, SendMessageOptions.DontRequireReceiver);
 		delayToLoadLevel = time + 0.1f;
 		BundleLoader.instance.loadStageBundle(levelToLoad);
+	}
+
+	// a node exit that sends the camera nowhere is the end of a stage without a boss
+	void OnBCExitNode(NodeExit exit) {
+		if (exit.speedx == 0 && exit.speedy == 0) {
+			endStage();
+		}
 	}
 
 	// called by the stage's closing cutscene

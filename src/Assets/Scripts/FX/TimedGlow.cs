@@ -66,8 +66,10 @@ namespace MelteLor.FX {
 
         public static TimedGlow instance {
             get {
-                if (_instance == null)
+                if (_instance == null) {
+                    loadShader();
                     _instance = new GameObject("TimedGlowContainer").AddComponent<TimedGlow>();
+                }
                 return _instance;
             }
         }

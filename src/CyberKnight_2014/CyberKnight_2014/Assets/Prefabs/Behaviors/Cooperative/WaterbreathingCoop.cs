@@ -13,7 +13,7 @@ public class WaterbreathingCoop : MonoBehaviour {
 	}
 
 	void OnTriggerEnter2D(Collider2D other){
-		if (GryphonKnight.GryphonKnight.instance.transform.Find ("Waterbreathing(Clone)").GetComponent<GryphonKnight.WaterbreathingArtifact> () != null) {
+		if (GryphonKnight.GryphonKnight.instance.GetComponentInChildren<GryphonKnight.WaterbreathingArtifact> () != null) {
 			if (other.name == "colorOnWater") {
 				GryphonKnight.WaterbreathingArtifact waterbreathing = GryphonKnight.GryphonKnight.instance.transform.Find ("Waterbreathing(Clone)").GetComponent<GryphonKnight.WaterbreathingArtifact> ();
 				foreach (SpriteRenderer child in transform.parent.GetComponentsInChildren<SpriteRenderer>()){
