@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 // Small helpers the scene builders share: named objects with components, under a parent.
@@ -26,5 +28,49 @@ public static class Scene
 		TextMesh mesh = Obj(name, parent, typeof(TextMesh), typeof(MeshRenderer)).GetComponent<TextMesh>();
 		mesh.text = text;
 		return mesh;
+	}
+
+	// A private [SerializeField] field set as the scene file would hold it.
+	public static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+
+	// Animation clips do not exist: a clip's event is called by name, length seconds after its trigger is set on an object with a T.
+	private class Clip
+	{
+		public Func<Component[]> owners;
+		public string trigger;
+		public string method;
+		public float length;
+	}
+
+	private static readonly List<Clip> clips = new List<Clip>();
+	private static readonly List<KeyValuePair<float, KeyValuePair<GameObject, string>>> due = new List<KeyValuePair<float, KeyValuePair<GameObject, string>>>();
+
+	public static void OnTrigger<T>(string trigger, string method, float length) where T : Component
+	{
+		clips.Add(new Clip { owners = () => UnityEngine.Object.FindObjectsOfType<T>(), trigger = trigger, method = method, length = length });
+	}
+
+	// Called after each frame: takes set triggers as a clip would and calls the events that are due.
+	public static void PlayClips()
+	{
+		foreach (Clip clip in clips)
+		{
+			foreach (Component owner in clip.owners())
+			{
+				Animator animator = owner.GetComponent<Animator>();
+				if (animator == null || !animator.GetBool(clip.trigger)) continue;
+				animator.ResetTrigger(clip.trigger);
+				due.Add(new KeyValuePair<float, KeyValuePair<GameObject, string>>(Time.unscaledTime + clip.length, new KeyValuePair<GameObject, string>(owner.gameObject, clip.method)));
+			}
+		}
+		foreach (var call in due.ToArray())
+		{
+			if (call.Key > Time.unscaledTime) continue;
+			due.Remove(call);
+			if (call.Value.Key != null) call.Value.Key.SendMessage(call.Value.Value, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 }

@@ -1,9 +1,277 @@
+using System;
+using System.Collections.Generic;
+using GUI;
+using MelteLor;
 using UnityEngine;
 
-// Builds the scene "StageScene" in code, as the scene file would hold it.
+// Builds the stage scenes in code, as their scene files would hold them: "TutorialStage" and the forest stages the
+// map's forest token loads. One stage: the knight flies in, an initial node sends the camera right, a node with a
+// spawner of one enemy stops it, and that node's exit, which sends the camera nowhere, ends the stage.
 public static class StageScene
 {
+	public static readonly string[] Stages = { "TutorialStage", "ForestStage1", "ForestStage2" };
+
 	public static void Register()
 	{
+		foreach (string stage in Stages) Engine.RegisterScene(stage, Build);
+		Engine.Build(() => Engine.RegisterResource("PauseMenu", MapScreen.PauseMenu("PauseMenu")));
+	}
+
+	// Stand-in for the events of animation clips (Unity's part): when the clip's trigger is set, the clip plays at
+	// once and sends its events in order.
+	public class Clip : MonoBehaviour
+	{
+		public string trigger;
+		public List<string> events = new List<string>();
+
+		void LateUpdate()
+		{
+			Animator animator = GetComponent<Animator>();
+			if (!animator.GetBool(trigger)) return;
+			animator.ResetTrigger(trigger);
+			foreach (string name in events) SendMessage(name, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+
+	static void Build()
+	{
+		GameObject root = Root(typeof(GameController));
+		GameController game = root.GetComponent<GameController>();
+
+		GameObject cameras = Scene.Obj("GameCamera", root.transform);
+		GameObject camera = Scene.Obj("3-MainCamera", cameras.transform, typeof(Camera), typeof(MainCameraBahavior), typeof(BoxCollider2D), typeof(Rigidbody2D));
+		camera.tag = "MainCamera";
+		camera.transform.position = new Vector3(0, 0, -10);
+		camera.GetComponent<BoxCollider2D>().size = new Vector2(16f * 10 / 9, 10);
+		camera.GetComponent<MainCameraBahavior>().speed = 2;
+		Scene.Obj("CameraBoundsTop", camera.transform).transform.localPosition = new Vector3(0, 4, 10);
+		Scene.Obj("CameraBoundsBottom", camera.transform).transform.localPosition = new Vector3(0, -4, 10);
+		Scene.Obj("CameraBoundsLeft", camera.transform).transform.localPosition = new Vector3(-8, 0, 10);
+		Scene.Obj("CameraBoundsRight", camera.transform).transform.localPosition = new Vector3(8, 0, 10);
+		CameraBahavior background = Scene.Obj("1-BackgroundCamera", cameras.transform, typeof(Camera), typeof(CameraBahavior)).GetComponent<CameraBahavior>();
+		background.mainCamera = camera;
+		background.speedMultiplierX = 0.5f;
+		background.speedMultiplierY = 1;
+		game.mainCamera = camera.GetComponent<MainCameraBahavior>();
+
+		Inventory weapons = Inventory("Weapon", Weapon());
+		GameObject knight = Scene.Obj("GryphonKnight", root.transform, typeof(Animator), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(GryphonKnight.KnightActor), typeof(KnightConditions), typeof(GryphonKnight.GryphonKnight), typeof(Clip));
+		knight.tag = "PlayerBounds";
+		knight.GetComponent<Clip>().trigger = "Turn";
+		knight.GetComponent<Clip>().events.Add("OnReturnToIdle");
+		Scene.Obj("WeaponPivot", knight.transform).transform.localPosition = new Vector3(0.5f, 0, 0);
+		Scene.Sprite("GryphonWing", knight.transform);
+		GameObject hurtBox = Scene.Obj("HurtBox", knight.transform, typeof(BoxCollider2D), typeof(KnightHurtBox));
+		hurtBox.tag = "Player";
+		hurtBox.GetComponent<BoxCollider2D>().size = new Vector2(1, 0.6f);
+		GryphonKnight.GryphonKnight k = knight.GetComponent<GryphonKnight.GryphonKnight>();
+		k.mainCamera = game.mainCamera;
+		k.moveSpeed = 2.73f;
+		k.invertVerticalDelay = 0.2f;
+		k.entrySpeed = 10;
+		k.entryStopPosition = -4;
+		k.initialPoistion = new Vector3(-10, 0, 10);
+		k.timeToStopAfterEnter = 0.5f;
+		k.startChargeTime = 0.3f;
+		k.chargedTime = 1;
+		k.chargeBlinkDuration = 0.05f;
+		k.chargeBlinkInterval = 0.1f;
+		k.chargeFX = Engine.MakePrefab(Scene.Obj("ChargeFX", null, typeof(Animator)));
+		k.weaponInventory = weapons;
+		k.consumablesInventory = Inventory("Consumable");
+		k.squireInventory = Inventory("Squire");
+		k.artifactInventory = Inventory("Artifact");
+
+		GameObject gui = Scene.Obj("GUI", root.transform);
+		KnightGUI(gui.transform, k.artifactInventory, weapons);
+		ComboGUI(gui.transform);
+		GameObject hands = Scene.Obj("GoHand", gui.transform, typeof(GoHand));
+		foreach (string way in new[] { "Up", "Down", "Left", "Right" })
+		{
+			Scene.Sprite("GoHand_" + way, hands.transform).SetActive(false);
+			Scene.Sprite("GoArrow_" + way, hands.transform).SetActive(false);
+		}
+		Scene.Sprite("BlankScreen", root.transform).AddComponent<BlankScreen>();
+		GameOver(root.transform);
+
+		// the knight starts in the initial node, whose main way is right; the next node holds the enemy
+		Node(root.transform, "InitialNode", new Vector3(0, 0, 0), true, false, 1);
+		GameObject node = Node(root.transform, "EnemyNode", new Vector3(12, 0, 0), false, true, 0);
+		SpawnerTimed spawner = Scene.Obj("Spawner", node.transform.Find("Spawners"), typeof(BoxCollider2D), typeof(SpawnerTimed)).GetComponent<SpawnerTimed>();
+		Scene.Obj("SpawnPosition", spawner.transform).transform.localPosition = new Vector3(4, 0, 0);
+		spawner.spawningObject = Enemy();
+		spawner.numberOfObjects = 1;
+		spawner.transformOptions = new List<Spawner.TransformOption>();
+		spawner.scriptOptions = new List<Spawner.ScriptOption>();
+	}
+
+	// Root with the input listener, sounds, bundle loader and black screen; then the scene's own components on Root.
+	// The InputRoot (Rewired's input manager) outlives scene loads, so a scene holds one only when none is loaded
+	// yet; it is built first, so that its Start caches the players before the InputListener asks for them.
+	internal static GameObject Root(params Type[] components)
+	{
+		if (GameObject.FindGameObjectWithTag("InputRoot") == null)
+		{
+			GameObject inputRoot = Scene.Obj("InputRoot", null, typeof(CoopActivator), typeof(ControllerAssigner));
+			inputRoot.tag = "InputRoot";
+			Scene.Set(inputRoot.GetComponent<ControllerAssigner>(), "_coopActivator", inputRoot.GetComponent<CoopActivator>());
+			UnityEngine.Object.DontDestroyOnLoad(inputRoot);
+		}
+
+		GameObject root = Scene.Obj("Root", null, typeof(BundleLoader), typeof(SFXManager), typeof(InputListener), typeof(CutsceneManager));
+		foreach (Type type in components) root.AddComponent(type);
+		root.GetComponent<CutsceneManager>().cutscenes = new List<CutsceneManager.Cutscene>();
+		InputListener input = root.GetComponent<InputListener>();
+		input.keys = new List<InputListener.Key>();
+		foreach (string[] k in new[] {
+			new[] { "Confirm", "OnConfirm" }, new[] { "Cancel", "OnCancel" }, new[] { "ContextXGUI", "OnContextX" },
+			new[] { "ContextYGUI", "OnContextY" }, new[] { "Start", "OnStartButton" }, new[] { "Shoot", "OnShoot" },
+			new[] { "Turn", "OnTurn" }, new[] { "Use", "OnUse" }, new[] { "ShootCrossbuster", "OnShootCrossbuster" },
+			new[] { "ChangeWeaponLeft", "OnChangeWeaponLeft" }, new[] { "ChangeWeaponRight", "OnChangeWeaponRight" } })
+		{
+			input.keys.Add(new InputListener.Key { name = k[0], buttons = new List<string>(), broadcasts = new List<string> { k[1] }, turboBroadcasts = new List<string>() });
+		}
+		input.axes = new List<InputListener.Axis> { Axis("Horizontal", "Left", "Right", "OnHorizontalAxisChange", "OnLeft", "OnRight"), Axis("Vertical", "Down", "Up", "OnVerticalAxisChange", "OnDown", "OnUp") };
+		Scene.Obj("GlobalSFX", root.transform, typeof(SFXManager));
+		GameObject black = Scene.Sprite("BlackScreen", root.transform);
+		black.AddComponent<BlackScreen>();
+		Scene.Obj("LoadingIndicator", black.transform).SetActive(false);
+		return root;
+	}
+
+	static InputListener.Axis Axis(string name, string negative, string positive, string broadcast, string onNegative, string onPositive)
+	{
+		return new InputListener.Axis {
+			name = name, keyNegative = negative, keyPositive = positive, broadcast = broadcast,
+			negativeBroadcasts = new List<string> { onNegative }, positiveBroadcasts = new List<string> { onPositive }
+		};
+	}
+
+	// The HUD: bars, lives, money, weapon portrait, squire and potion icons.
+	internal static void KnightGUI(Transform parent, Inventory artifacts, params Inventory[] inventories)
+	{
+		GameObject gui = Scene.Obj("KnightGUI", parent, typeof(Animator), typeof(KnightGUI));
+		gui.transform.localPosition = new Vector3(-6, 4, 5);
+		gui.GetComponent<KnightGUI>().inventories = new List<Inventory>(inventories);
+		gui.GetComponent<KnightGUI>().artifacts = artifacts;
+		gui.GetComponent<KnightGUI>().HPUpgradeIndex = -1;
+		gui.GetComponent<KnightGUI>().WPUpgradeIndex = -1;
+		foreach (string bar in new[] { "HPBar", "WPBar", "SquireIcon/SquirePowerBar" })
+		{
+			Transform b = Path(gui.transform, bar);
+			Scene.Sprite("Bar", b);
+			Scene.Sprite("Point", Scene.Obj("Start", b).transform);
+			Scene.Sprite("Point", Scene.Obj("End", b).transform).transform.parent.localPosition = new Vector3(2, 0, 0);
+			Scene.Sprite("Piece", Scene.Obj("Middle", b).transform);
+		}
+		Scene.Text("Value", gui.transform.Find("WPBar"), "").gameObject.AddComponent<TextOutline>();
+		Scene.Obj("LifeBarSeparator", gui.transform);
+		Scene.Obj("WeaponPortrait", gui.transform);
+		Scene.Sprite("SquireIconSprite", gui.transform.Find("SquireIcon"));
+		Scene.Text("LevelValue", Path(gui.transform, "SquireIcon/Level"), "0");
+		Scene.Text("LevelValueAnim", gui.transform.Find("SquireIcon/Level"), "0");
+		Scene.Text("NumValue", Path(gui.transform, "PotionIcon/Num"), "0");
+		Scene.Sprite("PotionIconSprite", gui.transform.Find("PotionIcon"));
+		Scene.Text("LifeCount", gui.transform, "");
+		Scene.Text("Money", Path(gui.transform, "Coin"), "");
+		Scene.Sprite("KnightFace", gui.transform);
+	}
+
+	// The combo counter and money multiplier, with the coin that shows money won or lost.
+	static void ComboGUI(Transform parent)
+	{
+		GameObject combo = Scene.Obj("ComboGUI", parent, typeof(Animator), typeof(ComboGUI));
+		Scene.Text("ComboStreak", combo.transform, "");
+		Scene.Text("MoneyMultiplier", combo.transform, "x1");
+		GameObject coin = Scene.Obj("CoinFX", null);
+		Scene.Text("Value", Scene.Obj("FX", coin.transform).transform, "");
+		combo.GetComponent<ComboGUI>().coinFX = Engine.MakePrefab(coin);
+	}
+
+	// Root/GameOver, inactive until the game is over: the death-penalty header and a Retry/Quit cursor.
+	static void GameOver(Transform root)
+	{
+		GameObject over = Scene.Obj("GameOver", root, typeof(GameOver), typeof(DeathPenaltyMenu));
+		over.transform.localPosition = new Vector3(0, 0, -5);
+		foreach (string d in new[] { "Easy", "Medium", "Hard" }) Scene.Text(d, Path(over.transform, "Header"), d).color = new Color(0.5f, 0.5f, 0.5f);
+		MapScreen.Cursor(over.transform, "Retry", "Quit");
+		over.SetActive(false);
+	}
+
+	// A node: its exits (the main one sends the camera along speedx), spawner groups and enemies.
+	static GameObject Node(Transform root, string name, Vector3 position, bool initial, bool right, float speedx)
+	{
+		GameObject node = Scene.Obj(name, root, typeof(BoxCollider2D), typeof(Node));
+		node.transform.position = position;
+		node.GetComponent<BoxCollider2D>().size = new Vector2(4, 4);
+		Node n = node.GetComponent<Node>();
+		n.isInitial = initial;
+		n.canGoRight = right;
+		n.rightIsMain = true;
+		n.enemiesToKill = new List<GameObject>();
+		NodeExit exit = Scene.Obj("Go_Right", node.transform, typeof(BoxCollider2D), typeof(NodeExit)).GetComponent<NodeExit>();
+		exit.transform.localPosition = new Vector3(6, 0, 0);
+		exit.GetComponent<BoxCollider2D>().size = new Vector2(4, 10);
+		exit.GetComponent<BoxCollider2D>().enabled = false;
+		exit.speedx = speedx;
+		exit.timeToLeave = 0.5f;
+		Scene.Obj("Spawners", node.transform);
+		Scene.Obj("FacultativeSpawners", node.transform);
+		Scene.Obj("Enemies", node.transform);
+		return node;
+	}
+
+	// One simple enemy prefab, on a platform: when it dies its platform turns to junk.
+	static GameObject Enemy()
+	{
+		GameObject platform = Scene.Obj("Platform", null);
+		GameObject enemy = Scene.Sprite("Bat", Scene.Obj("Pivot", platform.transform).transform);
+		enemy.AddComponent<BoxCollider2D>();
+		enemy.tag = "Enemy";
+		enemy.AddComponent<Enemy.Enemy>().HP = 2;
+		enemy.GetComponent<Enemy.Enemy>().moneyValue = 10;
+		enemy.AddComponent<PlatformObject>();
+		return Engine.MakePrefab(platform);
+	}
+
+	// The Crossbuster: its shot clip spawns the projectile, then ends.
+	static GameObject Weapon()
+	{
+		GameObject weapon = Scene.Sprite("Crossbuster", null);
+		weapon.AddComponent<Animator>();
+		weapon.AddComponent<Item>().index = 0;
+		Scene.Sprite("Icon", weapon.transform);
+		Scene.Obj("ProjectilePivot", weapon.transform).transform.localPosition = new Vector3(0.5f, 0, 0);
+		GryphonKnight.Weapon w = weapon.AddComponent<GryphonKnight.Weapon>();
+		w.shotSFXName = "Crossbuster_Shot";
+		w.shotChargedSFXName = w.shotPartiallyChargedSFXName = "";
+		GameObject shot = Scene.Sprite("CrossbusterProjectile", null);
+		shot.tag = "Projectile";
+		shot.AddComponent<Rigidbody2D>();
+		shot.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.3f);
+		shot.AddComponent<GryphonKnight.Projectile>();
+		w.projectile = w.partialChargedProjectile = w.chargedProjectile = Engine.MakePrefab(shot);
+		Clip clip = weapon.AddComponent<Clip>();
+		clip.trigger = "Shoot";
+		clip.events.Add("OnProjectileSpawn");
+		clip.events.Add("OnShootAnimationEnd");
+		return Engine.MakePrefab(weapon);
+	}
+
+	static Inventory Inventory(string name, params GameObject[] items)
+	{
+		Inventory inventory = Engine.MakePrefab(Scene.Obj(name + "Inventory", null)).AddComponent<Inventory>();
+		inventory.name = name;
+		inventory.allItems = new List<Item>();
+		foreach (GameObject item in items) inventory.allItems.Add(item.GetComponent<Item>());
+		inventory.ownedItems = new List<int>();
+		return inventory;
+	}
+
+	// The object at path under parent, made with its missing parts.
+	internal static Transform Path(Transform parent, string path)
+	{
+		foreach (string name in path.Split('/')) parent = parent.Find(name) ?? Scene.Obj(name, parent).transform;
+		return parent;
 	}
 }

@@ -19,10 +19,11 @@ public class TowerBossDoor : MonoBehaviour
 
 		List<string> stagePuzzles = new List<string>(MelteLor.GameState.GetStringArray("StageParameters"));
 
-		if(stagePuzzles.Contains("colorPuzzleSolved"))
+		if(stagePuzzles.Contains("completeGreenSide"))
 		{
 			transform.Find("GreenComplete").GetComponent<Renderer>().enabled = true;
 			node.leftIsMain = false;
+			greenComplete = true;
 			solvedPuzzles ++;
 		}
 
@@ -30,6 +31,7 @@ public class TowerBossDoor : MonoBehaviour
 		{
 			transform.Find("BlueComplete").GetComponent<Renderer>().enabled = true;
 			node.rightIsMain = false;
+			blueComplete = true;
 			solvedPuzzles ++;
 		}
 

@@ -20,7 +20,8 @@ public static class Game
 		Steamworks.SteamUserStats.Achievements.Clear();
 		Steamworks.SteamUserStats.LeaderboardScores.Clear();
 		GameState.Clear();
-		string folder = Path.Combine(Path.GetTempPath(), "gryphon-tests");
+		typeof(Achievement).GetField("collectionMap", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		string folder = Path.Combine(Path.GetTempPath(), "gryphon-tests-" + System.Environment.ProcessId);
 		if (Directory.Exists(folder)) Directory.Delete(folder, true);
 		Directory.CreateDirectory(folder);
 		Application.persistentDataPath = folder;
@@ -32,6 +33,13 @@ public static class Game
 		GameObject go = new GameObject(name, components);
 		if (parent != null) go.transform.SetParent(parent, false);
 		return go;
+	}
+
+	// The save slot 0 as the save-slot menu leaves it once a slot is chosen (SaveSlots.save writes through it).
+	public static void SaveSlot()
+	{
+		var handlers = (Dictionary<string, IIOHandler<SaveSlots.Slot>>)typeof(SaveSlots).GetField("handlers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		handlers["slot0"] = MelteLor.Platforms.Platform.instance.getIOHandler<SaveSlots.Slot>("slot_de0");
 	}
 
 	// The Steam platform object as MainMenu makes it; its Start loads the permanent keys.

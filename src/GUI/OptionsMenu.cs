@@ -18,6 +18,7 @@ namespace GUI
         {
             root = GameObject.Find("Root");
             labelPivot = transform.Find("Labels").gameObject;
+            GameState.AddPermanentKeys(new string[] { "video_resolution", "windowed" }, new GameState.KeyType[] { GameState.KeyType.STRING, GameState.KeyType.STRING });
             BroadcastMessage("OnUpdateButtonLabel", SendMessageOptions.DontRequireReceiver);
             GameState.SetString("video_resolution", Screen.width + "x" + Screen.height);
             GameState.SetString("video_resolutionOriginal", GameState.GetString("video_resolution"));

@@ -164,7 +164,7 @@ namespace GUI {
 			bool equipChanged = false;
 			foreach (Inventory inventory in inventories) {
 				if (itemsToSell[inventory].Contains(item)) {
-					int originalIndex = itemsToSell[inventory].IndexOf(item);
+					int originalIndex = item.GetComponent<ShopItem>().indexOfOriginalInvetory;
 					GameObject equipedItem = null;
 					if (soldItems[inventory].Contains(originalIndex)) {
 						if (!item.GetComponent<ShopItem>().equipped) {

@@ -38,6 +38,11 @@ namespace UnityEngine
 		// Forgets every object, scene, resource and time: a fresh engine for a test.
 		public static void Reset()
 		{
+			foreach (GameObject go in objects)
+			{
+				go.destroyed = true;
+				foreach (Component c in go.components) c.destroyed = true;
+			}
 			objects.Clear();
 			scenes.Clear();
 			resources.Clear();

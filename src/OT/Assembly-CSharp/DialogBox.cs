@@ -230,7 +230,7 @@ namespace MelteLor {
 
 		private string getSpeakerState(string text){
 			if(text.Contains(ParsingTokens.SPEAKER_STATE_DELIMITER) && text.Contains(ParsingTokens.SPEECH_CONDITION)){
-				return text.Substring(text.IndexOf(ParsingTokens.SPEAKER_STATE_DELIMITER)+1,text.LastIndexOf(ParsingTokens.SPEECH_CONDITION) - 2).Trim();
+				return text.Substring(text.IndexOf(ParsingTokens.SPEAKER_STATE_DELIMITER)+1,text.LastIndexOf(ParsingTokens.SPEECH_CONDITION) - text.IndexOf(ParsingTokens.SPEAKER_STATE_DELIMITER) - 1).Trim();
 			}
 			if(text.Contains(ParsingTokens.SPEAKER_STATE_DELIMITER)){
 				return text.Substring(text.IndexOf(ParsingTokens.SPEAKER_STATE_DELIMITER)+1).Trim();

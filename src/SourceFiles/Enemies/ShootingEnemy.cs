@@ -200,5 +200,10 @@ namespace Enemy
         {
             ROFCounter = newROF;
         }
+
+        public void shootInTime(int newROF)
+        {
+            ROFCounter = newROF;
+        }
     }
 }

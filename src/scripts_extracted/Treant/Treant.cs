@@ -301,10 +301,10 @@ public class Treant : MonoBehaviour
                     }
                 }
                 
-                while (randomFungusPosition.Count + bufferedFungus < fungusToSpawn)
+                while (randomFungusPosition.Count + bufferedFungus < Mathf.Min(fungusToSpawn, fungusPivot.Count))
                 {
                     int candidatePosition = UnityEngine.Random.Range(0,
-                        fungusPivot.Count - 1);
+                        fungusPivot.Count);
                     if (!fungusPosition.ContainsKey(candidatePosition) || 
                         fungusPosition[candidatePosition] == null ||
                         fungusPosition[candidatePosition].tag == "Junk")

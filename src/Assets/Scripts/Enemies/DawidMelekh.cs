@@ -279,7 +279,7 @@ namespace Enemy
                     spawner = spawners[Random.Range(0, spawners.Count)];
                 }
                 while (summonedCreatures.ContainsKey(spawner.transform.Find("SpawnPosition").position) &&
-                    summonedCreatures[spawner.transform.Find("SpawnPosition").position].tag != "Junk");
+                    summonedCreatures[spawner.transform.Find("SpawnPosition").position] != null && summonedCreatures[spawner.transform.Find("SpawnPosition").position].tag != "Junk");
 
 
                 summonedCreatures[spawner.transform.Find("SpawnPosition").position] = spawner.GetComponent<Spawner>().activate()[0];
@@ -499,7 +499,7 @@ namespace Enemy
             {
                 foreach (GameObject summon in summonedCreatures.Values)
                 {
-                    if(summon.tag == "Junk")
+                    if(summon == null || summon.tag == "Junk")
                     {
                         return false;
                     }

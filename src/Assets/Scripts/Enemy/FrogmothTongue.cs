@@ -63,7 +63,7 @@ public class FrogmothTongue : MonoBehaviour {
   }
 
   private void OnBCFrogmothDefeated() {
-    GetComponent<Collider>().enabled = false;
+    GetComponent<Collider2D>().enabled = false;
   }
 
   #region Animation Events

@@ -84,9 +84,8 @@ public class Teleporter : MonoBehaviour {
 		if (activated) {
 			if (FX != null) {
 				Instantiate(FX, GryphonKnight.GryphonKnight.instance.transform.position + new Vector3(0,0,10), transform.rotation);
-			} else {
-				GryphonKnight.GryphonKnight.instance.resumeInput ();
 			}
+			GryphonKnight.GryphonKnight.instance.resumeInput ();
 
 			GryphonKnight.GryphonKnight.instance.TryShowCoop();
 

@@ -765,7 +765,7 @@ namespace Enemy
             Idle,
             MountedShoot,
             MountedTeleportAndAttack,
-            Unmount,
+            UnmountAndDash,
             UnmountedAttackKnight,
             UnmountedShootPattern,
             Mount,

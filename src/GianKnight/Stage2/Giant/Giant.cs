@@ -265,6 +265,7 @@ public class Giant : MonoBehaviour {
 	}
 
 	void OnDeathAnimation(){
+		if (attackKind == AttackTypes.DEAD) return;
 		attackKind = AttackTypes.DEAD;
 		//Remove glow
 		transform.Find ("Glow").GetComponent<Renderer> ().enabled = false;

@@ -557,7 +557,7 @@ public class Dragon : MonoBehaviour
 				attackKind = AttackTypes.REPOSITIONING;
 				shouldReposition = true;
 				breathSpeed *= 2;
-				transform.Find("DragonRay(Clone)").GetComponent<Enemy.DeathRay>().duration = 0.0f;
+				if(transform.Find("DragonRay(Clone)") != null) transform.Find("DragonRay(Clone)").GetComponent<Enemy.DeathRay>().duration = 0.0f;
 			}
 		}
 	}

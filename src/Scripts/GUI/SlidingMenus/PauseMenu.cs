@@ -214,6 +214,7 @@ namespace GUI
 		void MenuBack()
 		{
 			Destroy(this.gameObject);
+			root.SendMessage("setFocus", root);
 			root.BroadcastMessage("unpause");
 		}
 		

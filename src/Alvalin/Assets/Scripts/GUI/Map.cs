@@ -406,6 +406,10 @@ public class Map : MonoBehaviour
 	{
 		root.SendMessage("setFocus", root);
 	}	
+
+	void unpause()
+	{
+	}
 	
 	void OnSlideShowFinish()
 	{

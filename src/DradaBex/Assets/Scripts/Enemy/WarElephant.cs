@@ -114,7 +114,7 @@ public class WarElephant : MonoBehaviour
 				if (timeToShoot <= 0) 
 				{
 					transform.BroadcastMessage("allowedToShoot", true, SendMessageOptions.DontRequireReceiver);
-					transform.BroadcastMessage("shootInTime", 0, SendMessageOptions.DontRequireReceiver);
+					transform.BroadcastMessage("shootInTime", 0f, SendMessageOptions.DontRequireReceiver);
 				}
 			}
 		}
@@ -209,7 +209,7 @@ public class WarElephant : MonoBehaviour
 				this.SendMessage("OnChargeLoopSFXEnd", SendMessageOptions.DontRequireReceiver);
 				mainCamera.stopShake();
 				transform.BroadcastMessage("allowedToShoot", true, SendMessageOptions.DontRequireReceiver);
-				transform.BroadcastMessage("shootInTime", 1, SendMessageOptions.DontRequireReceiver);
+				transform.BroadcastMessage("shootInTime", 1f, SendMessageOptions.DontRequireReceiver);
 				shouldSpawnVikings = isAnyVikingAlive ();
 				transform.position = initialPosition;
 				attackKind = AttackTypes.NO_ATTACK;
@@ -312,7 +312,7 @@ public class WarElephant : MonoBehaviour
 
 		root.BroadcastMessage ("BCElephantFinishedCharge", SendMessageOptions.DontRequireReceiver);
 		transform.BroadcastMessage("allowedToShoot", true, SendMessageOptions.DontRequireReceiver);
-		transform.BroadcastMessage("shootInTime", 1, SendMessageOptions.DontRequireReceiver);
+		transform.BroadcastMessage("shootInTime", 1f, SendMessageOptions.DontRequireReceiver);
 		shouldSpawnVikings = isAnyVikingAlive ();
 	}
 

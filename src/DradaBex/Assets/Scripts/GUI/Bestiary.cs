@@ -46,6 +46,7 @@ public class Bestiary : MonoBehaviour
 		foreach (LoreList item in loreList) {
 			lores.Add(item.title, item.lores);
 		}
+		menu.GetComponent<Scroller>().initialize();
 	}
 
 	void Update()
@@ -66,6 +67,13 @@ public class Bestiary : MonoBehaviour
 		root.SendMessage("stopAllMusic", time, SendMessageOptions.DontRequireReceiver);
 		delayToLoadLevel = time + 0.1f;
         BundleLoader.instance.loadStageBundle("MapScreen");
+	}
+
+	// The menu's scroller lists the loreList entries in order; choosing one shows its lores
+	void OnScrollerItemSelected(GameObject item)
+	{
+		int index = menu.GetComponent<Scroller>().items.IndexOf(item);
+		if (index >= 0) OnShowLore(loreList[index].title);
 	}
 
 	void OnShowLore(GameObject loreTitle)

@@ -76,12 +76,14 @@ namespace MelteLor {
             }
 
             public void start() {
+                _done = false;
                 actions.Sort((Action a, Action b) => {
                     return a.delay.CompareTo(b.delay);
                 });
                 Dictionary<string, Queue<Action>> actionGroups = new Dictionary<string, Queue<Action>>();
                 for(int i = 0; i < actions.Count; i++) {
                     Action action = actions[i];
+                    action.reset();
                     string trigger = action.trigger;
                     if(!actionGroups.ContainsKey(trigger)) {
                         actionGroups.Add(trigger, new Queue<Action>());
@@ -131,6 +133,7 @@ namespace MelteLor {
 
             private bool _activated;
             private bool _acted;
+            private float wait;
 
             public bool activated {
                 get { return _activated; }
@@ -141,14 +144,19 @@ namespace MelteLor {
 
             public void act() {
                 _activated = true;
+                wait = delay;
+            }
+
+            public void reset() {
+                _activated = _acted = false;
             }
 
             public void update() {
-                if(!acted && delay <= 0 && actionsInSameTrigger.Peek() == this) {
+                if(!acted && wait <= 0 && actionsInSameTrigger.Peek() == this) {
                     actionsInSameTrigger.Dequeue();
                     callAction();
                 } else if(!acted) {
-                    delay -= Time.deltaTime;
+                    wait -= Time.deltaTime;
                 }
             }
             

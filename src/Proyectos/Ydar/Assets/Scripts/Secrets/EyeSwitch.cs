@@ -21,7 +21,7 @@ public class EyeSwitch : MonoBehaviour {
 
     void OnDeath()
     {
-        root.BroadcastMessage(message, SendMessageOptions.DontRequireReceiver);
+        root.BroadcastMessage(message, activeByParam, SendMessageOptions.DontRequireReceiver);
         if (GetComponent<Renderer>().isVisible)
         {
             root.GetComponent<SFXManager>().playSound("SecretEye_Close", gameObject);

@@ -1,0 +1,685 @@
+using System.Collections.Generic;
+using MelteLor;
+using UnityEngine;
+using Xunit;
+
+// Boss fights J43 Zafira, J44 War Elephant, J45 Asterion's actor, J46 Giant, J47 Dawid Melekh, J48 Dragon and the dragon stones, and the rules they rest on.
+public class BossTests3
+{
+	static GameObject blank;
+
+	// A stage with the blink screen and what build(root) makes; "<name>01" calls startFight (and opening) on the boss,
+	// the closing cutscenes wait for a trigger that never comes, so they stay current.
+	static T Fight<T>(string name, System.Func<Transform, T> build, params string[] endings) where T : Component
+	{
+		return Fight(name, build, new string[0], endings);
+	}
+
+	static T Fight<T>(string name, System.Func<Transform, T> build, string[] opening, params string[] endings) where T : Component
+	{
+		T boss = null;
+		Stage.Build(root => {
+			blank = Stage.Sprite("BlankScreen", root);
+			blank.AddComponent<GUI.BlankScreen>();
+			boss = build(root);
+			List<CutsceneManager.Action> actions = new List<CutsceneManager.Action> { new CutsceneManager.Action { actor = boss.gameObject, method = "startFight", trigger = "" } };
+			foreach (string method in opening) actions.Add(new CutsceneManager.Action { actor = boss.gameObject, method = method, trigger = "" });
+			Cutscene(name + "01", actions.ToArray());
+			foreach (string ending in endings) Cutscene(ending, new CutsceneManager.Action { method = "wait", trigger = "End" });
+		});
+		Stage.Ready();
+		Stage.Root.GetComponent<CutsceneManager>().startCutscene(name + "01");
+		Engine.Step(1);
+		return boss;
+	}
+
+	static void Cutscene(string name, params CutsceneManager.Action[] actions)
+	{
+		Stage.Root.GetComponent<CutsceneManager>().cutscenes.Add(new CutsceneManager.Cutscene { name = name, actions = new List<CutsceneManager.Action>(actions) });
+	}
+
+	// A boss body: blank sprite, collider, animator, Enemy (boss, bestiary id) and the given behaviours.
+	static GameObject Body(string name, Transform parent, float x, float y, int hp, string id, params System.Type[] types)
+	{
+		GameObject go = Stage.Sprite(name, parent);
+		go.tag = "Enemy";
+		go.transform.position = new Vector3(x, y, 0);
+		go.AddComponent<BoxCollider2D>();
+		go.AddComponent<Animator>();
+		Enemy.Enemy enemy = go.AddComponent<Enemy.Enemy>();
+		enemy.HP = hp;
+		enemy.boss = id != null;
+		enemy.id = id ?? "";
+		foreach (System.Type type in types) go.AddComponent(type);
+		return go;
+	}
+
+	static Transform Point(string name, Transform parent, float x, float y)
+	{
+		GameObject go = Game.Obj(name, parent);
+		go.transform.position = new Vector3(x, y, 0);
+		return go.transform;
+	}
+
+	// The boss HP bar of the HUD (BossGUI), four units long.
+	static GameObject BossBar(Transform root)
+	{
+		GameObject gui = Stage.Sprite("BossGUI", root);
+		Transform bar = Game.Obj("HPBar", gui.transform).transform;
+		Stage.Sprite("Bar", bar);
+		Game.Obj("Point", Game.Obj("Start", bar).transform);
+		Game.Obj("Point", Game.Obj("End", bar).transform).transform.localPosition = new Vector3(4, 0, 0);
+		Stage.Sprite("Face", Game.Obj("BossPortrait", gui.transform).transform);
+		gui.AddComponent<GUI.BossGUI>();
+		return gui;
+	}
+
+	// The scene's state list (no transitions unless given) and the moves its Moveset calls on behaviour.
+	static void Brain(GameObject go, MonoBehaviour behaviour, string[] states, params string[] moves)
+	{
+		StateMachine machine = go.AddComponent<StateMachine>();
+		machine.parameters = new Parameter[0];
+		machine.states = System.Array.ConvertAll(states, s => new State { name = s, transitions = new Transition[0] });
+		Moveset moveset = go.AddComponent<Moveset>();
+		moveset.behaviourScript = behaviour;
+		moveset.moves = new Moveset.Move[moves.Length / 2];
+		for (int i = 0; i < moves.Length; i += 2) moveset.moves[i / 2] = new Moveset.Move { name = moves[i], methodsNames = new[] { moves[i + 1] } };
+	}
+
+	// The knight's shot appears on the target (dy above its centre), as one flying into it would, with the given damage.
+	static void Shoot(Component target, int damage, float dy = 0)
+	{
+		GameObject shot = Object.Instantiate(Stage.Knight.weaponInUse.projectile, target.transform.position + new Vector3(0, dy, 0), Quaternion.identity);
+		shot.GetComponent<GryphonKnight.Projectile>().damage = damage;
+		Engine.Step(1);
+	}
+
+	static void StepUntil(System.Func<bool> done, int frames = 1200)
+	{
+		for (int i = 0; i < frames && !done(); i++) Engine.Step(1);
+		Assert.True(done());
+	}
+
+	// The boss-death steps: blink, slow motion, closing cutscene, achievement (+ no-hit), bestiary.
+	static void AssertBossDeath(string cutscene, string achievement, string noHit, string id)
+	{
+		Engine.Step(2);
+		Assert.True(blank.GetComponent<SpriteRenderer>().color.a > 0);
+		Assert.Equal(0.3f, Time.timeScale);
+		Assert.Equal(cutscene, Stage.Root.GetComponent<CutsceneManager>().currentCutscene.name);
+		if (achievement != null) Assert.Contains(achievement, Steamworks.SteamUserStats.Achievements);
+		if (noHit != null) Assert.Contains(noHit, Steamworks.SteamUserStats.Achievements);
+		Assert.Contains(id + ":1", GameState.GetStringArray("EnemyKills"));
+		Assert.Contains(id, GameState.GetStringArray("Compendium"));
+	}
+
+	static bool Sounded(string sound)
+	{
+		return Engine.log.Exists(line => line.Contains("[sound] " + sound));
+	}
+
+	// Zafira on her scorpion between four bounds, the return point, a prisoner under her actor and the pegasus.
+	static ZafiraFaris BuildZafira(Transform root)
+	{
+		Transform arena = Game.Obj("ZafiraArena", root).transform;
+		Point("LeftBound", arena, -6, -3);
+		Point("RightBound", arena, 6, -3);
+		Point("TopBound", arena, 0, 3);
+		Point("BottomBound", arena, 0, -3);
+		Point("ReturnPoint", arena, 5, -3);
+		GameObject body = Body("Zafira", arena, 2, -3, 20, "ArabicKnightBossBeaten", typeof(ZafiraActor));
+		ZafiraFaris zafira = body.AddComponent<ZafiraFaris>();
+		Brain(body, zafira, new[] { "Talking", "Running", "Hiding", "Jumping", "Dying" },
+			"PrepareSlash", "prepareSlash", "Run", "run", "Shoot", "shoot", "Follow", "follow", "Jump", "jump", "Return", "deathReturn");
+		Game.Obj("ScorpionProjectilePivot", body.transform);
+		Game.Obj("SwordProjectilePivot", body.transform);
+		Game.Obj("PrisionerPivot", body.transform);
+		zafira.bossGUI = BossBar(root);
+		zafira.scorpionDecoy = Stage.Prefab(Stage.Sprite("ScorpionDecoy", null));
+		zafira.scorpionProjectile = Stage.Prefab(Stage.Sprite("ScorpionProjectile", null));
+		zafira.scorpionProjectile.AddComponent<ZafiraProjectile>().speed = 5;
+		zafira.swordProjectile = Stage.Prefab(Stage.Sprite("SwordProjectile", null));
+		zafira.swordProjectile.AddComponent<ZafiraProjectile>().speed = 8;
+		zafira.runSpeed = 8;
+		zafira.burrowSpeed = 3;
+		zafira.jumpSpeed = zafira.fallingSpeed = 12;
+		zafira.timeToBurrow = 1.5f;
+		zafira.timeToJump = 0.5f;
+		zafira.returnDuration = 0.5f;
+		zafira.returnGravity = 10;
+		zafira.shootCooldown = 0.5f;
+		zafira.slashGroundCooldown = zafira.slashAirCooldown = 0.2f;
+		zafira.slashGroundPrepareTime = zafira.slashAirPrepareTime = 0.1f;
+		GameObject prisoner = Stage.Prefab(Stage.Sprite("RunningPrisioner", null));
+		prisoner.AddComponent<Rigidbody2D>();
+		prisoner.AddComponent<RunningPrisionerZafira>().speed = new Vector2(4, 0);
+		body.GetComponent<ZafiraActor>().runningPrisioner = prisoner;
+		Stage.Sprite("Pegasus", root).AddComponent<Animator>().gameObject.AddComponent<Pegasus>();
+		return zafira;
+	}
+
+	[Fact]
+	public void J43_ZafiraRunsBurrowsLeapsAndDies()
+	{
+		Game.Fresh();
+		ZafiraFaris zafira = Fight("Zafira", BuildZafira, "ArabicKnight02WeaponPrize", "ArabicKnight02WeaponOwned");
+		Animator animator = zafira.GetComponent<Animator>();
+		StateMachine machine = zafira.GetComponent<StateMachine>();
+
+		// runs to the far bound and slashes there
+		Assert.Equal("Running", machine.getCurrentState().name);
+		Assert.True(animator.GetBool("Walk"));
+		StepUntil(() => animator.GetBool("AttackSword"));
+		Assert.Equal(-6, zafira.transform.position.x, 0);
+		zafira.SendMessage("OnSlash");
+		Assert.NotNull(GameObject.Find("SwordProjectile(Clone)"));
+
+		// burrows and follows the knight
+		StepUntil(() => machine.getCurrentState().name == "Hiding");
+		Assert.True(animator.GetBool("BuryMovement"));
+		zafira.SendMessage("OnBuryMovementAnimation");
+		float x = zafira.transform.position.x;
+		Engine.Step(5);
+		Assert.True(Mathf.Abs(zafira.transform.position.x - Stage.Knight.transform.position.x) < Mathf.Abs(x - Stage.Knight.transform.position.x));
+
+		// leaps to the top, slashes in the air and lands running
+		StepUntil(() => machine.getCurrentState().name == "Jumping");
+		zafira.SendMessage("OnJumpAnimationEnd");
+		StepUntil(() => animator.GetBool("ReachTop"));
+		Assert.Equal(3, zafira.transform.position.y, 0);
+		StepUntil(() => machine.getCurrentState().name == "Running");
+		Assert.Equal(-3, zafira.transform.position.y, 0);
+
+		zafira.bossGUI.SendMessage("BCShowBossGUI");
+		Shoot(zafira, 5);
+		Assert.Equal(15, zafira.GetComponent<Enemy.Enemy>().HP);
+		Assert.Equal(3, GameObject.Find("BossGUI/HPBar/Bar").transform.localScale.x);
+		Shoot(zafira, 15);
+		AssertBossDeath("ArabicKnight02WeaponPrize", AchievementConstants.AC_DESERT_STAGE_PART_2, null, "ArabicKnightBossBeaten");
+		Assert.True(animator.GetBool("Defeated"));
+		Assert.True(Sounded("Zafira_Death"));
+		StepUntil(() => machine.getCurrentState().name == "Dying");
+
+		// the death clip ends: she falls back to the return point
+		zafira.SendMessage("OnDeathAnimationEnd");
+		StepUntil(() => animator.GetBool("ReachGround") && zafira.transform.position == GameObject.Find("ReturnPoint").transform.position);
+
+		// the closing cutscene frees the prisoner and the pegasus
+		zafira.SendMessage("releaseCivilian");
+		Assert.True(animator.GetBool("ReleaseCivilian"));
+		zafira.SendMessage("OnReleasePrisionerAnimationEvent");
+		Engine.Step(1);
+		Assert.True(GameObject.Find("RunningPrisioner(Clone)").GetComponent<Rigidbody2D>().velocity.x > 0);
+		GameObject.Find("Pegasus").SendMessage("pegasusReleased");
+		Assert.True(GameObject.Find("Pegasus").GetComponent<Animator>().GetBool("Release"));
+	}
+
+	// The elephant with two boats of two seats each, their shields, the rider and archer models of each wave,
+	// the allied knights and the viking soldiers' spawn point. Riders are boss parts: the closing cutscene's
+	// startCutscene broadcast must not kill the rider whose OnDeath is ending the fight (Enemy.startCutscene).
+	static WarElephant BuildElephant(Transform root)
+	{
+		Point("VikingSoldiersSpawnPoint", root, 8, -3);
+		GameObject knights = Game.Obj("Knights", root, typeof(KnightGroup));
+		Game.Obj("Knight0", knights.transform, typeof(Knight));
+		Game.Obj("Knight1", knights.transform, typeof(Knight));
+		GameObject body = Body("WarElephant", root, 3, 2, 1, null, typeof(Rigidbody2D), typeof(WarElephantActor));
+		body.tag = "Untagged";
+		Object.Destroy(body.GetComponent<Enemy.Enemy>());
+		WarElephant elephant = body.AddComponent<WarElephant>();
+		foreach (string boat in new[] { "Top", "Bottom" })
+		{
+			Transform back = Game.Obj("Back" + boat + "Boat", body.transform).transform;
+			Transform spawn = Point("SpawnPoint" + boat, back, 5, boat == "Top" ? 3 : 1);
+			Point("0", spawn, 2, boat == "Top" ? 3 : 1);
+			Point("1", spawn, 4, boat == "Top" ? 3 : 1);
+			foreach (string shield in new[] { "ShieldWeak", "ShieldMedium", "ShieldStrong" }) Stage.Sprite(shield, back).transform.position = new Vector3(4.5f, 0, 0);
+		}
+		GameObject arrow = Stage.Prefab(Stage.Sprite("Arrow", null));
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject archer = Stage.Prefab(Body("VikingArcher" + i, null, 0, 0, 1, null, typeof(VikingElephantRiderArcher)));
+			archer.GetComponent<Enemy.Enemy>().boss = true;
+			Game.Obj("ShotPivot", archer.transform);
+			Enemy.ShootingEnemy shooting = archer.AddComponent<Enemy.ShootingEnemy>();
+			shooting.projectiles = new List<GameObject> { arrow };
+			shooting.enabled = false;
+			elephant.vikingModels.Add(archer);
+		}
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject rider = Stage.Prefab(Body("VikingRider" + i, null, 0, 0, 1, null, typeof(VikingElephantRider)));
+			rider.GetComponent<Enemy.Enemy>().boss = true;
+			foreach (string shield in new[] { "ShieldWeak", "ShieldMedium", "ShieldStrong" }) Stage.Sprite(shield, rider.transform).GetComponent<SpriteRenderer>().enabled = false;
+			elephant.vikingModels.Add(rider);
+		}
+		elephant.vikingSoldierModel = Stage.Prefab(Body("VikingSoldier", null, 0, 0, 1, null, typeof(Rigidbody2D), typeof(Enemy.VikingSoldier)));
+		elephant.knights = knights.GetComponent<KnightGroup>();
+		elephant.mainCamera = Stage.Camera;
+		elephant.ROF = 0.2f;
+		elephant.timePreparingAttack = elephant.timePreparingCharge = 0.1f;
+		elephant.minimumMovesToCharge = elephant.maximumMovesToCharge = 2;
+		elephant.chargeSpeed = 30;
+		elephant.intervalBetweenVikings = 0.1f;
+		elephant.vikinTimeToReachPosition = 0.3f;
+		elephant.timeArchersTakeToShoot = 0.2f;
+		elephant.minVikingSoldierSpawned = 1;
+		elephant.maxVikingSoldierSpawned = 3;
+		return elephant;
+	}
+
+	static List<Enemy.Enemy> Boarded(WarElephant elephant)
+	{
+		List<Enemy.Enemy> vikings = new List<Enemy.Enemy>();
+		foreach (string seat in new[] { "BackTopBoat/SpawnPointTop/", "BackBottomBoat/SpawnPointBottom/" })
+			for (int i = 0; i < 2; i++) vikings.AddRange(System.Array.FindAll(elephant.transform.Find(seat + i).GetComponentsInChildren<Enemy.Enemy>(), v => !v.isDead));
+		return vikings;
+	}
+
+	[Fact]
+	public void J44_WarElephantChargesSendsWavesAndFallsWithTheLast()
+	{
+		Game.Fresh();
+		WarElephant elephant = Fight("WarElephant", BuildElephant, new[] { "waitKnight", "chargeKnight" }, "WarElephant02");
+		Animator animator = elephant.GetComponent<Animator>();
+		Assert.True(animator.GetBool("KnightHit"));
+
+		// the knight-hit clip ends: the first wave boards, riders with the weak shield, archers wait to shoot
+		elephant.SendMessage("OnKnightHit");
+		Engine.StepSeconds(1);
+		List<Enemy.Enemy> wave = Boarded(elephant);
+		Assert.Equal(4, wave.Count);
+		Assert.Equal(2, wave.FindAll(v => v.name == "VikingArcher0(Clone)").Count);
+		Assert.True(wave.Find(v => v.name == "VikingRider0(Clone)").transform.Find("ShieldWeak").GetComponent<Renderer>().enabled);
+		Assert.Equal(elephant.transform.Find("BackTopBoat/SpawnPointTop/0").position, wave.Find(v => v.name == "VikingArcher0(Clone)").transform.position);
+
+		for (int w = 2; w <= 4; w++)
+		{
+			foreach (Enemy.Enemy viking in wave) Shoot(viking, 1);
+			if (w == 4) break;
+			// attacks, then a charge off screen and back; once it stops the next wave boards
+			StepUntil(() => animator.GetBool("Charge"));
+			Assert.True(animator.GetBool("PrepareAttack1") || animator.GetBool("PrepareAttack2"));
+			animator.ResetTrigger("Charge");
+			StepUntil(() => Boarded(elephant).Count == 4);
+			Assert.True(animator.GetBool("StopCharge"));
+			wave = Boarded(elephant);
+			Assert.Equal(2, wave.FindAll(v => v.name == "VikingArcher1(Clone)").Count);
+			Assert.Equal(2, wave.FindAll(v => v.name == "VikingRider" + (w - 1) + "(Clone)").Count);
+		}
+		AssertBossDeath("WarElephant02", AchievementConstants.AC_WAR_STAGE_PART_1, AchievementConstants.AC_NO_HIT_ON_WAR_STAGE_PART_1, "WarElephantBossBeaten");
+		Assert.True(animator.GetBool("Death"));
+		Assert.False(elephant.GetComponent<Collider2D>().enabled);
+		Assert.NotNull(GameObject.Find("VikingSoldier(Clone)"));
+	}
+
+	[Fact]
+	public void J45_AsterionActorRunsOffAndBackToTheTalkPoint()
+	{
+		Game.Fresh();
+		Enemy.AsterionActor actor = null;
+		Stage.Build(root => {
+			Transform arena = Game.Obj("AsterionArena", root).transform;
+			Point("LeftBound", arena, -9.5f, -2);
+			Point("RightBound", arena, 9.5f, -2);
+			Point("TalkPoint", arena, 4, -2);
+			GameObject body = Body("Asterion", arena, 2, -2, 10, "MinotaurBossBeaten", typeof(Enemy.AsterionHornedson), typeof(StateMachine), typeof(Moveset));
+			body.GetComponent<Enemy.AsterionHornedson>().runSpeed = 10;
+			body.GetComponent<StateMachine>().enabled = body.GetComponent<Moveset>().enabled = false;
+			actor = body.AddComponent<Enemy.AsterionActor>();
+			Cutscene("Asterion02", new CutsceneManager.Action { actor = body, method = "leaveScreen", trigger = "" },
+				new CutsceneManager.Action { actor = body, method = "transformHuman", trigger = "AsterionReachPosition" },
+				new CutsceneManager.Action { actor = body, method = "giveWeapon", trigger = "AsterionReachPosition", delay = 0.5f });
+		});
+		Stage.Ready();
+		Animator animator = actor.GetComponent<Animator>();
+		Stage.Root.GetComponent<CutsceneManager>().startCutscene("Asterion02");
+		Engine.Step(1);
+
+		// nearer the right bound and facing left: he turns first, then runs off to the right
+		Assert.False(actor.GetComponent<Enemy.AsterionHornedson>().enabled);
+		Assert.True(animator.GetBool("Turn") && animator.GetBool("Run"));
+		actor.SendMessage("OnTurned");
+		Engine.Step(10);
+		Assert.True(actor.transform.position.x > 2);
+
+		// off screen he comes back from the right bound and stops at the talk point
+		StepUntil(() => animator.GetBool("Human"));
+		Assert.Equal(new Vector3(4, -2, 0), actor.transform.position);
+		Assert.Equal(1, actor.transform.localScale.x);
+		Assert.False(animator.GetBool("Run"));
+		Engine.Step(5);
+		Assert.Equal(new Vector3(4, -2, 0), actor.transform.position);
+		StepUntil(() => animator.GetBool("GiveWeapon"));
+	}
+
+	// The Giant with his spear arm, shield, armour and head collider; beside him the button and six traps.
+	static Giant BuildGiant(Transform root)
+	{
+		Transform arena = Game.Obj("GiantArena", root).transform;
+		GameObject button = Stage.Sprite("Button", arena);
+		button.AddComponent<GiantButton>().timeToDeactivate = 0.5f;
+		button.GetComponent<GiantButton>().activeButton = Engine.BlankSprite("ButtonOn");
+		button.GetComponent<GiantButton>().deactiveButton = Engine.BlankSprite("ButtonOff");
+		Transform traps = Game.Obj("Traps", arena).transform;
+		for (int i = 0; i < 6; i++) Stage.Sprite("" + i, traps).AddComponent<Animator>().gameObject.AddComponent<GiantTrap>().prepareTime = 0.2f;
+		GameObject body = Body("Giant", arena, 5, 2, 31, "GiantBossBeaten", typeof(CircleCollider2D), typeof(GiantActor));
+		body.GetComponent<BoxCollider2D>().size = new Vector2(2, 2);
+		body.GetComponent<CircleCollider2D>().offset = new Vector2(0, 1.5f);
+		body.GetComponent<CircleCollider2D>().radius = 0.4f;
+		Transform pivot = Game.Obj("Rotation_Pivot", Game.Obj("Arm_Pivot", body.transform).transform).transform;
+		pivot.rotation = Quaternion.Euler(0, 0, 180);
+		Stage.Sprite("Arm", pivot).AddComponent<Animator>().gameObject.AddComponent<GiantArm>();
+		GameObject shield = Stage.Sprite("Shield", body.transform);
+		shield.AddComponent<BoxCollider2D>();
+		GiantShield guard = shield.AddComponent<GiantShield>();
+		guard.speed = 4;
+		guard.shieldThreshold = 0.1f;
+		guard.maxHeight = 3;
+		guard.minHeight = -3;
+		foreach (string part in new[] { "Legs", "ChestArmor", "Helmet", "Glow" }) Stage.Sprite(part, body.transform);
+		body.transform.Find("Glow").GetComponent<Renderer>().enabled = false;
+		Giant giant = body.AddComponent<Giant>();
+		giant.loseLegFX = giant.loseChestArmorFX = giant.loseHelmetFX = Stage.Prefab(Game.Obj("ArmourFX", null));
+		giant.ROF = 0.3f;
+		giant.spearDelay = 0.5f;
+		giant.maxSpearAngle = 230;
+		giant.minSpearAngle = 130;
+		giant.armAngleSpeed = 60;
+		giant.spearAngleThreshold = 3;
+		giant.trapPatterns.Add(new Giant.delayTrapTime { delay0 = 0, delay1 = 0.1f, delay2 = 0.2f, delay3 = 0.3f, delay4 = 0.4f, delay5 = 0.5f });
+		return giant;
+	}
+
+	[Fact]
+	public void J46_GiantTracksKnightSetsTrapsLosesArmourAndDies()
+	{
+		Game.Fresh();
+		Giant giant = Fight("Giant", BuildGiant, "Giant02");
+		Animator animator = giant.GetComponent<Animator>();
+		Transform arm = giant.transform.Find("Arm_Pivot/Rotation_Pivot");
+		Animator spear = arm.Find("Arm").GetComponent<Animator>();
+
+		// the spear turns towards the knight (down-left of him: 192.5 degrees), then returns to rest
+		StepUntil(() => spear.GetBool("Prepare"));
+		arm.Find("Arm").SendMessage("OnPrepareAnimationEnd");
+		Engine.StepSeconds(0.4f);
+		Assert.InRange(arm.eulerAngles.z, 189.5f, 195.5f);
+		StepUntil(() => !spear.GetBool("Prepare"));
+		arm.Find("Arm").SendMessage("OnAttackAnimationEnd");
+		StepUntil(() => arm.eulerAngles.z == 180);
+
+		// the trap phase: the button lights and the six traps rise one after another
+		StepUntil(() => spear.GetBool("Trap"));
+		arm.Find("Arm").SendMessage("OnTrapAnimationEvent");
+		Assert.Equal("ButtonOn", GameObject.Find("Button").GetComponent<SpriteRenderer>().sprite.name);
+		Engine.StepSeconds(0.25f);
+		Assert.True(GameObject.Find("Traps/0").GetComponent<Animator>().GetBool("Activate"));
+		Assert.False(GameObject.Find("Traps/5").GetComponent<Animator>().GetBool("Prepare"));
+		Engine.StepSeconds(0.5f);
+		Assert.True(GameObject.Find("Traps/5").GetComponent<Animator>().GetBool("Prepare"));
+		Assert.Equal("ButtonOff", GameObject.Find("Button").GetComponent<SpriteRenderer>().sprite.name);
+
+		// armour falls off: legs, chest, helmet; then only the head can be hit
+		Shoot(giant, 12);
+		Assert.False(giant.transform.Find("Legs").GetComponent<Renderer>().enabled);
+		Shoot(giant, 10);
+		Assert.False(giant.transform.Find("ChestArmor").GetComponent<Renderer>().enabled);
+		Shoot(giant, 4);
+		Assert.False(giant.transform.Find("Helmet").GetComponent<Renderer>().enabled);
+		Assert.True(giant.transform.Find("Glow").GetComponent<Renderer>().enabled);
+		Assert.False(giant.GetComponent<BoxCollider2D>().enabled);
+		Shoot(giant, 5);
+		Assert.Equal(5, giant.GetComponent<Enemy.Enemy>().HP);
+		Shoot(giant, 5, 1.5f);
+
+		// the shield sinks to the ground, the arm rests, then the defeat
+		StepUntil(() => animator.GetBool("Defeat"));
+		Assert.Equal(0, giant.transform.Find("Shield").position.y);
+		AssertBossDeath("Giant02", AchievementConstants.AC_TEMPLE_STAGE_PART_1, AchievementConstants.AC_NO_HIT_ON_TEMPLE_STAGE_PART_1, "GiantBossBeaten");
+		Assert.Empty(GameObject.Find("Traps/0").GetComponents<Collider2D>());
+
+		// the death clip's own OnDeathAnimation event does not start the ending again
+		animator.ResetTrigger("Defeat");
+		giant.SendMessage("OnDeathAnimation");
+		Assert.False(animator.GetBool("Defeat"));
+	}
+
+	static Transition Go(string to, int parameter, Condition.NumericalComparison comparison, int integerValue, float floatValue)
+	{
+		return new Transition { name = to, conditions = new[] { new Condition { parameterIndex = parameter, nComparison = comparison, integerValue = integerValue, floatValue = floatValue } } };
+	}
+
+	// Dawid on his lion: a ground start P0 linked to the platform P2, linked to the ground P1, linked back to P0;
+	// the sling's stones gather at Center then follow StonePattern; two summoning spawners.
+	static Enemy.DawidMelekh BuildDawid(Transform root)
+	{
+		Transform arena = Game.Obj("DawidArena", root).transform;
+		Transform p0 = Point("P0", arena, 3, -3), p1 = Point("P1", arena, 7, -3), p2 = Point("P2", arena, 5, 0);
+		Point("Center", arena, 0, 2);
+		Transform pattern = Game.Obj("StonePattern", arena).transform;
+		Point("0", pattern, 0, 0);
+		Point("1", pattern, -4, 0);
+		GameObject imp = Stage.Prefab(Body("Imp", null, 0, 0, 1, null));
+		imp.tag = "Enemy";
+		List<GameObject> spawners = new List<GameObject>();
+		for (int i = 0; i < 2; i++)
+		{
+			SpawnerTimed spawner = Game.Obj("Spawner" + i, arena, typeof(SpawnerTimed)).GetComponent<SpawnerTimed>();
+			Point("SpawnPosition", spawner.transform, 2 + 4 * i, 3);
+			spawner.spawningObject = imp;
+			spawner.numberOfObjects = 1;
+			spawner.transformOptions = new List<Spawner.TransformOption>();
+			spawner.scriptOptions = new List<Spawner.ScriptOption>();
+			spawners.Add(spawner.gameObject);
+		}
+		GameObject stone = Stage.Prefab(Stage.Sprite("Stone", null));
+		stone.AddComponent<Enemy.DawidProjectile>().timeToReachCenter = 0.3f;
+		stone.GetComponent<Enemy.DawidProjectile>().startingPoint = "Center";
+		Enemy.FlyPatterns fly = stone.AddComponent<Enemy.FlyPatterns>();
+		fly.pattern = pattern;
+		fly.movementType = Enemy.FlyPatterns.MovementType.CONSTANT;
+		fly.nodeOptions = new List<Enemy.FlyPatterns.NodeOption>();
+		fly.timeToReachNode = 0.5f;
+		fly.enabled = false;
+
+		GameObject body = Body("Dawid", arena, 3, -3, 10, "HebrewBossBeaten", typeof(DawidActor));
+		Point("ShotPivot", Game.Obj("ArmPivot", body.transform).transform, 3, -2);
+		Enemy.DawidMelekh dawid = body.AddComponent<Enemy.DawidMelekh>();
+		Brain(body, dawid, new[] { "Waiting", "Thinking", "Moving", "Running", "Jumping", "PreparingAttack", "Attacking", "Summoning", "Dying", "Surrendering" },
+			"Move", "move", "JumpWait", "jumpWait", "PrepareAttack", "prepareAttack", "LookToCenter", "lookToCenter");
+		StateMachine machine = body.GetComponent<StateMachine>();
+		machine.parameters = new[] {
+			new Parameter { name = "maxConsecutiveMoves", type = Parameter.ParameterType.Integer },
+			new Parameter { name = "prepareAttackDuration", type = Parameter.ParameterType.Float } };
+		machine.states[1].transitions = new[] { Go("Moving", 0, Condition.NumericalComparison.Greater, 0, 0), Go("PreparingAttack", 0, Condition.NumericalComparison.Equal, 0, 0) };
+		machine.states[5].transitions = new[] { Go("Attacking", 1, Condition.NumericalComparison.Greater, 0, 0.5f) };
+		dawid.bossGUI = BossBar(root);
+		dawid.projectiles = new List<GameObject> { stone };
+		dawid.spawners = spawners;
+		dawid.speed = 6;
+		dawid.jumpDuration = 0.5f;
+		dawid.jumpDelay = 0.2f;
+		dawid.gravity = 20;
+		dawid.minConsecutiveMoves = dawid.maxConsecutiveMoves = 1;
+		dawid.numberOfAttacks = 2;
+		dawid.chanceToSummon = 100;
+		dawid.numberOfSummons = 2;
+		dawid.startingDestinationPoint = p0;
+		dawid.destinations = new List<Enemy.DawidMelekh.Destination> {
+			new Enemy.DawidMelekh.Destination { point = p0, links = new List<Transform> { p2 } },
+			new Enemy.DawidMelekh.Destination { point = p2, links = new List<Transform> { p1 } },
+			new Enemy.DawidMelekh.Destination { point = p1, links = new List<Transform> { p0 } } };
+		return dawid;
+	}
+
+	[Fact]
+	public void J47_DawidSlingsSummonsHopsAndSurrenders()
+	{
+		Game.Fresh();
+		Enemy.DawidMelekh dawid = Fight("Dawid", BuildDawid, "Hebrew02WeaponPrize", "Hebrew02WeaponOwned");
+		Animator animator = dawid.GetComponent<Animator>();
+		StateMachine machine = dawid.GetComponent<StateMachine>();
+		Assert.True(animator.GetBool("Mount"));
+
+		// first an attack: the sling is readied, then two stones gather at the centre and fly their pattern
+		StepUntil(() => machine.getCurrentState().name == "PreparingAttack");
+		Assert.True(animator.GetBool("PrepareSlingAttack"));
+		StepUntil(() => machine.getCurrentState().name == "Attacking");
+		Assert.True(animator.GetBool("SlingAttack"));
+		dawid.SendMessage("OnSlingAttack");
+		dawid.SendMessage("OnSlingAttack");
+		GameObject stone = GameObject.Find("Stone(Clone)");
+		StepUntil(() => stone.GetComponent<Enemy.FlyPatterns>().enabled);
+		Assert.Equal(new Vector3(0, 2, 0), stone.transform.position);
+		Engine.StepSeconds(0.3f);
+		Assert.True(stone.transform.position.x < 0);
+
+		// then he summons one imp per spawner
+		dawid.SendMessage("OnFinishedAttack");
+		Assert.Equal("Summoning", machine.getCurrentState().name);
+		Engine.Step(2);
+		Assert.Equal(2, System.Array.FindAll(Object.FindObjectsOfType<Enemy.Enemy>(), e => e.name == "Imp(Clone)").Length);
+
+		// one move: the hop up to the platform, then the next attack
+		dawid.SendMessage("OnSummonAnimationEnd");
+		Assert.Equal("Jumping", machine.getCurrentState().name);
+		dawid.SendMessage("OnJumpStartAnimationEnd");
+		StepUntil(() => machine.getCurrentState().name == "PreparingAttack");
+		Assert.Equal(new Vector3(5, 0, 0), dawid.transform.position);
+
+		dawid.bossGUI.SendMessage("BCShowBossGUI");
+		Shoot(dawid, 5);
+		Assert.Equal(2, GameObject.Find("BossGUI/HPBar/Bar").transform.localScale.x);
+		Shoot(dawid, 5);
+		Engine.Step(1);
+		Assert.Equal("Dying", machine.getCurrentState().name);
+		Assert.True(animator.GetBool("Defeated"));
+		AssertBossDeath("Hebrew02WeaponPrize", AchievementConstants.AC_TEMPLE_STAGE_PART_2, AchievementConstants.AC_NO_HIT_ON_TEMPLE_STAGE_PART_2, "HebrewBossBeaten");
+		Assert.Contains("Dawid", GameState.GetStringArray("Collections" + AchievementConstants.ST_KILL_ALL_BOSSES_WITH_CROSSBUSTER));
+
+		// the defeat clip ends: he leaps back to where he started and surrenders
+		dawid.SendMessage("OnReviveAnimationEnd");
+		dawid.SendMessage("OnJumpStartAnimationEnd");
+		StepUntil(() => machine.getCurrentState().name == "Surrendering");
+		Assert.Equal(new Vector3(3, -3, 0), dawid.transform.position);
+	}
+
+	// The dragon's head on its pivot (head and headbutt limits), its claw (hits count for the head), eye and
+	// breath pivots, three horns; three shooter pivots and four block pivots in the arena.
+	static Dragon BuildDragon(Transform root)
+	{
+		Transform arena = Game.Obj("DragonArena", root).transform;
+		Transform shooters = Game.Obj("ShooterPivots", arena).transform, blocks = Game.Obj("BlockPivots", arena).transform;
+		for (int i = 0; i < 3; i++) Point("" + i, shooters, -2 + 2 * i, 3);
+		for (int i = 0; i < 4; i++) Point("" + i, blocks, -3 + 2 * i, 4.5f);
+		Transform pivot = Point("DragonPivot", arena, 5, 1);
+		Point("HeadLimitUp", pivot, 5, 3);
+		Point("HeadLimitDown", pivot, 5, -1);
+		Point("HeadbuttLimit", pivot, 2, 1);
+		GameObject body = Body("Dragon", pivot, 5, 1, 40, "DragonBossBeaten", typeof(DragonActor));
+		Point("BreathPivot", body.transform, 4.5f, 1);
+		Point("EyePivot", body.transform, 5, 1.5f);
+		Point("FX", body.transform, 5, 1);
+		GameObject claw = Body("ClawPivot", body.transform, 3, -3, 1000, null, typeof(Claw));
+		Point("FX", Game.Obj("Claw", claw.transform).transform, 3, -3);
+		Point("FX", Game.Obj("BackClaw", claw.transform.Find("Claw")).transform, 3, -3);
+		for (int i = 1; i <= 3; i++)
+		{
+			Stage.Sprite("Horn" + i, body.transform);
+			Stage.Sprite("BrokenHorn" + i, body.transform).GetComponent<Renderer>().enabled = false;
+		}
+		Dragon dragon = body.AddComponent<Dragon>();
+		dragon.mainCamera = Stage.Camera;
+		dragon.clawPunchFX = dragon.hornFX1 = dragon.hornFX2 = dragon.hornFX3 = dragon.smokeExplosionFX = dragon.headFallingFX = Stage.Prefab(Game.Obj("DragonFX", null));
+		dragon.blockModel = Stage.Prefab(Stage.Sprite("Block", null));
+		GameObject shooter = Stage.Prefab(Body("RotatingTrap", null, 0, 0, 3, null, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(EdgeCollider2D), typeof(RotatingTrap)));
+		shooter.GetComponent<BoxCollider2D>().enabled = shooter.GetComponent<CircleCollider2D>().enabled = shooter.GetComponent<EdgeCollider2D>().enabled = false;
+		shooter.GetComponent<RotatingTrap>().enabled = false;
+		shooter.AddComponent<DragonShooter>().timeToReachPosition = 0.3f;
+		shooter.tag = "Untagged";
+		dragon.shooterModel = shooter;
+		GameObject ray = Stage.Prefab(Game.Obj("DragonRay", null));
+		foreach (string part in new[] { "Point", "Body", "Butt" }) Stage.Sprite(part, ray.transform).AddComponent<BoxCollider2D>();
+		Enemy.DeathRay death = ray.AddComponent<Enemy.DeathRay>();
+		death.duration = 0.4f;
+		for (int i = 0; i < 2; i++) death.stages.Add(new Enemy.DeathRay.RayStage { point = Engine.BlankSprite("RayPoint"), body = Engine.BlankSprite("RayBody"), duration = 0.1f });
+		dragon.breathModel = ray;
+		dragon.ROF = 0.3f;
+		dragon.minimumMovesToBreath = dragon.maximumMovesToBreath = 2;
+		dragon.breathQuantity = 2;
+		dragon.breathInterval = 0.1f;
+		dragon.breathSpeed = 4;
+		dragon.consecutiveClaw = dragon.consecutiveEye = 1;
+		dragon.blockInterval = 0.2f;
+		return dragon;
+	}
+
+	[Fact]
+	public void J48_DragonShootsBreathesHeadbuttsLosesHornsAndEnds()
+	{
+		Game.Fresh();
+		Dragon dragon = Fight("Dragon", BuildDragon, "Ending");
+		Animator animator = dragon.GetComponent<Animator>();
+		Transform pivot = dragon.transform.parent;
+
+		// an eye attack sends a shooter to a free pivot, a claw attack drops blocks twice; eye and claw alternate
+		List<string> moves = new List<string>();
+		for (int move = 0; move < 2; move++)
+		{
+			StepUntil(() => animator.GetBool("EyeAttack") || animator.GetBool("ClawAttack"));
+			moves.Add(animator.GetBool("EyeAttack") ? "EyeAttack" : "ClawAttack");
+			animator.ResetTrigger(moves[move]);
+			if (moves[move] == "EyeAttack")
+			{
+				dragon.SendMessage("OnEyeAnimationEvent");
+				StepUntil(() => GameObject.Find("RotatingTrap(Clone)") != null && GameObject.Find("RotatingTrap(Clone)").tag == "Enemy");
+				Assert.True(GameObject.Find("RotatingTrap(Clone)").GetComponent<Animator>().GetBool("Arrive"));
+				Assert.Equal("ShooterPivots", GameObject.Find("RotatingTrap(Clone)").transform.parent.parent.name);
+			}
+			else
+			{
+				dragon.SendMessage("OnClawAnimationEvent");
+				Engine.StepSeconds(0.5f);
+				Assert.Equal(4, System.Array.FindAll(Object.FindObjectsOfType<SpriteRenderer>(), r => r.name == "Block(Clone)").Length);
+			}
+			dragon.SendMessage("waitingAnimationFinish");
+		}
+		Assert.NotEqual(moves[0], moves[1]);
+
+		// after the moves, the breath: rays out while the head sweeps, then back to its place
+		StepUntil(() => animator.GetBool("BreathAttack"));
+		dragon.SendMessage("OnBreathAnimationEvent");
+		Engine.Step(2);
+		Assert.NotNull(dragon.transform.Find("DragonRay(Clone)"));
+		Assert.NotEqual(new Vector3(5, 1, 0), pivot.position);
+		StepUntil(() => !animator.GetBool("BreathAttack"));
+		StepUntil(() => pivot.position == new Vector3(5, 1, 0));
+
+		// the knight past the headbutt limit is butted back
+		Stage.Knight.transform.position = new Vector3(4.5f, 1, 10);
+		Engine.Step(1);
+		Assert.True(animator.GetBool("Headbutt"));
+		dragon.SendMessage("knockbackStart");
+		Engine.StepSeconds(0.5f);
+		Assert.InRange(Stage.Knight.transform.position.x, 2.4f, 2.6f);
+		dragon.SendMessage("knockbackEnd");
+		Stage.Knight.transform.position = new Vector3(-4, 0, 10);
+		dragon.SendMessage("OnHeadbuttAnimationEvent");
+		Assert.False(animator.GetBool("Headbutt"));
+
+		// horns break at 3/4 (a hit on the claw counts), 1/2 and 1/4 of his HP
+		Shoot(dragon.transform.Find("ClawPivot"), 11);
+		Assert.Equal(29, dragon.GetComponent<Enemy.Enemy>().HP);
+		Assert.True(dragon.transform.Find("BrokenHorn1").GetComponent<Renderer>().enabled);
+		Shoot(dragon, 10);
+		Assert.True(dragon.transform.Find("BrokenHorn2").GetComponent<Renderer>().enabled);
+		Shoot(dragon, 10);
+		Assert.False(dragon.transform.Find("Horn3").GetComponent<Renderer>().enabled);
+		StepUntil(() => pivot.position == new Vector3(5, 1, 0));
+		Shoot(dragon, 9);
+		AssertBossDeath("Ending", null, null, "DragonBossBeaten");
+		Assert.True(animator.GetBool("Defeat"));
+		Assert.False(dragon.transform.Find("BrokenHorn3").GetComponent<Renderer>().enabled);
+	}
+}
