@@ -243,6 +243,8 @@ public class BossTests3
 			Game.Obj("ShotPivot", archer.transform);
 			Enemy.ShootingEnemy shooting = archer.AddComponent<Enemy.ShootingEnemy>();
 			shooting.projectiles = new List<GameObject> { arrow };
+			shooting.hasShootRange = false;
+			shooting.rateOfFire = 5;
 			shooting.enabled = false;
 			elephant.vikingModels.Add(archer);
 		}
@@ -262,7 +264,7 @@ public class BossTests3
 		elephant.chargeSpeed = 30;
 		elephant.intervalBetweenVikings = 0.1f;
 		elephant.vikinTimeToReachPosition = 0.3f;
-		elephant.timeArchersTakeToShoot = 0.2f;
+		elephant.timeArchersTakeToShoot = 0.5f;
 		elephant.minVikingSoldierSpawned = 1;
 		elephant.maxVikingSoldierSpawned = 3;
 		return elephant;
@@ -284,7 +286,7 @@ public class BossTests3
 		Animator animator = elephant.GetComponent<Animator>();
 		Assert.True(animator.GetBool("KnightHit"));
 
-		// the knight-hit clip ends: the first wave boards, riders with the weak shield, archers wait to shoot
+		// the knight-hit clip ends: the first wave boards, riders with the weak shield; once seated the archers shoot
 		elephant.SendMessage("OnKnightHit");
 		Engine.StepSeconds(1);
 		List<Enemy.Enemy> wave = Boarded(elephant);
@@ -292,6 +294,7 @@ public class BossTests3
 		Assert.Equal(2, wave.FindAll(v => v.name == "VikingArcher0(Clone)").Count);
 		Assert.True(wave.Find(v => v.name == "VikingRider0(Clone)").transform.Find("ShieldWeak").GetComponent<Renderer>().enabled);
 		Assert.Equal(elephant.transform.Find("BackTopBoat/SpawnPointTop/0").position, wave.Find(v => v.name == "VikingArcher0(Clone)").transform.position);
+		Assert.True(wave.Find(v => v.name == "VikingArcher0(Clone)").GetComponent<Animator>().GetBool("Shoot"));
 
 		for (int w = 2; w <= 4; w++)
 		{
@@ -323,7 +326,7 @@ public class BossTests3
 			Point("LeftBound", arena, -9.5f, -2);
 			Point("RightBound", arena, 9.5f, -2);
 			Point("TalkPoint", arena, 4, -2);
-			GameObject body = Body("Asterion", arena, 2, -2, 10, "MinotaurBossBeaten", typeof(Enemy.AsterionHornedson), typeof(StateMachine), typeof(Moveset));
+			GameObject body = Body("Asterion", arena, 2, -2, 10, null, typeof(Enemy.AsterionHornedson), typeof(StateMachine), typeof(Moveset));
 			body.GetComponent<Enemy.AsterionHornedson>().runSpeed = 10;
 			body.GetComponent<StateMachine>().enabled = body.GetComponent<Moveset>().enabled = false;
 			actor = body.AddComponent<Enemy.AsterionActor>();
@@ -656,11 +659,12 @@ public class BossTests3
 		StepUntil(() => !animator.GetBool("BreathAttack"));
 		StepUntil(() => pivot.position == new Vector3(5, 1, 0));
 
-		// the knight past the headbutt limit is butted back
-		Stage.Knight.transform.position = new Vector3(4.5f, 1, 10);
+		// the knight past the headbutt limit is butted back two units
+		Stage.Knight.transform.position = new Vector3(3, 1, 10);
 		Engine.Step(1);
 		Assert.True(animator.GetBool("Headbutt"));
 		dragon.SendMessage("knockbackStart");
+		Stage.Knight.transform.position = new Vector3(4.5f, 1, 10);
 		Engine.StepSeconds(0.5f);
 		Assert.InRange(Stage.Knight.transform.position.x, 2.4f, 2.6f);
 		dragon.SendMessage("knockbackEnd");
@@ -674,6 +678,7 @@ public class BossTests3
 		Assert.True(dragon.transform.Find("BrokenHorn1").GetComponent<Renderer>().enabled);
 		Shoot(dragon, 10);
 		Assert.True(dragon.transform.Find("BrokenHorn2").GetComponent<Renderer>().enabled);
+		Assert.Equal(dragon.shooterQuantityHard, dragon.shooterQuantity);
 		Shoot(dragon, 10);
 		Assert.False(dragon.transform.Find("Horn3").GetComponent<Renderer>().enabled);
 		StepUntil(() => pivot.position == new Vector3(5, 1, 0));
@@ -681,5 +686,231 @@ public class BossTests3
 		AssertBossDeath("Ending", null, null, "DragonBossBeaten");
 		Assert.True(animator.GetBool("Defeat"));
 		Assert.False(dragon.transform.Find("BrokenHorn3").GetComponent<Renderer>().enabled);
+	}
+
+	[Fact]
+	public void J48_NineDragonStonesReachTheShadow()
+	{
+		Game.Fresh();
+		GameObject specter = null, stones = null;
+		Stage.Build(root => {
+			blank = Stage.Sprite("BlankScreen", root);
+			blank.AddComponent<GUI.BlankScreen>();
+			specter = Stage.Sprite("KnightShadow", root);
+			specter.transform.position = new Vector3(2, 1, 0);
+			specter.AddComponent<Animator>();
+			specter.AddComponent<KnightShadowActor>();
+			GameObject shadow = Game.Obj("Shadow", root, typeof(BossManager));
+			shadow.GetComponent<BossManager>().bosses.Add(specter);
+			stones = Game.Obj("DragonStones", root, typeof(DragonStonePivot));
+			stones.GetComponent<DragonStonePivot>().shadow = shadow;
+			GameObject fx = Stage.Prefab(Game.Obj("StoneFX", null));
+			for (int i = 0; i < 9; i++)
+			{
+				DragonStone stone = Stage.Sprite("Stone" + i, stones.transform).AddComponent<DragonStone>();
+				stone.transform.position = new Vector3(i - 4, -4, 0);
+				stone.delay = i * 0.05f;
+				stone.upSpeed = 20;
+				stone.toShadowStartingPosition = new Vector3(i - 4, 7, 0);
+				stone.toShadowTime = 0.3f;
+				stone.shadowOffset = new Vector3((i - 4) * 0.3f, 0, 0);
+				stone.shadow = shadow;
+				stone.FX = fx;
+				stone.mainCamera = Stage.Camera;
+			}
+			Cutscene("ShadowToDragon", new CutsceneManager.Action { actor = specter, method = "startShake", trigger = "" },
+				new CutsceneManager.Action { actor = stones, method = "riseStones", trigger = "" },
+				new CutsceneManager.Action { actor = stones, method = "wait", trigger = "allStonesArrived" });
+		});
+		Stage.Ready();
+		CutsceneManager cutscenes = Stage.Root.GetComponent<CutsceneManager>();
+		cutscenes.startCutscene("ShadowToDragon");
+		CutsceneManager.Action arrived = cutscenes.currentCutscene.actions.Find(a => a.trigger == "allStonesArrived");
+		Engine.Step(3);
+		Assert.True(GameObject.Find("DragonStones/Stone0").transform.position.y > -4);
+
+		// the stones rise off screen, then fly in from above around the (shaking) shadow
+		StepUntil(() => GameObject.Find("DragonStones/Stone0").GetComponent<Renderer>().isVisible == false);
+		StepUntil(() => arrived.activated);
+		for (int i = 0; i < 9; i++)
+			Assert.True(Vector3.Distance(new Vector3(2 + (i - 4) * 0.3f, 1, 0), GameObject.Find("DragonStones/Stone" + i).transform.position) < 0.1f);
+		Engine.Step(2);
+		Assert.True(blank.GetComponent<SpriteRenderer>().color.a > 0);
+		Assert.True(arrived.acted);
+
+		// the boss manager passed stopShake on to the shadow: back at rest; then shadow and stones go
+		Engine.Step(3);
+		Assert.Equal(new Vector3(2, 1, 0), specter.transform.position);
+		Engine.StepSeconds(0.6f);
+		Assert.True(specter == null);
+		Assert.True(stones == null);
+	}
+
+	// Rules the fights rest on.
+
+	[Theory]
+	[InlineData("Giant", 5, "")]
+	[InlineData("Giant", 12, "Legs")]
+	[InlineData("Giant", 22, "Legs")]
+	[InlineData("Giant", 12, "Legs,ChestArmor", 10)]
+	[InlineData("Dragon", 9, "")]
+	[InlineData("Dragon", 11, "Horn1")]
+	[InlineData("Dragon", 11, "Horn1,Horn2", 10)]
+	[InlineData("Dragon", 11, "Horn1,Horn2,Horn3", 10, 10)]
+	public void ArmourAndHornsBreakOnePieceAtEachThreshold(string boss, int damage, string broken, params int[] more)
+	{
+		Game.Fresh();
+		Component body = boss == "Giant" ? (Component)Fight("Giant", BuildGiant, "Giant02") : Fight("Dragon", BuildDragon, "Ending");
+		Shoot(body, damage);
+		foreach (int hit in more) Shoot(body, hit);
+		foreach (string part in new[] { "Legs", "ChestArmor", "Helmet", "Horn1", "Horn2", "Horn3" })
+			if (body.transform.Find(part) != null) Assert.Equal(!("," + broken + ",").Contains("," + part + ","), body.transform.Find(part).GetComponent<Renderer>().enabled);
+	}
+
+	[Theory]
+	[InlineData(1, 2)]
+	[InlineData(2, 4)]
+	[InlineData(1, 5)]
+	public void DragonRepeatsEyeOrClawAtMostItsLimitThenBreathes(int consecutive, int movesToBreath)
+	{
+		Game.Fresh();
+		Dragon dragon = Fight("Dragon", root => {
+			Dragon d = BuildDragon(root);
+			d.consecutiveEye = d.consecutiveClaw = consecutive;
+			d.minimumMovesToBreath = d.maximumMovesToBreath = movesToBreath;
+			return d;
+		}, "Ending");
+		Animator animator = dragon.GetComponent<Animator>();
+		string moves = "";
+		while (!animator.GetBool("BreathAttack"))
+		{
+			StepUntil(() => animator.GetBool("EyeAttack") || animator.GetBool("ClawAttack") || animator.GetBool("BreathAttack"));
+			foreach (string move in new[] { "EyeAttack", "ClawAttack" })
+				if (animator.GetBool(move)) { moves += move[0]; animator.ResetTrigger(move); dragon.SendMessage("waitingAnimationFinish"); }
+		}
+		Assert.Equal(movesToBreath, moves.Length);
+		Assert.DoesNotContain(new string('E', consecutive + 1), moves);
+		Assert.DoesNotContain(new string('C', consecutive + 1), moves);
+	}
+
+	[Fact]
+	public void DragonKilledAwayFromItsPlaceReturnsThereFirst()
+	{
+		Game.Fresh();
+		Dragon dragon = Fight("Dragon", root => {
+			Dragon d = BuildDragon(root);
+			d.minimumMovesToBreath = d.maximumMovesToBreath = 0;
+			return d;
+		}, "Ending");
+		Transform pivot = dragon.transform.parent;
+		StepUntil(() => dragon.GetComponent<Animator>().GetBool("BreathAttack"));
+		Engine.StepSeconds(0.2f);
+		Assert.NotEqual(new Vector3(5, 1, 0), pivot.position);
+		Shoot(dragon, 40);
+		Assert.Null(Stage.Root.GetComponent<CutsceneManager>().currentCutscene);
+		StepUntil(() => pivot.position == new Vector3(5, 1, 0));
+		AssertBossDeath("Ending", null, null, "DragonBossBeaten");
+		Assert.DoesNotContain(Engine.log, line => line.Contains("Exception"));
+	}
+
+	[Theory]
+	[InlineData(2, 3, 2)]
+	[InlineData(0, 3, 1)]
+	[InlineData(2, 1, 1)]
+	public void ElephantSendsOneSoldierPerLivingKnightWithinItsLimits(int knightsAlive, int max, int soldiers)
+	{
+		Game.Fresh();
+		WarElephant elephant = Fight("WarElephant", root => {
+			WarElephant e = BuildElephant(root);
+			e.maxVikingSoldierSpawned = max;
+			foreach (Knight knight in root.GetComponentsInChildren<Knight>()) knight.HP = knightsAlive-- > 0 ? 1 : 0;
+			return e;
+		}, "WarElephant02");
+		StepUntil(() => GameObject.Find("VikingSoldier(Clone)") != null);
+		Assert.Equal(soldiers, System.Array.FindAll(Object.FindObjectsOfType<Enemy.VikingSoldier>(), v => v.name == "VikingSoldier(Clone)").Length);
+	}
+
+	[Theory]
+	[InlineData(1)]
+	[InlineData(3)]
+	public void ElephantChargesAfterItsMoves(int moves)
+	{
+		Game.Fresh();
+		WarElephant elephant = Fight("WarElephant", root => {
+			WarElephant e = BuildElephant(root);
+			e.minimumMovesToCharge = e.maximumMovesToCharge = moves;
+			return e;
+		}, "WarElephant02");
+		Animator animator = elephant.GetComponent<Animator>();
+		int attacks = 0;
+		while (!animator.GetBool("PrepareCharge"))
+		{
+			StepUntil(() => animator.GetBool("PrepareAttack1") || animator.GetBool("PrepareAttack2") || animator.GetBool("PrepareCharge"));
+			foreach (string attack in new[] { "PrepareAttack1", "PrepareAttack2" })
+				if (animator.GetBool(attack)) { attacks++; animator.ResetTrigger(attack); }
+		}
+		Assert.Equal(moves, attacks);
+	}
+
+	[Fact]
+	public void ElephantKilledWhileChargingFallsWhenTheChargeEnds()
+	{
+		Game.Fresh();
+		WarElephant elephant = Fight("WarElephant", root => {
+			WarElephant e = BuildElephant(root);
+			e.numberOfWaves = 1;
+			e.minimumMovesToCharge = e.maximumMovesToCharge = 1;
+			return e;
+		}, new[] { "waitKnight", "chargeKnight" }, "WarElephant02");
+		Animator animator = elephant.GetComponent<Animator>();
+		elephant.SendMessage("OnKnightHit");
+		Engine.StepSeconds(1);
+		List<Enemy.Enemy> wave = Boarded(elephant);
+		StepUntil(() => animator.GetBool("Charge"));
+		foreach (Enemy.Enemy viking in wave) viking.takeDamage(1, Stage.Knight.weaponInUse.projectile);
+		Assert.False(animator.GetBool("Death"));
+		StepUntil(() => animator.GetBool("StopCharge"));
+		Assert.True(animator.GetBool("Death"));
+		Assert.Equal("WarElephant02", Stage.Root.GetComponent<CutsceneManager>().currentCutscene.name);
+	}
+
+	[Theory]
+	[InlineData("killed")]
+	[InlineData("destroyed")]
+	public void DawidSummonsAgainOnceASummonIsGone(string how)
+	{
+		Game.Fresh();
+		Enemy.DawidMelekh dawid = Fight("Dawid", root => {
+			Enemy.DawidMelekh d = BuildDawid(root);
+			d.numberOfSummons = 1;
+			d.spawners.RemoveAt(1);
+			return d;
+		}, "Hebrew02WeaponPrize");
+		StateMachine machine = dawid.GetComponent<StateMachine>();
+		System.Func<Enemy.Enemy[]> imps = () => System.Array.FindAll(Object.FindObjectsOfType<Enemy.Enemy>(), e => e.name == "Imp(Clone)" && !e.isDead);
+		StepUntil(() => machine.getCurrentState().name == "Attacking");
+		dawid.SendMessage("OnSlingAttack");
+		dawid.SendMessage("OnSlingAttack");
+		dawid.SendMessage("OnFinishedAttack");
+		Engine.Step(2);
+		Enemy.Enemy imp = imps()[0];
+
+		// while the imp lives the spawner is full: the next attack ends without a summon
+		machine.switchState("Attacking");
+		dawid.SendMessage("OnSlingAttack");
+		dawid.SendMessage("OnSlingAttack");
+		dawid.SendMessage("OnFinishedAttack");
+		Assert.NotEqual("Summoning", machine.getCurrentState().name);
+
+		if (how == "killed") Shoot(imp, 1);
+		else Object.Destroy(imp.gameObject);
+		Engine.StepSeconds(0.2f);
+		machine.switchState("Attacking");
+		dawid.SendMessage("OnSlingAttack");
+		dawid.SendMessage("OnSlingAttack");
+		dawid.SendMessage("OnFinishedAttack");
+		Assert.Equal("Summoning", machine.getCurrentState().name);
+		Engine.Step(2);
+		Assert.Single(imps());
 	}
 }

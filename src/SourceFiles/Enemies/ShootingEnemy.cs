@@ -200,10 +200,5 @@ namespace Enemy
         {
             ROFCounter = newROF;
         }
-
-        public void shootInTime(int newROF)
-        {
-            ROFCounter = newROF;
-        }
     }
 }

@@ -116,7 +116,6 @@ public class Ifrit : MonoBehaviour
             timeFloatingCounter = timeFloating;
             this.SendMessage("lampGoToGround",SendMessageOptions.DontRequireReceiver);
             attackKind = AttackTypes.GROUND;
-            GetComponent<Animator>().SetBool("IfritIn", true);
         }
     }
     private void reachedFloatingPosition()
@@ -269,7 +268,6 @@ public class Ifrit : MonoBehaviour
     {
         this.SendMessage("lampFloat",SendMessageOptions.DontRequireReceiver);
         attackKind = AttackTypes.GOINGTOFLOAT;
-        reachedFloatingPosition();
     }
     void OnIfritEnterAnimationEnd()
     {
