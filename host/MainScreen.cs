@@ -341,7 +341,7 @@ public static class MainScreen
 		GameObject show = Scene.Obj("OpeningSlideShow", null, typeof(Animator), typeof(SlideShow));
 		SlideShow slides = show.GetComponent<SlideShow>();
 		slides.scenes = new List<SlideShow.Scene>();
-		slides.timeToStartAndEnd = 1f;
+		slides.timeToStartAndEnd = 0.3f;
 		GameObject text = Scene.Text("Line", null, "Long ago, a knight rode a gryphon.").gameObject;
 		text.AddComponent<Animator>();
 		text.AddComponent<SlideTextTemplate>();

@@ -230,6 +230,7 @@ public static class StageScene
 		enemy.tag = "Enemy";
 		enemy.AddComponent<Enemy.Enemy>().HP = 2;
 		enemy.GetComponent<Enemy.Enemy>().moneyValue = 10;
+		enemy.GetComponent<Enemy.Enemy>().paysOutsideCombo = true;
 		enemy.AddComponent<PlatformObject>();
 		return Engine.MakePrefab(platform);
 	}

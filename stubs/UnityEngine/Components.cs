@@ -40,7 +40,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; color = source.color; }
 		public Shader shader;
 		public Color color = Color.white;
 	}
@@ -55,8 +54,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		private Material materialField;
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
 
 		// As in Unity, a renderer always has a material of its own.
 		public Material material
@@ -91,8 +88,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX;
-		public bool flipY;
 
 		public override Bounds bounds
 		{
@@ -109,16 +104,6 @@ namespace UnityEngine
 	{
 	}
 
-	public enum TextAnchor
-	{
-		UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
-	}
-
-	public enum TextAlignment
-	{
-		Left, Center, Right
-	}
-
 	public class TextMesh : Component
 	{
 		public string text = "";
@@ -127,8 +112,6 @@ namespace UnityEngine
 		public float lineSpacing = 1f;
 		public int fontSize;
 		public Font font;
-		public TextAnchor anchor;
-		public TextAlignment alignment;
 	}
 
 	public struct AnimatorStateInfo
@@ -136,8 +119,6 @@ namespace UnityEngine
 		internal int hash;
 		[Obsolete("Use AnimatorStateInfo.fullPathHash instead.")]
 		public int nameHash { get { return hash; } }
-		public int fullPathHash { get { return hash; } }
-		public float normalizedTime;
 	}
 
 	public struct AnimatorClipInfo
@@ -193,8 +174,6 @@ namespace UnityEngine
 		public bool loop;
 		public float volume = 1f;
 		public float pitch = 1f;
-		public bool mute;
-		public bool playOnAwake;
 		private bool playing;
 		private bool paused;
 		private float remaining;
@@ -212,7 +191,6 @@ namespace UnityEngine
 			Debug.Log("[sound] " + (clip == null ? "(no clip)" : clip.name) + (loop ? " (loop)" : ""));
 		}
 
-		public void PlayOneShot(AudioClip clip) { Debug.Log("[sound] " + (clip == null ? "(no clip)" : clip.name)); }
 		public void Stop() { playing = false; paused = false; }
 
 		public void Pause()
@@ -235,9 +213,6 @@ namespace UnityEngine
 	public class Rigidbody2D : Component
 	{
 		public Vector2 velocity;
-		public float gravityScale = 1f;
-		public bool isKinematic;
-		public float angularVelocity;
 	}
 
 	public class Collider : Component
@@ -247,7 +222,6 @@ namespace UnityEngine
 
 	public class Collider2D : Behaviour
 	{
-		public bool isTrigger;
 		public Vector2 offset;
 
 		public Rigidbody2D attachedRigidbody
@@ -275,7 +249,7 @@ namespace UnityEngine
 
 	public class BoxCollider2D : Collider2D
 	{
-		public Vector2 size = Vector2.one;
+		public Vector2 size = new Vector2(1f, 1f);
 
 		public override Bounds bounds
 		{

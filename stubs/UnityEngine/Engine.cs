@@ -260,11 +260,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void StopRoutines(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine c in routines) if (c.owner == owner && (routine == null || c.stack.Contains(routine))) c.done = true;
-		}
-
 		// Runs a coroutine to its next yield and notes what it waits for.
 		private static void advance(Coroutine c)
 		{
@@ -290,7 +285,6 @@ namespace UnityEngine
 				c.waitingOn = null;
 				if (y is IEnumerator) { c.stack.Push((IEnumerator)y); continue; }
 				if (y is WaitForSeconds) { c.kind = 1; c.resumeAt = Time.time + ((WaitForSeconds)y).seconds; }
-				else if (y is WaitForSecondsRealtime) { c.kind = 2; c.resumeAt = Time.realtimeSinceStartup + ((WaitForSecondsRealtime)y).seconds; }
 				else if (y is WaitForEndOfFrame) c.kind = 3;
 				else if (y is Coroutine) { c.kind = 4; c.waitingOn = (Coroutine)y; }
 				else c.kind = 0;
@@ -308,7 +302,6 @@ namespace UnityEngine
 				switch (c.kind)
 				{
 					case 1: ready = Time.time >= c.resumeAt; break;
-					case 2: ready = Time.realtimeSinceStartup >= c.resumeAt; break;
 					case 3: ready = endOfFrame; break;
 					case 4: ready = c.waitingOn.done; break;
 					default: ready = !endOfFrame && c.yieldFrame < frameCount; break;
@@ -455,7 +448,7 @@ namespace UnityEngine
 			if (value == null || value is string || type.IsPrimitive || type.IsEnum) return true;
 			if (own && value is Material)
 			{
-				result = new Material((Material)value);
+				result = new Material(((Material)value).shader) { color = ((Material)value).color };
 				return true;
 			}
 			Object o = value as Object;

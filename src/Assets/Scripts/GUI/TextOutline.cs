@@ -31,8 +31,6 @@ public class TextOutline : MonoBehaviour
             outline.font = textMesh.font;
             outline.characterSize = textMesh.characterSize;
             outline.lineSpacing = textMesh.lineSpacing;
-            outline.anchor = textMesh.anchor;
-            outline.alignment = textMesh.alignment;
             outline.color = outlineColor;
         }
     }
