@@ -29,9 +29,12 @@ public static class MapScreen
 
 		Map.Token tutorial = Token(mapObject.transform, "TutorialToken", new Vector3(-3, 0, 0), "TutorialStage");
 		Map.Token forest = Token(mapObject.transform, "ForestToken", new Vector3(3, 1, 0), "ForestStage1", "ForestStage1", "ForestStage2");
+		Map.Token shop = Token(mapObject.transform, "ShopToken", new Vector3(-3, -2, 0), "Shop");
 		tutorial.right = forest.thisToken;
 		forest.left = tutorial.thisToken;
-		map.mapTokens = new List<Map.Token> { tutorial, forest };
+		tutorial.down = shop.thisToken;
+		shop.up = tutorial.thisToken;
+		map.mapTokens = new List<Map.Token> { tutorial, forest, shop };
 	}
 
 	// A token: its highlight, magical stone and completion badge; the stage it loads and its sub-stages.

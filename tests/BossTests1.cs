@@ -7,109 +7,15 @@ using Xunit;
 // Boss fights J33 Knight Shadow, J34 Wanyudo, J35 Dorago Murasaki and Moth, J36 Kraken, J37 Lorraine, and the rules they rest on.
 public class BossTests1
 {
-	static GameObject gui, blank;
-
-	// A stage with the boss HUD, the blink screen and the boss made by boss(root) inside the same build;
-	// the opening cutscene "<name>01" shows the boss bar and calls startFight, "<name>02".. are the closing ones.
-	static T Fight<T>(string name, System.Func<Transform, T> boss, params string[] endings) where T : Component
-	{
-		return FightAfter("", name, boss, endings);
-	}
-
-	// As above, startFight waiting for the opening cutscene's trigger.
-	static T FightAfter<T>(string trigger, string name, System.Func<Transform, T> boss, params string[] endings) where T : Component
-	{
-		T made = null;
-		Stage.Build(root => {
-			gui = Stage.Sprite("BossGUI", root);
-			Stage.Sprite("Bar", Game.Obj("HPBar", gui.transform).transform);
-			Game.Obj("Point", Game.Obj("End", gui.transform.Find("HPBar")).transform).transform.localPosition = new Vector3(4, 0, 0);
-			Game.Obj("Point", Game.Obj("Start", gui.transform.Find("HPBar")).transform);
-			Stage.Sprite("Face", Game.Obj("BossPortrait", gui.transform).transform);
-			gui.AddComponent<GUI.BossGUI>();
-			blank = Stage.Sprite("BlankScreen", root);
-			blank.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
-			blank.AddComponent<GUI.BlankScreen>();
-			made = boss(root);
-			Cutscene(name + "01", new CutsceneManager.Action { actor = gui, method = "BCShowBossGUI", trigger = "" },
-				new CutsceneManager.Action { actor = made.gameObject, method = "startFight", trigger = trigger });
-			foreach (string ending in endings) Cutscene(ending, new CutsceneManager.Action { method = "wait", trigger = "End" });
-		});
-		Stage.Ready();
-		Stage.Root.GetComponent<CutsceneManager>().startCutscene(name + "01");
-		Engine.Step(1);
-		return made;
-	}
-
-	static void Cutscene(string name, params CutsceneManager.Action[] actions)
-	{
-		Stage.Root.GetComponent<CutsceneManager>().cutscenes.Add(new CutsceneManager.Cutscene { name = name, actions = new List<CutsceneManager.Action>(actions) });
-	}
-
-	// A boss body: blank sprite, collider, animator and Enemy (boss) with its bestiary id, plus the given behaviours.
-	static GameObject Boss(string name, Transform parent, Vector3 position, int hp, string id, params System.Type[] types)
-	{
-		GameObject go = Stage.Sprite(name, parent);
-		go.tag = "Enemy";
-		go.transform.position = position;
-		go.AddComponent<BoxCollider2D>();
-		go.AddComponent<Animator>();
-		Enemy.Enemy enemy = go.AddComponent<Enemy.Enemy>();
-		enemy.HP = hp;
-		enemy.boss = true;
-		enemy.id = id;
-		foreach (System.Type type in types) go.AddComponent(type);
-		return go;
-	}
-
-	// Runs frames until done() holds (at most ten seconds).
-	static void Until(System.Func<bool> done)
-	{
-		for (int i = 0; i < 600 && !done(); i++) Engine.Step(1);
-		Assert.True(done());
-	}
-
-	static GameObject Point(string name, Transform parent, float x, float y)
-	{
-		GameObject go = Game.Obj(name, parent);
-		go.transform.position = new Vector3(x, y, 0);
-		return go;
-	}
-
-	// The knight's shot appears on the target, as one flying into it would.
-	static void Shoot(Component target)
-	{
-		GameObject shot = Stage.Weapons.allItems[0].GetComponent<GryphonKnight.Weapon>().projectile;
-		Object.Instantiate(shot, target.transform.position, Quaternion.identity).transform.parent = Stage.Root.transform;
-		Engine.Step(1);
-	}
-
-	// Damage as the knight's projectile deals it.
-	static void Hit(Enemy.Enemy enemy, int damage)
-	{
-		enemy.takeDamage(damage, Stage.Weapons.allItems[0].GetComponent<GryphonKnight.Weapon>().projectile);
-	}
-
 	static float BarScale()
 	{
-		return gui.transform.Find("HPBar/Bar").localScale.x;
-	}
-
-	// The boss-death steps: blink, slow motion, closing cutscene, achievement, bestiary.
-	static void AssertBossDeath(string cutscene, string achievement, string id)
-	{
-		Engine.Step(2);
-		Assert.True(blank.GetComponent<SpriteRenderer>().color.a > 0);
-		Assert.Equal(0.3f, Time.timeScale);
-		Assert.Equal(cutscene, Stage.Root.GetComponent<CutsceneManager>().currentCutscene.name);
-		if (achievement != null) Assert.Contains(achievement, Steamworks.SteamUserStats.Achievements);
-		if (id != null) Assert.Contains(id + ":1", GameState.GetStringArray("EnemyKills"));
+		return Boss.gui.transform.Find("HPBar/Bar").localScale.x;
 	}
 
 	// Wanyudo: wheel with fires 1/3/5/7 (the four shot pivots), two positions per color.
 	static Wanyudo BuildWanyudo(Transform root)
 	{
-		GameObject body = Boss("Wanyudo", root, new Vector3(4, 0, 0), 80, "WanyudoBossBeaten", typeof(Rigidbody2D));
+		GameObject body = Boss.Body("Wanyudo", root, 4, 0, 80, "WanyudoBossBeaten", typeof(Rigidbody2D));
 		GameObject wheel = Game.Obj("Wanyudo_Wheel", body.transform, typeof(WanyudoWheel));
 		Wanyudo wanyudo = body.AddComponent<Wanyudo>();
 		GameObject shot = Stage.Prefab(Stage.Sprite("WanyudoShot", null));
@@ -123,9 +29,9 @@ public class BossTests1
 		wanyudo.shotProjectile = shot;
 		wanyudo.greenVerticalSpeed = wanyudo.greenHorizontalSpeed = 4;
 		wanyudo.greenBounceQuantity = 2;
-		wanyudo.greenPositions = new List<GameObject> { Point("Green0", root, 3, 0), Point("Green1", root, -3, 0) };
-		wanyudo.redPositions = new List<GameObject> { Point("Red0", root, 5, 0), Point("Red1", root, -5, 0) };
-		wanyudo.purplePositions = new List<GameObject> { Point("Purple0", root, 5, 2), Point("Purple1", root, -5, 2) };
+		wanyudo.greenPositions = new List<GameObject> { Boss.Point("Green0", root, 3, 0).gameObject, Boss.Point("Green1", root, -3, 0).gameObject };
+		wanyudo.redPositions = new List<GameObject> { Boss.Point("Red0", root, 5, 0).gameObject, Boss.Point("Red1", root, -5, 0).gameObject };
+		wanyudo.purplePositions = new List<GameObject> { Boss.Point("Purple0", root, 5, 2).gameObject, Boss.Point("Purple1", root, -5, 2).gameObject };
 		return wanyudo;
 	}
 
@@ -133,7 +39,7 @@ public class BossTests1
 	public void J34_WanyudoChangesColorLosesFiresAndDies()
 	{
 		Game.Fresh();
-		Wanyudo wanyudo = Fight("Wanyudo", BuildWanyudo, "Wanyudo02");
+		Wanyudo wanyudo = Boss.Fight("Wanyudo", BuildWanyudo, "Wanyudo02");
 		Animator animator = wanyudo.GetComponent<Animator>();
 		Enemy.Enemy enemy = wanyudo.GetComponent<Enemy.Enemy>();
 
@@ -143,15 +49,15 @@ public class BossTests1
 		Engine.StepSeconds(1);
 		Assert.True(wanyudo.shotPivotList[0].GetComponent<Animator>().GetBool("Shoot"));
 
-		Shoot(wanyudo);
+		Boss.Shoot(wanyudo);
 		Assert.Equal(79, enemy.HP);
-		Hit(enemy, 30);
+		Boss.Hit(enemy, 30);
 		Assert.True(wanyudo.transform.Find("Wanyudo_Wheel/Fire1").GetComponent<Animator>().GetBool("Vanish"));
 
-		Until(() => animator.GetInteger("Color") != 0);
-		Until(() => wanyudo.GetComponent<Renderer>().isVisible);
-		Hit(enemy, 49);
-		AssertBossDeath("Wanyudo02", AchievementConstants.AC_NINJA_STAGE_PART_1, "WanyudoBossBeaten");
+		Boss.Until(() => animator.GetInteger("Color") != 0);
+		Boss.Until(() => wanyudo.GetComponent<Renderer>().isVisible);
+		Boss.Hit(enemy, 49);
+		Boss.AssertBossDeath("Wanyudo02", AchievementConstants.AC_NINJA_STAGE_PART_1, "WanyudoBossBeaten");
 		Assert.Contains(AchievementConstants.AC_NO_HIT_ON_NINJA_STAGE_PART_1, Steamworks.SteamUserStats.Achievements);
 		Assert.Equal(0, wanyudo.transform.Find("Wanyudo_Wheel").GetComponent<WanyudoWheel>().rotationSpeed);
 	}
@@ -166,7 +72,7 @@ public class BossTests1
 		body.AddComponent<Rigidbody2D>();
 		foreach (string pivot in new[] { "ShotPivot", "TentaclePivotBack", "TentaclePivotFront", "BulletHivePivot0", "BulletHivePivot1", "BulletHivePivot2", "BulletHivePivot3" })
 			Game.Obj(pivot, body.transform);
-		GameObject eyeball = Boss("Kraken_Eyeball", Game.Obj("Kraken_Eyes", body.transform).transform, new Vector3(5, 0, 0), 40, "KrakenBossBeaten", typeof(KrakenEyeball));
+		GameObject eyeball = Boss.Body("Kraken_Eyeball", Game.Obj("Kraken_Eyes", body.transform).transform, 5, 0, 40, "KrakenBossBeaten", typeof(KrakenEyeball));
 		GameObject bullet = Stage.Prefab(Stage.Sprite("KrakenBullet", null));
 		MachineGunShot gun = Stage.Prefab(Stage.Sprite("KrakenMachineGun", null)).AddComponent<MachineGunShot>();
 		gun.projectiles = new List<GameObject> { bullet };
@@ -177,10 +83,10 @@ public class BossTests1
 		shooter.hasShootRange = false;
 		Enemy.Kraken kraken = body.AddComponent<Enemy.Kraken>();
 		body.AddComponent<KrakenActor>();
-		GameObject tentacle = Boss("KrakenTentacle", null, Vector3.zero, 5, "", typeof(TentacleKraken));
+		GameObject tentacle = Boss.Body("KrakenTentacle", null, 0, 0, 5, "", typeof(TentacleKraken));
 		Game.Obj("SplashFXPivot", tentacle.transform);
 		kraken.tentacle = Stage.Prefab(tentacle);
-		GameObject hive = Boss("KrakenBulletHive", null, Vector3.zero, 1, "", typeof(Rigidbody2D));
+		GameObject hive = Boss.Body("KrakenBulletHive", null, 0, 0, 1, "", typeof(Rigidbody2D));
 		hive.AddComponent<KrakenBulletHive>().bullet = bullet;
 		hive.GetComponent<KrakenBulletHive>().timeToShoot = 5;
 		kraken.bulletHive = Stage.Prefab(hive);
@@ -192,7 +98,7 @@ public class BossTests1
 	public void J36_KrakenClosesEyesAndDies()
 	{
 		Game.Fresh();
-		Enemy.Kraken kraken = FightAfter("KrakenEnter", "Kraken", BuildKraken, "Kraken02");
+		Enemy.Kraken kraken = Boss.Fight("Kraken", BuildKraken, k => new[] { Boss.Act(k.gameObject, "startFight", "KrakenEnter") }, "Kraken02");
 		Animator animator = kraken.GetComponent<Animator>();
 		GameObject ship = GameObject.Find("BigShip");
 		Enemy.Enemy eyeball = kraken.GetComponentInChildren<Enemy.Enemy>();
@@ -209,22 +115,22 @@ public class BossTests1
 		Engine.StepSeconds(0.5f);
 		Assert.True(animator.GetBool("StopShot"));
 
-		for (int i = 0; i < 4; i++) Shoot(eyeball);
+		for (int i = 0; i < 4; i++) Boss.Shoot(eyeball);
 		Assert.Equal(36, eyeball.HP);
 		Assert.True(animator.GetBool("ClosedEyes"));
 		Engine.StepSeconds(3.1f);
 		Assert.False(animator.GetBool("ClosedEyes"));
 
-		Hit(eyeball, 7);
+		Boss.Hit(eyeball, 7);
 		Assert.True(animator.GetBool("ClosedEyes"));
 		Engine.StepSeconds(3.1f);
-		Hit(eyeball, 10);
+		Boss.Hit(eyeball, 10);
 		Assert.True(animator.GetBool("50HP"));
 		Engine.StepSeconds(3.1f);
 		Assert.NotNull(GameObject.Find("Root/KrakenBulletHive(Clone)"));
 
-		Hit(eyeball, 19);
-		AssertBossDeath("Kraken02", AchievementConstants.AC_SEA_STAGE_PART_1, "KrakenBossBeaten");
+		Boss.Hit(eyeball, 19);
+		Boss.AssertBossDeath("Kraken02", AchievementConstants.AC_SEA_STAGE_PART_1, "KrakenBossBeaten");
 		Assert.True(ship.GetComponent<Animator>().GetBool("Sink"));
 		Assert.True(animator.GetBool("Death"));
 	}
@@ -232,7 +138,7 @@ public class BossTests1
 	// Lorraine: her weapon is a grandchild with a shot pivot, shots and a bomb; the big ship takes the chest loot.
 	static Enemy.LorraineLearn BuildLorraine(Transform root)
 	{
-		GameObject body = Boss("Lorraine", root, new Vector3(4, 0, 0), 30, "LorraineBossBeaten", typeof(LorraineActor));
+		GameObject body = Boss.Body("Lorraine", root, 4, 0, 30, "LorraineBossBeaten", typeof(LorraineActor));
 		GameObject weapon = Stage.Sprite("Weapon", Game.Obj("Arm", body.transform).transform);
 		weapon.AddComponent<Animator>();
 		Game.Obj("ShotPivot", weapon.transform).transform.localPosition = new Vector3(-0.5f, 0.3f, 0);
@@ -248,7 +154,7 @@ public class BossTests1
 		lorraineBomb.staticWarningDuration = 0.5f;
 		lorraineWeapon.bomb = Stage.Prefab(bomb);
 		Enemy.LorraineLearn lorraine = body.AddComponent<Enemy.LorraineLearn>();
-		lorraine.bossGUI = gui;
+		lorraine.bossGUI = Boss.gui;
 		body.GetComponent<LorraineActor>().loot1.Add(Stage.Prefab(Stage.Sprite("Loot", null).AddComponent<ChestLoot>().gameObject));
 		Stage.Sprite("BigShip", Game.Obj("BigShipPivot", root).transform);
 		return lorraine;
@@ -258,7 +164,7 @@ public class BossTests1
 	public void J37_LorraineShootsThrowsBombsAndDies()
 	{
 		Game.Fresh();
-		Enemy.LorraineLearn lorraine = Fight("Lorraine", BuildLorraine, "Lorraine02");
+		Enemy.LorraineLearn lorraine = Boss.Fight("Lorraine", BuildLorraine, "Lorraine02");
 		Animator weapon = lorraine.GetComponentInChildren<Enemy.LorraineWeapon>().GetComponent<Animator>();
 		Enemy.Enemy enemy = lorraine.GetComponent<Enemy.Enemy>();
 
@@ -281,11 +187,11 @@ public class BossTests1
 		Engine.StepSeconds(0.5f);
 		Assert.True(bomb.GetComponent<Animator>().GetBool("Explode"));
 
-		Shoot(lorraine);
+		Boss.Shoot(lorraine);
 		Assert.Equal(29, enemy.HP);
 		Assert.True(BarScale() < 4);
-		Hit(enemy, 29);
-		AssertBossDeath("Lorraine02", AchievementConstants.AC_SEA_STAGE_PART_2, "LorraineBossBeaten");
+		Boss.Hit(enemy, 29);
+		Boss.AssertBossDeath("Lorraine02", AchievementConstants.AC_SEA_STAGE_PART_2, "LorraineBossBeaten");
 		Assert.True(lorraine.GetComponent<Animator>().GetBool("Defeated"));
 		weapon.parameters.Clear();
 		weapon.SendMessage("OnShootWeapon1AnimationEnd");
@@ -302,21 +208,13 @@ public class BossTests1
 	static KnightShadow BuildShadow(Transform root, bool lastStage)
 	{
 		GameObject pivot = Game.Obj("ShadowPivot", root);
-		Point("RayPoint0", Game.Obj("DeathRayPoints", pivot.transform).transform, 5, 2);
-		GameObject body = Boss("KnightShadow", pivot.transform, new Vector3(4, 0, 0), 20, "KnightShadowBossBeaten", typeof(StateMachine), typeof(Moveset));
+		Boss.Point("RayPoint0", Game.Obj("DeathRayPoints", pivot.transform).transform, 5, 2);
+		GameObject body = Boss.Body("KnightShadow", pivot.transform, 4, 0, 20, "KnightShadowBossBeaten", typeof(StateMachine), typeof(Moveset));
 		Game.Obj("WeaponPivot", body.transform).transform.localPosition = new Vector3(-0.5f, 0, 0);
 		KnightShadow shadow = body.AddComponent<KnightShadow>();
 		body.AddComponent<KnightShadowActor>().shadowEnergyRayFX = Stage.Prefab(Game.Obj("ShadowEnergyRayFX", null));
-		StateMachine machine = body.GetComponent<StateMachine>();
-		machine.parameters = new Parameter[0];
-		List<State> states = new List<State>();
-		foreach (string state in new[] { "Talking", "Attacking", "Fleeing", "Dodging", "Positioning", "Firing", "Dying" })
-			states.Add(new State { name = state, transitions = new Transition[0] });
-		machine.states = states.ToArray();
-		Moveset moveset = body.GetComponent<Moveset>();
-		moveset.behaviourScript = shadow;
-		moveset.moves = new[] { Move("Search", "search", "move"), Move("Flee", "flee", "move", "charge"), Move("Track", "trackProjectile"),
-			Move("Dodge", "dodge", "move"), Move("Attack", "attack"), Move("Reposition", "reposition"), Move("Fire", "fire") };
+		Boss.Machine(body, "", null, new[] { "Talking", "Attacking", "Fleeing", "Dodging", "Positioning", "Firing", "Dying" });
+		Boss.Moves(body, shadow, "Search:search move", "Flee:flee move charge", "Track:trackProjectile", "Dodge:dodge move", "Attack:attack", "Reposition:reposition", "Fire:fire");
 
 		shadow.lastStage = lastStage;
 		shadow.moveSpeed = 2;
@@ -334,7 +232,7 @@ public class BossTests1
 		shadow.chargingTime = 1;
 		shadow.timeToFireEnergy = 0.5f;
 		shadow.mainCamera = Stage.Camera;
-		shadow.bossGUI = gui;
+		shadow.bossGUI = Boss.gui;
 		shadow.shot = ShadowShot("ShadowShot");
 		shadow.chargedShot = ShadowShot("ShadowChargedShot");
 		shadow.chargeFX = Stage.Prefab(Game.Obj("ShadowChargeFX", null, typeof(Animator)));
@@ -360,11 +258,6 @@ public class BossTests1
 		return Stage.Prefab(shot);
 	}
 
-	static Moveset.Move Move(string name, params string[] methods)
-	{
-		return new Moveset.Move { name = name, methodsNames = methods };
-	}
-
 	static string State(Component boss)
 	{
 		return boss.GetComponent<StateMachine>().getCurrentState().name;
@@ -374,11 +267,11 @@ public class BossTests1
 	public void J33_KnightShadowShootsDodgesAndEndsTheTutorial()
 	{
 		Game.Fresh();
-		KnightShadow shadow = Fight("Tutorial", root => BuildShadow(root, false), "Tutorial02ToShop", "Tutorial02ToMap");
+		KnightShadow shadow = Boss.Fight("Tutorial", root => BuildShadow(root, false), "Tutorial02ToShop", "Tutorial02ToMap");
 		Animator animator = shadow.GetComponent<Animator>();
 		Assert.Equal("Attacking", State(shadow));
 
-		Until(() => animator.GetBool("Shoot"));
+		Boss.Until(() => animator.GetBool("Shoot"));
 		shadow.SendMessage("OnProjectileSpawn");
 		GameObject shot = GameObject.Find("Root/ShadowShot(Clone)");
 		float x = shot.transform.position.x;
@@ -393,16 +286,16 @@ public class BossTests1
 		ReInput.SetButton("Shoot", false);
 		Engine.Step(1);
 		Stage.ShotClip();
-		Until(() => State(shadow) == "Dodging");
+		Boss.Until(() => State(shadow) == "Dodging");
 		Assert.NotEqual(0, animator.GetInteger("Dash"));
 
 		// volleys until the knight is one hit from death
 		Stage.Knight.HP = 2 * Stage.Knight.damageRatio;
-		Until(() => {
+		Boss.Until(() => {
 			if (animator.GetBool("Shoot")) shadow.SendMessage("OnProjectileSpawn");
 			return Stage.Knight.HP <= Stage.Knight.damageRatio;
 		});
-		AssertBossDeath("Tutorial02ToShop", null, null);
+		Boss.AssertBossDeath("Tutorial02ToShop", null, null);
 		Assert.Equal("Dying", State(shadow));
 		Assert.Empty(Steamworks.SteamUserStats.Achievements);
 	}
@@ -411,21 +304,21 @@ public class BossTests1
 	public void KnightShadowFiresEnergyRaysInTheLastStageAndTurnsToDragon()
 	{
 		Game.Fresh();
-		KnightShadow shadow = Fight("Shadow", root => BuildShadow(root, true), "ShadowToDragon");
+		KnightShadow shadow = Boss.Fight("Shadow", root => BuildShadow(root, true), "ShadowToDragon");
 		Animator animator = shadow.GetComponent<Animator>();
 
-		Until(() => State(shadow) == "Firing");
+		Boss.Until(() => State(shadow) == "Firing");
 		Assert.Equal(new Vector3(5, 2, 0), shadow.transform.position);
 		Assert.True(animator.GetBool("EnergyShot"));
 		shadow.SendMessage("OnRayFiring");
-		Until(() => GameObject.Find("ShadowPivot/DeathRayPoints/ShadowRay(Clone)") == null);
-		Until(() => State(shadow) == "Attacking");
+		Boss.Until(() => GameObject.Find("ShadowPivot/DeathRayPoints/ShadowRay(Clone)") == null);
+		Boss.Until(() => State(shadow) == "Attacking");
 
-		Until(() => State(shadow) == "Firing");
+		Boss.Until(() => State(shadow) == "Firing");
 		shadow.SendMessage("OnRayFiring");
 		Engine.Step(1);
-		Hit(shadow.GetComponent<Enemy.Enemy>(), 20);
-		AssertBossDeath("ShadowToDragon", null, "KnightShadowBossBeaten");
+		Boss.Hit(shadow.GetComponent<Enemy.Enemy>(), 20);
+		Boss.AssertBossDeath("ShadowToDragon", null, "KnightShadowBossBeaten");
 		Engine.StepSeconds(1);
 		Assert.Null(GameObject.Find("ShadowPivot/DeathRayPoints/ShadowRay(Clone)"));
 		shadow.SendMessage("transformToDragon");
@@ -437,60 +330,25 @@ public class BossTests1
 		target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
 	}
 
-	// A state machine with the given states, each leaving on the transitions given as (state, condition...) by name.
-	static void Machine(GameObject go, Parameter[] parameters, string[] states, params object[][] transitions)
+	// The moves of a Moves enum, each calling its public "<Move>Move" method, in index order.
+	static string[] Moves(System.Type moves)
 	{
-		StateMachine machine = go.GetComponent<StateMachine>();
-		machine.parameters = parameters;
-		List<State> list = new List<State>();
-		foreach (string name in states)
-		{
-			List<Transition> leaving = new List<Transition>();
-			foreach (object[] t in transitions)
-				if ((string)t[0] == name || (string)t[0] == "*")
-				{
-					List<Condition> conditions = new List<Condition>();
-					for (int i = 2; i < t.Length; i++)
-						conditions.Add(new Condition { parameterIndex = System.Array.FindIndex(parameters, p => p.name == (string)t[i]), nComparison = Condition.NumericalComparison.Greater });
-					leaving.Add(new Transition { name = (string)t[1], conditions = conditions.ToArray() });
-				}
-			list.Add(new State { name = name, transitions = leaving.ToArray() });
-		}
-		machine.states = list.ToArray();
-	}
-
-	static Parameter Trigger(string name) { return new Parameter { name = name, type = Parameter.ParameterType.Trigger }; }
-	static Parameter Counter(string name) { return new Parameter { name = name, type = Parameter.ParameterType.Integer }; }
-
-	// The moveset of a behaviour whose Moves enum names its public "<Move>Move" methods, in index order.
-	static void Moves(GameObject go, MonoBehaviour behaviour, System.Type moves)
-	{
-		Moveset moveset = go.GetComponent<Moveset>();
-		moveset.behaviourScript = behaviour;
-		List<Moveset.Move> list = new List<Moveset.Move>();
-		foreach (string name in System.Enum.GetNames(moves)) list.Add(Move(name, name == "MountedTeleportAndAttack" && behaviour is Enemy.Moth ? "MountedTeleportToKnightMove" : name + "Move"));
-		moveset.moves = list.ToArray();
+		return System.Array.ConvertAll(System.Enum.GetNames(moves), name => name + ":" + name + "Move");
 	}
 
 	// Dorago Murasaki on his Moth: both driven by state machines with the triggers and counters their code sets.
 	static Enemy.DoragoMurasaki BuildDorago(Transform root)
 	{
-		GameObject mothBody = Boss("Moth", root, new Vector3(4, 1, 0), 1, "", typeof(StateMachine), typeof(Moveset));
+		GameObject mothBody = Boss.Body("Moth", root, 4, 1, 1, "", typeof(StateMachine), typeof(Moveset));
 		Object.DestroyImmediate(mothBody.GetComponent<Enemy.Enemy>());
 		Enemy.Moth moth = mothBody.AddComponent<Enemy.Moth>();
-		Machine(mothBody, new[] { Trigger("fly_vertical"), Trigger("fly_powder"), Trigger("fly_to_ninja"), Trigger("fly_horizontal"),
-				Counter("fly_sickle_throws_counter"), Counter("fly_horizontal_bounces"), Counter("fly_horizontal_counter"), Counter("fly_teleport_counter") },
-			System.Enum.GetNames(typeof(Enemy.Moth.States)),
-			new object[] { "Wait", "MountedFlyVertical", "fly_vertical" },
-			new object[] { "MountedFlyVertical", "MountedFlyHorizontal", "fly_sickle_throws_counter" },
-			new object[] { "MountedFlyHorizontal", "MountedFlyToKnight", "fly_teleport_counter", "fly_horizontal_bounces" },
-			new object[] { "MountedFlyHorizontal", "MountedTeleportAndAttack", "fly_horizontal_bounces" },
-			new object[] { "MountedTeleportAndAttack", "MountedFlyHorizontal", "fly_horizontal" },
-			new object[] { "MountedFlyToKnight", "UnmountedFlyDroppingPowder", "fly_powder" },
-			new object[] { "UnmountedFlyDroppingPowder", "UnmountedFlyToNinja", "fly_to_ninja" },
-			new object[] { "UnmountedFlyToNinja", "MountedFlyVertical", "fly_vertical" });
-		Moves(mothBody, moth, typeof(Enemy.Moth.Moves));
-		Set(moth, "_defeatedPositionTransform", Point("MothDefeated", root, 6, 3).transform);
+		Boss.Machine(mothBody, "ttttiiii", "fly_vertical fly_powder fly_to_ninja fly_horizontal fly_sickle_throws_counter fly_horizontal_bounces fly_horizontal_counter fly_teleport_counter",
+			System.Enum.GetNames(typeof(Enemy.Moth.States)), "Wait>MountedFlyVertical:fly_vertical", "MountedFlyVertical>MountedFlyHorizontal:fly_sickle_throws_counter>0",
+			"MountedFlyHorizontal>MountedFlyToKnight:fly_teleport_counter>0 fly_horizontal_bounces>0", "MountedFlyHorizontal>MountedTeleportAndAttack:fly_horizontal_bounces>0",
+			"MountedTeleportAndAttack>MountedFlyHorizontal:fly_horizontal", "MountedFlyToKnight>UnmountedFlyDroppingPowder:fly_powder",
+			"UnmountedFlyDroppingPowder>UnmountedFlyToNinja:fly_to_ninja", "UnmountedFlyToNinja>MountedFlyVertical:fly_vertical");
+		Boss.Moves(mothBody, moth, Moves(typeof(Enemy.Moth.Moves)));
+		Set(moth, "_defeatedPositionTransform", Boss.Point("MothDefeated", root, 6, 3));
 		Set(moth, "_teleportBlinkInFx", Stage.Prefab(Game.Obj("BlinkIn", null)));
 		Set(moth, "_teleportBlinkOutFx", Stage.Prefab(Game.Obj("BlinkOut", null)));
 		GameObject poison = Stage.Sprite("MothPoison", null);
@@ -499,20 +357,18 @@ public class BossTests1
 		Set(mothPoison, "_duration", 2f);
 		Set(moth, "_dropPowderPrefab", Stage.Prefab(poison));
 
-		GameObject body = Boss("DoragoMurasaki", root, new Vector3(4, 1, 0), 30, "DoragoBossBeaten", typeof(StateMachine), typeof(Moveset));
+		GameObject body = Boss.Body("DoragoMurasaki", root, 4, 1, 30, "DoragoBossBeaten", typeof(StateMachine), typeof(Moveset));
 		GameObject sicklePivot = Game.Obj("SicklePivot", body.transform);
 		GameObject cannonPivot = Game.Obj("CannonPivot", body.transform);
 		Enemy.DoragoMurasaki ninja = body.AddComponent<Enemy.DoragoMurasaki>();
 		Set(body.AddComponent<DoragoMurasakiActor>(), "_sicklePivot", sicklePivot.transform);
-		Machine(body, new[] { Trigger("shoot_sickle"), Trigger("idle"), Trigger("teleport"), Trigger("unmount"), Trigger("dash"), Trigger("shoot_pattern"), Trigger("mount") },
-			System.Enum.GetNames(typeof(Enemy.DoragoMurasaki.States)),
-			new object[] { "*", "MountedShoot", "shoot_sickle" }, new object[] { "*", "Idle", "idle" }, new object[] { "*", "MountedTeleportAndAttack", "teleport" },
-			new object[] { "*", "UnmountAndDash", "unmount" }, new object[] { "*", "UnmountedAttackKnight", "dash" },
-			new object[] { "*", "UnmountedShootPattern", "shoot_pattern" }, new object[] { "*", "Mount", "mount" });
-		Moves(body, ninja, typeof(Enemy.DoragoMurasaki.Moves));
-		ninja.bossGUI = gui;
+		Boss.Machine(body, "ttttttt", "shoot_sickle idle teleport unmount dash shoot_pattern mount", System.Enum.GetNames(typeof(Enemy.DoragoMurasaki.States)),
+			"*>MountedShoot:shoot_sickle", "*>Idle:idle", "*>MountedTeleportAndAttack:teleport", "*>UnmountAndDash:unmount", "*>UnmountedAttackKnight:dash",
+			"*>UnmountedShootPattern:shoot_pattern", "*>Mount:mount");
+		Boss.Moves(body, ninja, Moves(typeof(Enemy.DoragoMurasaki.Moves)));
+		ninja.bossGUI = Boss.gui;
 		Set(ninja, "_moth", moth);
-		Set(ninja, "_defeatedPositionTransform", Point("NinjaGround", root, 2, -3.5f).transform);
+		Set(ninja, "_defeatedPositionTransform", Boss.Point("NinjaGround", root, 2, -3.5f));
 		Set(ninja, "_sicklePivot", sicklePivot.transform);
 		Set(ninja, "_cannonPivot", cannonPivot.transform);
 		Set(ninja, "_dashFx", Stage.Prefab(Game.Obj("DashFX", null)));
@@ -527,7 +383,7 @@ public class BossTests1
 		fireworks.AddComponent<BoxCollider2D>();
 		Set(fireworks.AddComponent<NinjaFireworksProjectile>(), "_speed", 5f);
 		Set(ninja, "_cannonProjectile", Stage.Prefab(fireworks));
-		Set(ninja, "_cannonPatterns", new[] { new Enemy.DoragoMurasaki.CannonPattern { Name = "Two", Transforms = new[] { Point("Target0", root, -3, 2).transform, Point("Target1", root, -5, -2).transform } } });
+		Set(ninja, "_cannonPatterns", new[] { new Enemy.DoragoMurasaki.CannonPattern { Name = "Two", Transforms = new[] { Boss.Point("Target0", root, -3, 2), Boss.Point("Target1", root, -5, -2) } } });
 		return ninja;
 	}
 
@@ -550,7 +406,7 @@ public class BossTests1
 	public void J35_DoragoMurasakiRidesUnmountsRemountsAndDies()
 	{
 		Game.Fresh();
-		Enemy.DoragoMurasaki ninja = Fight("Dorago", BuildDorago, "Ninja02WeaponPrize", "Ninja02WeaponOwned");
+		Enemy.DoragoMurasaki ninja = Boss.Fight("Dorago", BuildDorago, "Ninja02WeaponPrize", "Ninja02WeaponOwned");
 		Enemy.Moth moth = Object.FindObjectOfType<Enemy.Moth>();
 		List<string> states = new List<string>();
 		bool poison = false, fireworks = false, sickle = false;
@@ -567,12 +423,12 @@ public class BossTests1
 			"UnmountedShootPattern", "Idle", "Mount", "MountedShoot" }, states.ToArray());
 		Assert.True(poison && fireworks && sickle);
 
-		Until(() => ninja.GetComponent<Renderer>().isVisible);
-		Shoot(ninja);
+		Boss.Until(() => ninja.GetComponent<Renderer>().isVisible);
+		Boss.Shoot(ninja);
 		Assert.Equal(29, ninja.GetComponent<Enemy.Enemy>().HP);
 		Assert.True(BarScale() < 4);
-		Hit(ninja.GetComponent<Enemy.Enemy>(), 29);
-		AssertBossDeath("Ninja02WeaponPrize", AchievementConstants.AC_NINJA_STAGE_PART_2, "DoragoBossBeaten");
+		Boss.Hit(ninja.GetComponent<Enemy.Enemy>(), 29);
+		Boss.AssertBossDeath("Ninja02WeaponPrize", AchievementConstants.AC_NINJA_STAGE_PART_2, "DoragoBossBeaten");
 		Assert.Equal("Defeated", State(ninja));
 		Assert.Equal("Defeated", State(moth));
 	}
@@ -585,8 +441,8 @@ public class BossTests1
 	public void WanyudoFiresGoOutAsHPFalls(int[] hits, string[] vanished)
 	{
 		Game.Fresh();
-		Wanyudo wanyudo = Fight("Wanyudo", BuildWanyudo, "Wanyudo02");
-		foreach (int damage in hits) Hit(wanyudo.GetComponent<Enemy.Enemy>(), damage);
+		Wanyudo wanyudo = Boss.Fight("Wanyudo", BuildWanyudo, "Wanyudo02");
+		foreach (int damage in hits) Boss.Hit(wanyudo.GetComponent<Enemy.Enemy>(), damage);
 		foreach (GameObject fire in wanyudo.shotPivotList)
 			Assert.Equal(System.Array.IndexOf(vanished, fire.name) >= 0, fire.GetComponent<Animator>().GetBool("Vanish"));
 	}
@@ -598,7 +454,7 @@ public class BossTests1
 	{
 		Game.Fresh();
 		GameState.SetBool("NotFirstTimeTutorial", notFirstTime);
-		KnightShadow shadow = Fight("Tutorial", root => BuildShadow(root, false), "Tutorial02ToShop", "Tutorial02ToMap");
+		KnightShadow shadow = Boss.Fight("Tutorial", root => BuildShadow(root, false), "Tutorial02ToShop", "Tutorial02ToMap");
 		Stage.Knight.HP = Stage.Knight.damageRatio + 1;
 		Engine.Step(5);
 		Assert.Equal("Attacking", State(shadow));

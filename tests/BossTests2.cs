@@ -6,121 +6,6 @@ using Xunit;
 // Boss fights J38 Treant, J39 Elf and Gorilla, J40 Frogmoth, J41 Eugenia, J42 Ifrit, and the rules they rest on.
 public class BossTests2
 {
-	static GameObject gui, blank;
-
-	// A stage with the boss HUD, the blink screen and the boss made by boss(root) inside the same build;
-	// the opening cutscene "<name>01" calls startFight, the closing ones only wait.
-	static T Fight<T>(string name, System.Func<Transform, T> boss, params string[] endings) where T : Component
-	{
-		return Fight(name, boss, null, endings);
-	}
-
-	// The same, with the opening cutscene's own actions.
-	static T Fight<T>(string name, System.Func<Transform, T> boss, System.Func<T, CutsceneManager.Action[]> opening, params string[] endings) where T : Component
-	{
-		T made = null;
-		Stage.Build(root => {
-			gui = Stage.Sprite("BossGUI", root);
-			Stage.Sprite("Bar", Game.Obj("HPBar", gui.transform).transform);
-			Game.Obj("Point", Game.Obj("End", gui.transform.Find("HPBar")).transform).transform.localPosition = new Vector3(4, 0, 0);
-			Game.Obj("Point", Game.Obj("Start", gui.transform.Find("HPBar")).transform);
-			Stage.Sprite("Face", Game.Obj("BossPortrait", gui.transform).transform);
-			gui.AddComponent<GUI.BossGUI>();
-			blank = Stage.Sprite("BlankScreen", root);
-			blank.AddComponent<GUI.BlankScreen>();
-			made = boss(root);
-			Cutscene(name + "01", opening != null ? opening(made) : new[] { new CutsceneManager.Action { actor = made.gameObject, method = "startFight", trigger = "" } });
-			foreach (string ending in endings) Cutscene(ending, new CutsceneManager.Action { method = "wait", trigger = "End" });
-		});
-		Stage.Ready();
-		Stage.Root.GetComponent<CutsceneManager>().startCutscene(name + "01");
-		Engine.Step(1);
-		return made;
-	}
-
-	static void Cutscene(string name, params CutsceneManager.Action[] actions)
-	{
-		Stage.Root.GetComponent<CutsceneManager>().cutscenes.Add(new CutsceneManager.Cutscene { name = name, actions = new List<CutsceneManager.Action>(actions) });
-	}
-
-	// An object with a blank sprite at a world position, with the given behaviours.
-	static GameObject Part(string name, Transform parent, Vector3 position, params System.Type[] types)
-	{
-		GameObject go = Stage.Sprite(name, parent);
-		go.transform.position = position;
-		foreach (System.Type type in types) go.AddComponent(type);
-		return go;
-	}
-
-	// A part the knight can shoot: collider and Enemy with its HP and bestiary id.
-	static Enemy.Enemy Target(string name, Transform parent, Vector3 position, int hp, string id, params System.Type[] types)
-	{
-		GameObject go = Part(name, parent, position, typeof(BoxCollider2D), typeof(Animator));
-		go.tag = "Enemy";
-		Enemy.Enemy enemy = go.AddComponent<Enemy.Enemy>();
-		enemy.HP = hp;
-		enemy.id = id;
-		foreach (System.Type type in types) go.AddComponent(type);
-		return enemy;
-	}
-
-	// A state machine as the prefab holds it: parameter types by index (t trigger, i integer, f float, b boolean)
-	// with their names (space-separated, or null), and transitions "From>To:index" (trigger) or "From>To:index>n", "<n", "=n"; the first state is the initial one.
-	static void Machine(GameObject go, string types, string names, params string[] transitions)
-	{
-		StateMachine machine = go.AddComponent<StateMachine>();
-		machine.parameters = new Parameter[types.Length];
-		for (int i = 0; i < types.Length; i++)
-			machine.parameters[i] = new Parameter { name = names == null ? "P" + i : names.Split(' ')[i], type = (Parameter.ParameterType)"btif".IndexOf(types[i]) };
-		List<State> states = new List<State>();
-		foreach (string t in transitions)
-		{
-			string[] parts = t.Split('>', 2);
-			string[] target = parts[1].Split(':');
-			State from = states.Find(x => x.name == parts[0]);
-			if (from == null) states.Add(from = new State { name = parts[0], transitions = new Transition[0] });
-			if (states.Find(x => x.name == target[0]) == null) states.Add(new State { name = target[0], transitions = new Transition[0] });
-			int op = target[1].IndexOfAny(new[] { '>', '<', '=' });
-			Condition c = new Condition { parameterIndex = int.Parse(op < 0 ? target[1] : target[1].Substring(0, op)) };
-			if (op >= 0)
-			{
-				float n = float.Parse(target[1].Substring(op + 1));
-				c.nComparison = target[1][op] == '>' ? Condition.NumericalComparison.Greater : target[1][op] == '<' ? Condition.NumericalComparison.Lesser : Condition.NumericalComparison.Equal;
-				c.integerValue = (int)n;
-				c.floatValue = n;
-				c.booleanValue = n != 0;
-			}
-			List<Transition> list = new List<Transition>(from.transitions);
-			list.Add(new Transition { name = target[0], conditions = new[] { c } });
-			from.transitions = list.ToArray();
-		}
-		machine.states = states.ToArray();
-	}
-
-	// A moveset calling the behaviour's public methods, one "Name:method method" per move index.
-	static void Moves(GameObject go, MonoBehaviour behaviour, params string[] moves)
-	{
-		Moveset moveset = go.AddComponent<Moveset>();
-		moveset.behaviourScript = behaviour;
-		moveset.moves = new Moveset.Move[moves.Length];
-		for (int i = 0; i < moves.Length; i++)
-			moveset.moves[i] = new Moveset.Move { name = moves[i].Split(':')[0], methodsNames = moves[i].Split(':')[1] == "" ? new string[0] : moves[i].Split(':')[1].Split(' ') };
-	}
-
-	// The knight's shot appears on the target, as one flying into it would.
-	static void Shoot(Component target)
-	{
-		GameObject shot = Stage.Weapons.allItems[0].GetComponent<GryphonKnight.Weapon>().projectile;
-		Object.Instantiate(shot, target.transform.position, Quaternion.identity).transform.parent = Stage.Root.transform;
-		Engine.Step(1);
-	}
-
-	// Damage as the knight's projectile deals it.
-	static void Hit(Enemy.Enemy enemy, int damage)
-	{
-		enemy.takeDamage(damage, Stage.Weapons.allItems[0].GetComponent<GryphonKnight.Weapon>().projectile);
-	}
-
 	static List<T> Under<T>(Transform parent) where T : Component
 	{
 		List<T> found = new List<T>();
@@ -128,28 +13,17 @@ public class BossTests2
 		return found;
 	}
 
-	// The boss-death steps: blink, slow motion, closing cutscene, achievement, bestiary.
-	static void AssertBossDeath(string cutscene, string achievement, string id)
-	{
-		Engine.Step(2);
-		Assert.True(blank.GetComponent<SpriteRenderer>().color.a > 0);
-		Assert.Equal(0.3f, Time.timeScale);
-		Assert.Equal(cutscene, Stage.Root.GetComponent<CutsceneManager>().currentCutscene.name);
-		Assert.Contains(achievement, Steamworks.SteamUserStats.Achievements);
-		Assert.Contains(id + ":1", GameState.GetStringArray("EnemyKills"));
-	}
-
 	// Treant: six fungi on its body, ten fungus pivots, landing pivot mirrored across the arena.
 	static Treant BuildTreant(Transform root)
 	{
-		GameObject body = Part("Treant", root, new Vector3(4, -2, 0), typeof(Animator), typeof(Rigidbody2D), typeof(BoxCollider2D));
+		GameObject body = Boss.Part("Treant", root, 4, -2, typeof(Animator), typeof(Rigidbody2D), typeof(BoxCollider2D));
 		Treant treant = body.AddComponent<Treant>();
 		treant.mainCamera = Stage.Camera;
 		treant.minimumMovesToJump = 2;
 		treant.maximumMovesToJump = 3;
 		treant.smokeFX = Stage.Prefab(Stage.Sprite("SmokeFX", null));
-		treant.rootProjectile = Stage.Prefab(Part("RootProjectile", null, Vector3.zero, typeof(Animator), typeof(BoxCollider2D), typeof(RootProjectile)));
-		GameObject fungus = Stage.Prefab(Target("FloatingFungus", null, Vector3.zero, 1, "", typeof(Rigidbody2D), typeof(FloatingFungus)).gameObject);
+		treant.rootProjectile = Stage.Prefab(Boss.Part("RootProjectile", null, 0, 0, typeof(Animator), typeof(BoxCollider2D), typeof(RootProjectile)));
+		GameObject fungus = Stage.Prefab(Boss.Body("FloatingFungus", null, 0, 0, 1, null, typeof(Rigidbody2D), typeof(FloatingFungus)));
 		fungus.GetComponent<Enemy.Enemy>().notForEnemyAchievments = true;
 		treant.fungusProjectile = fungus;
 		Game.Obj("RootPivot", body.transform).transform.position = new Vector3(2, -4, 0);
@@ -158,7 +32,7 @@ public class BossTests2
 		Game.Obj("LandingPivot", body.transform).transform.position = new Vector3(-4, -2, 0);
 		Game.Obj("SmokeFXPivot", body.transform);
 		Game.Obj("Eyes_Treant", Game.Obj("EyePivot", body.transform).transform, typeof(Animator));
-		for (int i = 0; i < 6; i++) Target("Fungus" + i, body.transform, new Vector3(3 + i * 0.3f, -1 + i * 0.5f, 0), 1, "Fungus", typeof(Fungus));
+		for (int i = 0; i < 6; i++) Boss.Body("Fungus" + i, body.transform, 3 + i * 0.3f, -1 + i * 0.5f, 1, "Fungus", typeof(Fungus)).GetComponent<Enemy.Enemy>().boss = false;
 		return treant;
 	}
 
@@ -166,7 +40,7 @@ public class BossTests2
 	public void J38_TreantRootsLeapsSendsFungiAndDies()
 	{
 		Game.Fresh();
-		Treant treant = Fight("Treant", BuildTreant, "Treestache02");
+		Treant treant = Boss.Fight("Treant", BuildTreant, "Treestache02");
 		Animator animator = treant.GetComponent<Animator>();
 
 		Engine.StepSeconds(1.1f);
@@ -177,7 +51,7 @@ public class BossTests2
 		Assert.NotNull(rootShot);
 
 		List<Fungus> fungi = Under<Fungus>(treant.transform);
-		Shoot(fungi[0]);
+		Boss.Shoot(fungi[0]);
 		Engine.StepSeconds(5);
 		Assert.True(animator.GetBool("Attack3"));
 		treant.SendMessage("OnFungusBirth");
@@ -193,8 +67,8 @@ public class BossTests2
 		Assert.Equal(new Vector3(-4, -2, 0), treant.transform.position);
 		Assert.Equal(-1, treant.transform.localScale.x);
 
-		for (int i = 1; i < 6; i++) Shoot(fungi[i]);
-		AssertBossDeath("Treestache02", AchievementConstants.AC_FOREST_STAGE_PART_1, "TreeStacheBossBeaten");
+		for (int i = 1; i < 6; i++) Boss.Shoot(fungi[i]);
+		Boss.AssertBossDeath("Treestache02", AchievementConstants.AC_FOREST_STAGE_PART_1, "TreeStacheBossBeaten");
 		Assert.True(treant.transform.Find("EyePivot/Eyes_Treant").GetComponent<Animator>().GetBool("Cured"));
 		Assert.False(rootShot.GetComponent<Collider2D>().enabled);
 	}
@@ -203,13 +77,13 @@ public class BossTests2
 	static Elf BuildElf(Transform root)
 	{
 		GameObject smoke = Stage.Prefab(Stage.Sprite("SmokeFX", null));
-		GameObject g = Part("Gorilla", root, new Vector3(5, -3, 0), typeof(BoxCollider2D), typeof(Animator), typeof(Rigidbody2D));
+		GameObject g = Boss.Part("Gorilla", root, 5, -3, typeof(BoxCollider2D), typeof(Animator), typeof(Rigidbody2D));
 		g.tag = "Enemy";
 		Gorilla gorilla = g.AddComponent<Gorilla>();
 		Game.Obj("Saddle", g.transform).transform.localPosition = new Vector3(0, 0.5f, 0);
-		Machine(g, "fttttb", null, "Waiting>Jumping:4", "Waiting>Preparing:3", "Jumping>Preparing:1", "Jumping>Returning:5=1",
+		Boss.Machine(g, "fttttb", null, null, "Waiting>Jumping:4", "Waiting>Preparing:3", "Jumping>Preparing:1", "Jumping>Returning:5=1",
 			"Preparing>Returning:5=1", "Preparing>Preparing:3", "Preparing>Hopping:0<0", "Hopping>Returning:5=1", "Hopping>Preparing:1", "Returning>Waiting:1");
-		Moves(g, gorilla, "Jump:jump", "Return:back", "Prepare:prepare");
+		Boss.Moves(g, gorilla, "Jump:jump", "Return:back", "Prepare:prepare");
 		gorilla.returnPoint = Game.Obj("GorillaReturn", root);
 		gorilla.returnPoint.transform.position = new Vector3(5, -3, 0);
 		gorilla.smokeFX = smoke;
@@ -230,13 +104,11 @@ public class BossTests2
 		gorilla.branches[1].branch.transform.position = new Vector3(0, 2, 0);
 		gorilla.branches[2].branch.transform.position = new Vector3(-4, 0, 10);
 
-		Enemy.Enemy enemy = Target("Elf", root, new Vector3(6, -3, 0), 3, "ElfBossBeaten", typeof(Rigidbody2D));
-		enemy.boss = true;
-		Elf elf = enemy.gameObject.AddComponent<Elf>();
+		Elf elf = Boss.Body("Elf", root, 6, -3, 3, "ElfBossBeaten", typeof(Rigidbody2D), typeof(Elf)).GetComponent<Elf>();
 		Game.Obj("ProjectileExitPoint", Game.Obj("BowPivot", Game.Obj("Arm", Game.Obj("ArmPivot", elf.transform).transform).transform).transform);
-		Machine(elf.gameObject, "iittt", null, "Talking>Mounting:4", "Mounting>Following:2", "Following>Thinking:2", "Thinking>Jumping:1>2",
+		Boss.Machine(elf.gameObject, "iittt", null, null, "Talking>Mounting:4", "Mounting>Following:2", "Following>Thinking:2", "Thinking>Jumping:1>2",
 			"Thinking>Shooting:0>0", "Shooting>Thinking:2", "Jumping>Standing:2", "Standing>ShootStanding:3", "Standing>Mounting:4", "ShootStanding>Standing:2");
-		Moves(elf.gameObject, elf, "Follow:follow", "Jump:jump", "Think:", "Mount:mount");
+		Boss.Moves(elf.gameObject, elf, "Follow:follow", "Jump:jump", "Think:", "Mount:mount");
 		elf.gorilla = gorilla;
 		gorilla.elf = elf;
 		elf.returnPoint = Game.Obj("ElfReturn", root);
@@ -244,7 +116,7 @@ public class BossTests2
 		elf.projectile = Stage.Prefab(Stage.Sprite("Arrow", null));
 		elf.smokeFX = smoke;
 		elf.smokeFXPivot = elf.returnPoint;
-		elf.bossGUI = gui;
+		elf.bossGUI = Boss.gui;
 		return elf;
 	}
 
@@ -252,7 +124,7 @@ public class BossTests2
 	public void J39_ElfRidesGorillaChargesAndElfDies()
 	{
 		Game.Fresh();
-		Elf elf = Fight("Elf", BuildElf, "Elf02WeaponPrize");
+		Elf elf = Boss.Fight("Elf", BuildElf, "Elf02WeaponPrize");
 		Gorilla gorilla = elf.gorilla;
 		StateMachine elfState = elf.GetComponent<StateMachine>(), gorillaState = gorilla.GetComponent<StateMachine>();
 		Assert.Equal("Mounting", elfState.getCurrentState().name);
@@ -268,7 +140,7 @@ public class BossTests2
 		elf.SendMessage("OnShootProjectileSpawn");
 		Assert.NotNull(Stage.Root.transform.Find("Arrow(Clone)"));
 
-		for (int i = 0; i < 3; i++) Shoot(gorilla);
+		for (int i = 0; i < 3; i++) Boss.Shoot(gorilla);
 		elf.SendMessage("OnShootAnimationEnd");
 		Assert.Equal("Jumping", elfState.getCurrentState().name);
 		elf.SendMessage("OnWhirlAnimation");
@@ -283,21 +155,19 @@ public class BossTests2
 		Assert.Equal("Standing", elfState.getCurrentState().name);
 		elf.SendMessage("OnLandAnimationEnd");
 		Assert.Equal("ShootStanding", elfState.getCurrentState().name);
-		for (int i = 0; i < 3; i++) Shoot(elf);
+		for (int i = 0; i < 3; i++) Boss.Shoot(elf);
 		Assert.Equal(0, elf.GetComponent<Enemy.Enemy>().HP);
 		elf.SendMessage("OnShootStandingAnimationEnd");
 		Assert.True(elf.GetComponent<Animator>().GetBool("Defeated"));
 		elf.SendMessage("OnDefeatedAnimation");
-		AssertBossDeath("Elf02WeaponPrize", AchievementConstants.AC_FOREST_STAGE_PART_2, "ElfBossBeaten");
+		Boss.AssertBossDeath("Elf02WeaponPrize", AchievementConstants.AC_FOREST_STAGE_PART_2, "ElfBossBeaten");
 	}
 
 	// Frogmoth: four jump positions, placed for once it has leapt up to y -3 (one sequence: to 2, then the tongue),
 	// the boss pivot and the knight's frog slots.
 	static Frogmoth BuildFrogmoth(Transform root)
 	{
-		Enemy.Enemy enemy = Target("Frogmoth", root, new Vector3(4, -6, 0), 8, "FrogmothBossBeaten", typeof(Rigidbody2D));
-		enemy.boss = true;
-		GameObject body = enemy.gameObject;
+		GameObject body = Boss.Body("Frogmoth", root, 4, -6, 8, "FrogmothBossBeaten", typeof(Rigidbody2D));
 		Frogmoth frogmoth = body.AddComponent<Frogmoth>();
 		frogmoth.enabled = false;
 		body.AddComponent<FrogmothActor>().mainCamera = Stage.Camera;
@@ -305,12 +175,12 @@ public class BossTests2
 		frogmoth.maxTongueAngle = 60;
 		frogmoth.minTongueAngle = -60;
 		frogmoth.jumpSequence0 = new List<Frogmoth.PositionList> { new Frogmoth.PositionList { positions = new List<int> { 2 } } };
-		GameObject tongue = Stage.Prefab(Part("Frogmoth_Tongue", null, Vector3.zero, typeof(FrogmothTongue)));
+		GameObject tongue = Stage.Prefab(Boss.Part("Frogmoth_Tongue", null, 0, 0, typeof(FrogmothTongue)));
 		tongue.AddComponent<BoxCollider2D>().size = new Vector2(20, 20);
 		Game.Obj("KnightTongue", tongue.transform).transform.localPosition = new Vector3(-2, 0, 0);
 		frogmoth.tongue = tongue;
-		Enemy.Enemy mini = Target("MiniFrogmoth", null, Vector3.zero, 1, "MiniFrogmoth", typeof(Rigidbody2D), typeof(Enemy.MiniFrogmoth));
-		frogmoth.miniFrogs = Stage.Prefab(mini.gameObject);
+		frogmoth.miniFrogs = Stage.Prefab(Boss.Body("MiniFrogmoth", null, 0, 0, 1, "MiniFrogmoth", typeof(Rigidbody2D), typeof(Enemy.MiniFrogmoth)));
+		frogmoth.miniFrogs.GetComponent<Enemy.Enemy>().boss = false;
 		Game.Obj("TonguePivot", body.transform).transform.localPosition = new Vector3(-0.5f, 0.5f, 0);
 		Game.Obj("MiniFrogsPivot", body.transform).transform.localPosition = new Vector3(2, 0, 0);
 		Game.Obj("KnightTonguePivot", body.transform).transform.localPosition = new Vector3(-0.5f, 0.5f, 0);
@@ -331,14 +201,14 @@ public class BossTests2
 		return new[] {
 			new CutsceneManager.Action { actor = frogmoth.gameObject, method = "jumpToPosition", trigger = "", arguments = new List<Argument> {
 				new Argument { type = Argument.ArgumentType.Float, floatValue = -3 }, new Argument { type = Argument.ArgumentType.Float, floatValue = 6 } } },
-			new CutsceneManager.Action { actor = frogmoth.gameObject, method = "startFight", trigger = "frogmothReachPosition" } };
+			Boss.Act(frogmoth.gameObject, "startFight", "frogmothReachPosition") };
 	}
 
 	[Fact]
 	public void J40_FrogmothJumpsChewsKnightSpawnsFrogsAndDies()
 	{
 		Game.Fresh();
-		Frogmoth frogmoth = Fight("Frogmoth", BuildFrogmoth, FrogmothOpening, "Frogmoth02");
+		Frogmoth frogmoth = Boss.Fight("Frogmoth", BuildFrogmoth, FrogmothOpening, "Frogmoth02");
 		Animator animator = frogmoth.GetComponent<Animator>();
 		Enemy.Enemy enemy = frogmoth.GetComponent<Enemy.Enemy>();
 
@@ -377,41 +247,39 @@ public class BossTests2
 		Assert.Equal("0", mini.transform.parent.name);
 		Assert.Equal(speed * 3 / 4, Stage.Knight.moveSpeed, 3);
 
-		Shoot(frogmoth);
-		Hit(enemy, 2);
+		Boss.Shoot(frogmoth);
+		Boss.Hit(enemy, 2);
 		Assert.True(frogmoth.transform.Find("Eye1").GetComponent<Renderer>().enabled);
 		Assert.False(frogmoth.transform.Find("Eye2").GetComponent<Renderer>().enabled);
-		Hit(enemy, 5);
+		Boss.Hit(enemy, 5);
 		frogmoth.SendMessage("OnDeathAnimationStart");
-		AssertBossDeath("Frogmoth02", AchievementConstants.AC_MAGIC_STAGE_PART_1, "FrogmothBossBeaten");
+		Boss.AssertBossDeath("Frogmoth02", AchievementConstants.AC_MAGIC_STAGE_PART_1, "FrogmothBossBeaten");
 	}
 
-	// A shooter with its pivot and a dracameleon (with wings) that takes the colours.
-	static GameObject Sorceress(string name, Transform parent, Vector3 position, int hp, string id, params System.Type[] types)
+	// A shooter at the origin with its pivot and a dracameleon (with wings) that takes the colours.
+	static GameObject Sorceress(string name, Transform parent, int hp, string id, System.Type type)
 	{
-		Enemy.Enemy enemy = Target(name, parent, position, hp, id, typeof(Rigidbody2D), typeof(Enemy.ShootingEnemy), typeof(Enemy.CirclingEugenia));
-		Game.Obj("ShotPivot", enemy.transform);
-		enemy.GetComponent<Enemy.ShootingEnemy>().projectiles = new List<GameObject>();
-		GameObject dracameleon = Stage.Sprite("Dracameleon", enemy.transform);
+		GameObject go = Boss.Body(name, parent, 0, 0, hp, id, typeof(Rigidbody2D), typeof(Enemy.ShootingEnemy), typeof(Enemy.CirclingEugenia), type);
+		Game.Obj("ShotPivot", go.transform);
+		go.GetComponent<Enemy.ShootingEnemy>().projectiles = new List<GameObject>();
+		GameObject dracameleon = Stage.Sprite("Dracameleon", go.transform);
 		Stage.Sprite("Wings", dracameleon.transform);
 		dracameleon.AddComponent<Dracameleon>().targetColors = new List<Color> { Color.red, Color.green };
-		foreach (System.Type type in types) enemy.gameObject.AddComponent(type);
-		return enemy.gameObject;
+		return go;
 	}
 
 	// Eugenia: her points beside her (up, left, right, down, four clone positions, six flower targets), two puzzles.
 	static Enemy.EugeniaFrischengust BuildEugenia(Transform root)
 	{
 		Transform arena = Game.Obj("EugeniaArena", root).transform;
-		GameObject body = Sorceress("Eugenia", arena, new Vector3(0, 0, 0), 6, "EugeniaBossBeaten", typeof(EugeniaActor));
-		body.GetComponent<Enemy.Enemy>().boss = true;
+		GameObject body = Sorceress("Eugenia", arena, 6, "EugeniaBossBeaten", typeof(EugeniaActor));
 		body.GetComponent<Enemy.ShootingEnemy>().enabled = false;
 		body.GetComponent<Enemy.CirclingEugenia>().enabled = false;
 		Game.Obj("HoverShotPivot", body.transform);
 		Enemy.EugeniaFrischengust eugenia = body.AddComponent<Enemy.EugeniaFrischengust>();
-		Machine(body, "tti", "Start ReachDestination NumberOfImages", "Talking>FlyingUp:0", "FlyingUp>HoveringLeft:1",
+		Boss.Machine(body, "tti", "Start ReachDestination NumberOfImages", null, "Talking>FlyingUp:0", "FlyingUp>HoveringLeft:1",
 			"HoveringLeft>HoveringRight:1", "HoveringRight>HoveringLeft:1", "FlyingDown>Circling:1", "Circling>FlyingUp:2=0");
-		Moves(body, eugenia, "Hover:hover", "HoverAttack:hoverAttack");
+		Boss.Moves(body, eugenia, "Hover:hover", "HoverAttack:hoverAttack");
 		Game.Obj("UpPoint", arena).transform.position = new Vector3(0, 3, 0);
 		Game.Obj("LeftUpPoint", arena).transform.position = new Vector3(-6, 3, 0);
 		Game.Obj("RightUpPoint", arena).transform.position = new Vector3(6, 3, 0);
@@ -421,7 +289,7 @@ public class BossTests2
 		Transform clones = Game.Obj("ClonePositions", arena).transform, flowers = Game.Obj("HoverAttackPatterns", arena).transform;
 		for (int i = 0; i < 4; i++) Game.Obj("" + i, clones).transform.position = new Vector3(2 + Mathf.Cos(i * 1.57f) * 2, Mathf.Sin(i * 1.57f) * 2, 0);
 		for (int i = 0; i < 6; i++) Game.Obj("" + i, flowers).transform.position = new Vector3(-5 + 2 * i, -4, 0);
-		eugenia.bossGUI = gui;
+		eugenia.bossGUI = Boss.gui;
 		eugenia.timeToFlyUp = eugenia.timeToFlyDown = eugenia.timeCrossScreen = eugenia.timeToStartCircling = 1;
 		eugenia.circlingSpeed = 1;
 		eugenia.circlingTimeLimit = 3;
@@ -430,8 +298,8 @@ public class BossTests2
 		eugenia.cloneColors = new List<Enemy.EugeniaFrischengust.CloneColor> {
 			new Enemy.EugeniaFrischengust.CloneColor { color = Color.red, projectile = shot, ROF = 1 },
 			new Enemy.EugeniaFrischengust.CloneColor { color = Color.green, projectile = shot, ROF = 1 } };
-		eugenia.mirrorImage = Stage.Prefab(Sorceress("MirrorImage", null, Vector3.zero, 1, "", typeof(EugeniaClone)));
-		eugenia.hoverAttackProjectile = Stage.Prefab(Part("Flower", null, Vector3.zero, typeof(Animator), typeof(Enemy.EugeniaProjectile)));
+		eugenia.mirrorImage = Stage.Prefab(Sorceress("MirrorImage", null, 1, null, typeof(EugeniaClone)));
+		eugenia.hoverAttackProjectile = Stage.Prefab(Boss.Part("Flower", null, 0, 0, typeof(Animator), typeof(Enemy.EugeniaProjectile)));
 		eugenia.puzzlePatterns = new List<GameObject> { Stage.Prefab(Game.Obj("Puzzle0", null)), Stage.Prefab(Game.Obj("Puzzle1", null)) };
 		eugenia.lightningBarrier = Stage.Prefab(Game.Obj("LightningBarrier", null));
 		Game.Obj("Barrier", eugenia.lightningBarrier.transform, typeof(Animator));
@@ -442,7 +310,7 @@ public class BossTests2
 	public void J41_EugeniaHoversSetsPuzzlesCirclesWithClonesAndDies()
 	{
 		Game.Fresh();
-		Enemy.EugeniaFrischengust eugenia = Fight("Eugenia", BuildEugenia, "Sorceress02WeaponPrize");
+		Enemy.EugeniaFrischengust eugenia = Boss.Fight("Eugenia", BuildEugenia, "Sorceress02WeaponPrize");
 		StateMachine state = eugenia.GetComponent<StateMachine>();
 		Transform arena = eugenia.transform.parent;
 
@@ -471,19 +339,16 @@ public class BossTests2
 		}
 		Assert.Equal("Puzzle1(Clone)", arena.Find("PuzzlePatternsPoint").GetChild(0).name);
 
-		Shoot(eugenia);
-		Hit(eugenia.GetComponent<Enemy.Enemy>(), 5);
-		AssertBossDeath("Sorceress02WeaponPrize", AchievementConstants.AC_MAGIC_STAGE_PART_2, "EugeniaBossBeaten");
+		Boss.Shoot(eugenia);
+		Boss.Hit(eugenia.GetComponent<Enemy.Enemy>(), 5);
+		Boss.AssertBossDeath("Sorceress02WeaponPrize", AchievementConstants.AC_MAGIC_STAGE_PART_2, "EugeniaBossBeaten");
 		Assert.True(arena.Find("LightiningBarrierPoint").GetChild(0).GetChild(0).GetComponent<Animator>().GetBool("Solved"));
 	}
 
 	// Ifrit: the lamp with its pivots and a body that only taunts; a fire wall and a meteor (a shot carrying a meteor to shoot down).
 	static Ifrit BuildIfrit(Transform root)
 	{
-		Enemy.Enemy enemy = Target("Ifrit", root, new Vector3(4, -3, 0), 9, "IfritBossBeaten");
-		enemy.boss = true;
-		Ifrit ifrit = enemy.gameObject.AddComponent<Ifrit>();
-		enemy.gameObject.AddComponent<IfritLamp>();
+		Ifrit ifrit = Boss.Body("Ifrit", root, 4, -3, 9, "IfritBossBeaten", typeof(Ifrit), typeof(IfritLamp)).GetComponent<Ifrit>();
 		ifrit.mainCamera = Stage.Camera;
 		ifrit.timeToChangeSide = 1;
 		ifrit.ROF = 1;
@@ -495,13 +360,13 @@ public class BossTests2
 		Game.Obj("FireAttackPivot", ifrit.transform).transform.localPosition = new Vector3(-1, 0, 0);
 		Game.Obj("FireAttackPivotBack", ifrit.transform).transform.localPosition = new Vector3(1, 0, 0);
 		Game.Obj("FacePivot", ifrit.transform).transform.localPosition = new Vector3(0, 3, 0);
-		Target("Body", ifrit.transform, new Vector3(4, 0, 0), 100, "", typeof(IfritBody));
-		ifrit.fireAttackModel = Stage.Prefab(Part("FireAttack", null, Vector3.zero, typeof(Animator), typeof(AudioSource), typeof(FireAttack)));
-		GameObject meteor = Part("Meteor", null, Vector3.zero, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(Enemy.EnemyProjectile));
+		Boss.Body("Body", ifrit.transform, 4, 0, 100, null, typeof(IfritBody));
+		ifrit.fireAttackModel = Stage.Prefab(Boss.Part("FireAttack", null, 0, 0, typeof(Animator), typeof(AudioSource), typeof(FireAttack)));
+		GameObject meteor = Boss.Part("Meteor", null, 0, 0, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(Enemy.EnemyProjectile));
 		meteor.tag = "EnemyProjectile";
 		meteor.GetComponent<Enemy.EnemyProjectile>().speed = 1;
 		meteor.GetComponent<Enemy.EnemyProjectile>().gravity = 0;
-		Target("MeteorRock", meteor.transform, Vector3.zero, 1, "", typeof(IfritMeteor));
+		Boss.Body("MeteorRock", meteor.transform, 0, 0, 1, null, typeof(IfritMeteor));
 		ifrit.meteorModelQuick = ifrit.meteorModelSlow = Stage.Prefab(meteor);
 		return ifrit;
 	}
@@ -510,7 +375,7 @@ public class BossTests2
 	public void J42_IfritFiresIsGroundedByMeteorFloatsBackAndDies()
 	{
 		Game.Fresh();
-		Ifrit ifrit = Fight("Ifrit", BuildIfrit, "Ifrit02");
+		Ifrit ifrit = Boss.Fight("Ifrit", BuildIfrit, "Ifrit02");
 		Animator animator = ifrit.GetComponent<Animator>();
 		Enemy.Enemy enemy = ifrit.GetComponent<Enemy.Enemy>();
 
@@ -522,7 +387,7 @@ public class BossTests2
 		ifrit.SendMessage("OnAttack2AnimationEvent");
 		Engine.Step(1);
 		IfritMeteor meteor = Stage.Root.GetComponentInChildren<IfritMeteor>();
-		Shoot(meteor);
+		Boss.Shoot(meteor);
 		meteor.SendMessage("OnDefeatedAnimationEnd");
 		Engine.StepSeconds(0.6f);
 		Assert.Equal((Vector2)ifrit.transform.Find("FacePivot").position, (Vector2)meteor.transform.parent.position);
@@ -542,18 +407,18 @@ public class BossTests2
 		Engine.StepSeconds(1.1f);
 		Assert.True(animator.GetBool("Attack1") || animator.GetBool("Attack2"));
 
-		for (int i = 0; i < 3; i++) Shoot(ifrit.transform.Find("Body"));
+		for (int i = 0; i < 3; i++) Boss.Shoot(ifrit.transform.Find("Body"));
 		Assert.True(animator.GetBool("Taunt"));
 		Assert.Equal(100, ifrit.transform.Find("Body").GetComponent<Enemy.Enemy>().HP);
-		Shoot(ifrit);
-		Hit(enemy, 1);
+		Boss.Shoot(ifrit);
+		Boss.Hit(enemy, 1);
 		Assert.Equal(1, animator.GetInteger("LampLevel"));
-		Hit(enemy, 3);
+		Boss.Hit(enemy, 3);
 		Assert.Equal(2, animator.GetInteger("LampLevel"));
-		Hit(enemy, 3);
+		Boss.Hit(enemy, 3);
 		Assert.Equal(3, animator.GetInteger("LampLevel"));
-		Hit(enemy, 1);
-		AssertBossDeath("Ifrit02", AchievementConstants.AC_DESERT_STAGE_PART_1, "IfritBossBeaten");
+		Boss.Hit(enemy, 1);
+		Boss.AssertBossDeath("Ifrit02", AchievementConstants.AC_DESERT_STAGE_PART_1, "IfritBossBeaten");
 		Assert.Null(GameObject.Find("Meteor(Clone)"));
 	}
 
@@ -564,7 +429,7 @@ public class BossTests2
 	public void TreantFungusAttackFillsAtMostEveryPivot(int toSpawn, int expected)
 	{
 		Game.Fresh();
-		Treant treant = Fight("Treant", BuildTreant);
+		Treant treant = Boss.Fight("Treant", BuildTreant);
 		treant.fungusToSpawn = toSpawn;
 		treant.SendMessage("OnFungusBirth");
 		Engine.StepSeconds(3);
@@ -581,7 +446,7 @@ public class BossTests2
 	public void IfritAttackChoiceKeepsConsecutiveLimits(int maxFire, int maxMeteor)
 	{
 		Game.Fresh();
-		Ifrit ifrit = Fight("Ifrit", root => {
+		Ifrit ifrit = Boss.Fight("Ifrit", root => {
 			Ifrit made = BuildIfrit(root);
 			made.maxConsecutiveFireAttack = maxFire;
 			made.maxConsecutiveMeteorAttack = maxMeteor;
@@ -611,7 +476,7 @@ public class BossTests2
 	public void GorillaChargeStopsAfterHitsToStop(int hits, bool stunned)
 	{
 		Game.Fresh();
-		Elf elf = Fight("Elf", BuildElf);
+		Elf elf = Boss.Fight("Elf", BuildElf);
 		Gorilla gorilla = elf.gorilla;
 		gorilla.elfJumps();
 		gorilla.SendMessage("OnYellingAnimationEnd");

@@ -6,113 +6,6 @@ using Xunit;
 // Boss fights J43 Zafira, J44 War Elephant, J45 Asterion's actor, J46 Giant, J47 Dawid Melekh, J48 Dragon and the dragon stones, and the rules they rest on.
 public class BossTests3
 {
-	static GameObject blank;
-
-	// A stage with the blink screen and what build(root) makes; "<name>01" calls startFight (and opening) on the boss,
-	// the closing cutscenes wait for a trigger that never comes, so they stay current.
-	static T Fight<T>(string name, System.Func<Transform, T> build, params string[] endings) where T : Component
-	{
-		return Fight(name, build, new string[0], endings);
-	}
-
-	static T Fight<T>(string name, System.Func<Transform, T> build, string[] opening, params string[] endings) where T : Component
-	{
-		T boss = null;
-		Stage.Build(root => {
-			blank = Stage.Sprite("BlankScreen", root);
-			blank.AddComponent<GUI.BlankScreen>();
-			boss = build(root);
-			List<CutsceneManager.Action> actions = new List<CutsceneManager.Action> { new CutsceneManager.Action { actor = boss.gameObject, method = "startFight", trigger = "" } };
-			foreach (string method in opening) actions.Add(new CutsceneManager.Action { actor = boss.gameObject, method = method, trigger = "" });
-			Cutscene(name + "01", actions.ToArray());
-			foreach (string ending in endings) Cutscene(ending, new CutsceneManager.Action { method = "wait", trigger = "End" });
-		});
-		Stage.Ready();
-		Stage.Root.GetComponent<CutsceneManager>().startCutscene(name + "01");
-		Engine.Step(1);
-		return boss;
-	}
-
-	static void Cutscene(string name, params CutsceneManager.Action[] actions)
-	{
-		Stage.Root.GetComponent<CutsceneManager>().cutscenes.Add(new CutsceneManager.Cutscene { name = name, actions = new List<CutsceneManager.Action>(actions) });
-	}
-
-	// A boss body: blank sprite, collider, animator, Enemy (boss, bestiary id) and the given behaviours.
-	static GameObject Body(string name, Transform parent, float x, float y, int hp, string id, params System.Type[] types)
-	{
-		GameObject go = Stage.Sprite(name, parent);
-		go.tag = "Enemy";
-		go.transform.position = new Vector3(x, y, 0);
-		go.AddComponent<BoxCollider2D>();
-		go.AddComponent<Animator>();
-		Enemy.Enemy enemy = go.AddComponent<Enemy.Enemy>();
-		enemy.HP = hp;
-		enemy.boss = id != null;
-		enemy.id = id ?? "";
-		foreach (System.Type type in types) go.AddComponent(type);
-		return go;
-	}
-
-	static Transform Point(string name, Transform parent, float x, float y)
-	{
-		GameObject go = Game.Obj(name, parent);
-		go.transform.position = new Vector3(x, y, 0);
-		return go.transform;
-	}
-
-	// The boss HP bar of the HUD (BossGUI), four units long.
-	static GameObject BossBar(Transform root)
-	{
-		GameObject gui = Stage.Sprite("BossGUI", root);
-		Transform bar = Game.Obj("HPBar", gui.transform).transform;
-		Stage.Sprite("Bar", bar);
-		Game.Obj("Point", Game.Obj("Start", bar).transform);
-		Game.Obj("Point", Game.Obj("End", bar).transform).transform.localPosition = new Vector3(4, 0, 0);
-		Stage.Sprite("Face", Game.Obj("BossPortrait", gui.transform).transform);
-		gui.AddComponent<GUI.BossGUI>();
-		return gui;
-	}
-
-	// The scene's state list (no transitions unless given) and the moves its Moveset calls on behaviour.
-	static void Brain(GameObject go, MonoBehaviour behaviour, string[] states, params string[] moves)
-	{
-		StateMachine machine = go.AddComponent<StateMachine>();
-		machine.parameters = new Parameter[0];
-		machine.states = System.Array.ConvertAll(states, s => new State { name = s, transitions = new Transition[0] });
-		Moveset moveset = go.AddComponent<Moveset>();
-		moveset.behaviourScript = behaviour;
-		moveset.moves = new Moveset.Move[moves.Length / 2];
-		for (int i = 0; i < moves.Length; i += 2) moveset.moves[i / 2] = new Moveset.Move { name = moves[i], methodsNames = new[] { moves[i + 1] } };
-	}
-
-	// The knight's shot appears on the target (dy above its centre), as one flying into it would, with the given damage.
-	static void Shoot(Component target, int damage, float dy = 0)
-	{
-		GameObject shot = Object.Instantiate(Stage.Knight.weaponInUse.projectile, target.transform.position + new Vector3(0, dy, 0), Quaternion.identity);
-		shot.GetComponent<GryphonKnight.Projectile>().damage = damage;
-		Engine.Step(1);
-	}
-
-	static void StepUntil(System.Func<bool> done, int frames = 1200)
-	{
-		for (int i = 0; i < frames && !done(); i++) Engine.Step(1);
-		Assert.True(done());
-	}
-
-	// The boss-death steps: blink, slow motion, closing cutscene, achievement (+ no-hit), bestiary.
-	static void AssertBossDeath(string cutscene, string achievement, string noHit, string id)
-	{
-		Engine.Step(2);
-		Assert.True(blank.GetComponent<SpriteRenderer>().color.a > 0);
-		Assert.Equal(0.3f, Time.timeScale);
-		Assert.Equal(cutscene, Stage.Root.GetComponent<CutsceneManager>().currentCutscene.name);
-		if (achievement != null) Assert.Contains(achievement, Steamworks.SteamUserStats.Achievements);
-		if (noHit != null) Assert.Contains(noHit, Steamworks.SteamUserStats.Achievements);
-		Assert.Contains(id + ":1", GameState.GetStringArray("EnemyKills"));
-		Assert.Contains(id, GameState.GetStringArray("Compendium"));
-	}
-
 	static bool Sounded(string sound)
 	{
 		return Engine.log.Exists(line => line.Contains("[sound] " + sound));
@@ -122,19 +15,19 @@ public class BossTests3
 	static ZafiraFaris BuildZafira(Transform root)
 	{
 		Transform arena = Game.Obj("ZafiraArena", root).transform;
-		Point("LeftBound", arena, -6, -3);
-		Point("RightBound", arena, 6, -3);
-		Point("TopBound", arena, 0, 3);
-		Point("BottomBound", arena, 0, -3);
-		Point("ReturnPoint", arena, 5, -3);
-		GameObject body = Body("Zafira", arena, 2, -3, 20, "ArabicKnightBossBeaten", typeof(ZafiraActor));
+		Boss.Point("LeftBound", arena, -6, -3);
+		Boss.Point("RightBound", arena, 6, -3);
+		Boss.Point("TopBound", arena, 0, 3);
+		Boss.Point("BottomBound", arena, 0, -3);
+		Boss.Point("ReturnPoint", arena, 5, -3);
+		GameObject body = Boss.Body("Zafira", arena, 2, -3, 20, "ArabicKnightBossBeaten", typeof(ZafiraActor));
 		ZafiraFaris zafira = body.AddComponent<ZafiraFaris>();
-		Brain(body, zafira, new[] { "Talking", "Running", "Hiding", "Jumping", "Dying" },
-			"PrepareSlash", "prepareSlash", "Run", "run", "Shoot", "shoot", "Follow", "follow", "Jump", "jump", "Return", "deathReturn");
+		Boss.Machine(body, "", null, new[] { "Talking", "Running", "Hiding", "Jumping", "Dying" });
+		Boss.Moves(body, zafira, "PrepareSlash:prepareSlash", "Run:run", "Shoot:shoot", "Follow:follow", "Jump:jump", "Return:deathReturn");
 		Game.Obj("ScorpionProjectilePivot", body.transform);
 		Game.Obj("SwordProjectilePivot", body.transform);
 		Game.Obj("PrisionerPivot", body.transform);
-		zafira.bossGUI = BossBar(root);
+		zafira.bossGUI = Boss.gui;
 		zafira.scorpionDecoy = Stage.Prefab(Stage.Sprite("ScorpionDecoy", null));
 		zafira.scorpionProjectile = Stage.Prefab(Stage.Sprite("ScorpionProjectile", null));
 		zafira.scorpionProjectile.AddComponent<ZafiraProjectile>().speed = 5;
@@ -162,20 +55,20 @@ public class BossTests3
 	public void J43_ZafiraRunsBurrowsLeapsAndDies()
 	{
 		Game.Fresh();
-		ZafiraFaris zafira = Fight("Zafira", BuildZafira, "ArabicKnight02WeaponPrize", "ArabicKnight02WeaponOwned");
+		ZafiraFaris zafira = Boss.Fight("Zafira", BuildZafira, "ArabicKnight02WeaponPrize", "ArabicKnight02WeaponOwned");
 		Animator animator = zafira.GetComponent<Animator>();
 		StateMachine machine = zafira.GetComponent<StateMachine>();
 
 		// runs to the far bound and slashes there
 		Assert.Equal("Running", machine.getCurrentState().name);
 		Assert.True(animator.GetBool("Walk"));
-		StepUntil(() => animator.GetBool("AttackSword"));
+		Boss.Until(() => animator.GetBool("AttackSword"));
 		Assert.Equal(-6, zafira.transform.position.x, 0);
 		zafira.SendMessage("OnSlash");
 		Assert.NotNull(GameObject.Find("SwordProjectile(Clone)"));
 
 		// burrows and follows the knight
-		StepUntil(() => machine.getCurrentState().name == "Hiding");
+		Boss.Until(() => machine.getCurrentState().name == "Hiding");
 		Assert.True(animator.GetBool("BuryMovement"));
 		zafira.SendMessage("OnBuryMovementAnimation");
 		float x = zafira.transform.position.x;
@@ -183,26 +76,26 @@ public class BossTests3
 		Assert.True(Mathf.Abs(zafira.transform.position.x - Stage.Knight.transform.position.x) < Mathf.Abs(x - Stage.Knight.transform.position.x));
 
 		// leaps to the top, slashes in the air and lands running
-		StepUntil(() => machine.getCurrentState().name == "Jumping");
+		Boss.Until(() => machine.getCurrentState().name == "Jumping");
 		zafira.SendMessage("OnJumpAnimationEnd");
-		StepUntil(() => animator.GetBool("ReachTop"));
+		Boss.Until(() => animator.GetBool("ReachTop"));
 		Assert.Equal(3, zafira.transform.position.y, 0);
-		StepUntil(() => machine.getCurrentState().name == "Running");
+		Boss.Until(() => machine.getCurrentState().name == "Running");
 		Assert.Equal(-3, zafira.transform.position.y, 0);
 
 		zafira.bossGUI.SendMessage("BCShowBossGUI");
-		Shoot(zafira, 5);
+		Boss.Shoot(zafira, 5);
 		Assert.Equal(15, zafira.GetComponent<Enemy.Enemy>().HP);
 		Assert.Equal(3, GameObject.Find("BossGUI/HPBar/Bar").transform.localScale.x);
-		Shoot(zafira, 15);
-		AssertBossDeath("ArabicKnight02WeaponPrize", AchievementConstants.AC_DESERT_STAGE_PART_2, null, "ArabicKnightBossBeaten");
+		Boss.Shoot(zafira, 15);
+		Boss.AssertBossDeath("ArabicKnight02WeaponPrize", AchievementConstants.AC_DESERT_STAGE_PART_2, "ArabicKnightBossBeaten");
 		Assert.True(animator.GetBool("Defeated"));
 		Assert.True(Sounded("Zafira_Death"));
-		StepUntil(() => machine.getCurrentState().name == "Dying");
+		Boss.Until(() => machine.getCurrentState().name == "Dying");
 
 		// the death clip ends: she falls back to the return point
 		zafira.SendMessage("OnDeathAnimationEnd");
-		StepUntil(() => animator.GetBool("ReachGround") && zafira.transform.position == GameObject.Find("ReturnPoint").transform.position);
+		Boss.Until(() => animator.GetBool("ReachGround") && zafira.transform.position == GameObject.Find("ReturnPoint").transform.position);
 
 		// the closing cutscene frees the prisoner and the pegasus
 		zafira.SendMessage("releaseCivilian");
@@ -219,26 +112,26 @@ public class BossTests3
 	// startCutscene broadcast must not kill the rider whose OnDeath is ending the fight (Enemy.startCutscene).
 	static WarElephant BuildElephant(Transform root)
 	{
-		Point("VikingSoldiersSpawnPoint", root, 8, -3);
+		Boss.Point("VikingSoldiersSpawnPoint", root, 8, -3);
 		GameObject knights = Game.Obj("Knights", root, typeof(KnightGroup));
 		Game.Obj("Knight0", knights.transform, typeof(Knight));
 		Game.Obj("Knight1", knights.transform, typeof(Knight));
-		GameObject body = Body("WarElephant", root, 3, 2, 1, null, typeof(Rigidbody2D), typeof(WarElephantActor));
+		GameObject body = Boss.Body("WarElephant", root, 3, 2, 1, null, typeof(Rigidbody2D), typeof(WarElephantActor));
 		body.tag = "Untagged";
 		Object.Destroy(body.GetComponent<Enemy.Enemy>());
 		WarElephant elephant = body.AddComponent<WarElephant>();
 		foreach (string boat in new[] { "Top", "Bottom" })
 		{
 			Transform back = Game.Obj("Back" + boat + "Boat", body.transform).transform;
-			Transform spawn = Point("SpawnPoint" + boat, back, 5, boat == "Top" ? 3 : 1);
-			Point("0", spawn, 2, boat == "Top" ? 3 : 1);
-			Point("1", spawn, 4, boat == "Top" ? 3 : 1);
+			Transform spawn = Boss.Point("SpawnPoint" + boat, back, 5, boat == "Top" ? 3 : 1);
+			Boss.Point("0", spawn, 2, boat == "Top" ? 3 : 1);
+			Boss.Point("1", spawn, 4, boat == "Top" ? 3 : 1);
 			foreach (string shield in new[] { "ShieldWeak", "ShieldMedium", "ShieldStrong" }) Stage.Sprite(shield, back).transform.position = new Vector3(4.5f, 0, 0);
 		}
 		GameObject arrow = Stage.Prefab(Stage.Sprite("Arrow", null));
 		for (int i = 0; i < 2; i++)
 		{
-			GameObject archer = Stage.Prefab(Body("VikingArcher" + i, null, 0, 0, 1, null, typeof(VikingElephantRiderArcher)));
+			GameObject archer = Stage.Prefab(Boss.Body("VikingArcher" + i, null, 0, 0, 1, null, typeof(VikingElephantRiderArcher)));
 			archer.GetComponent<Enemy.Enemy>().boss = true;
 			Game.Obj("ShotPivot", archer.transform);
 			Enemy.ShootingEnemy shooting = archer.AddComponent<Enemy.ShootingEnemy>();
@@ -250,12 +143,12 @@ public class BossTests3
 		}
 		for (int i = 0; i < 3; i++)
 		{
-			GameObject rider = Stage.Prefab(Body("VikingRider" + i, null, 0, 0, 1, null, typeof(VikingElephantRider)));
+			GameObject rider = Stage.Prefab(Boss.Body("VikingRider" + i, null, 0, 0, 1, null, typeof(VikingElephantRider)));
 			rider.GetComponent<Enemy.Enemy>().boss = true;
 			foreach (string shield in new[] { "ShieldWeak", "ShieldMedium", "ShieldStrong" }) Stage.Sprite(shield, rider.transform).GetComponent<SpriteRenderer>().enabled = false;
 			elephant.vikingModels.Add(rider);
 		}
-		elephant.vikingSoldierModel = Stage.Prefab(Body("VikingSoldier", null, 0, 0, 1, null, typeof(Rigidbody2D), typeof(Enemy.VikingSoldier)));
+		elephant.vikingSoldierModel = Stage.Prefab(Boss.Body("VikingSoldier", null, 0, 0, 1, null, typeof(Rigidbody2D), typeof(Enemy.VikingSoldier)));
 		elephant.knights = knights.GetComponent<KnightGroup>();
 		elephant.mainCamera = Stage.Camera;
 		elephant.ROF = 0.2f;
@@ -270,6 +163,12 @@ public class BossTests3
 		return elephant;
 	}
 
+	// The elephant's opening: the fight starts, it waits for the knight and charges him.
+	static CutsceneManager.Action[] Charging(WarElephant elephant)
+	{
+		return new[] { Boss.Act(elephant.gameObject, "startFight"), Boss.Act(elephant.gameObject, "waitKnight"), Boss.Act(elephant.gameObject, "chargeKnight") };
+	}
+
 	static List<Enemy.Enemy> Boarded(WarElephant elephant)
 	{
 		List<Enemy.Enemy> vikings = new List<Enemy.Enemy>();
@@ -282,7 +181,7 @@ public class BossTests3
 	public void J44_WarElephantChargesSendsWavesAndFallsWithTheLast()
 	{
 		Game.Fresh();
-		WarElephant elephant = Fight("WarElephant", BuildElephant, new[] { "waitKnight", "chargeKnight" }, "WarElephant02");
+		WarElephant elephant = Boss.Fight("WarElephant", BuildElephant, Charging, "WarElephant02");
 		Animator animator = elephant.GetComponent<Animator>();
 		Assert.True(animator.GetBool("KnightHit"));
 
@@ -298,19 +197,19 @@ public class BossTests3
 
 		for (int w = 2; w <= 4; w++)
 		{
-			foreach (Enemy.Enemy viking in wave) Shoot(viking, 1);
+			foreach (Enemy.Enemy viking in wave) Boss.Shoot(viking, 1);
 			if (w == 4) break;
 			// attacks, then a charge off screen and back; once it stops the next wave boards
-			StepUntil(() => animator.GetBool("Charge"));
+			Boss.Until(() => animator.GetBool("Charge"));
 			Assert.True(animator.GetBool("PrepareAttack1") || animator.GetBool("PrepareAttack2"));
 			animator.ResetTrigger("Charge");
-			StepUntil(() => Boarded(elephant).Count == 4);
+			Boss.Until(() => Boarded(elephant).Count == 4);
 			Assert.True(animator.GetBool("StopCharge"));
 			wave = Boarded(elephant);
 			Assert.Equal(2, wave.FindAll(v => v.name == "VikingArcher1(Clone)").Count);
 			Assert.Equal(2, wave.FindAll(v => v.name == "VikingRider" + (w - 1) + "(Clone)").Count);
 		}
-		AssertBossDeath("WarElephant02", AchievementConstants.AC_WAR_STAGE_PART_1, AchievementConstants.AC_NO_HIT_ON_WAR_STAGE_PART_1, "WarElephantBossBeaten");
+		Boss.AssertBossDeath("WarElephant02", AchievementConstants.AC_WAR_STAGE_PART_1, "WarElephantBossBeaten", AchievementConstants.AC_NO_HIT_ON_WAR_STAGE_PART_1);
 		Assert.True(animator.GetBool("Death"));
 		Assert.False(elephant.GetComponent<Collider2D>().enabled);
 		Assert.NotNull(GameObject.Find("VikingSoldier(Clone)"));
@@ -323,14 +222,14 @@ public class BossTests3
 		Enemy.AsterionActor actor = null;
 		Stage.Build(root => {
 			Transform arena = Game.Obj("AsterionArena", root).transform;
-			Point("LeftBound", arena, -9.5f, -2);
-			Point("RightBound", arena, 9.5f, -2);
-			Point("TalkPoint", arena, 4, -2);
-			GameObject body = Body("Asterion", arena, 2, -2, 10, null, typeof(Enemy.AsterionHornedson), typeof(StateMachine), typeof(Moveset));
+			Boss.Point("LeftBound", arena, -9.5f, -2);
+			Boss.Point("RightBound", arena, 9.5f, -2);
+			Boss.Point("TalkPoint", arena, 4, -2);
+			GameObject body = Boss.Body("Asterion", arena, 2, -2, 10, null, typeof(Enemy.AsterionHornedson), typeof(StateMachine), typeof(Moveset));
 			body.GetComponent<Enemy.AsterionHornedson>().runSpeed = 10;
 			body.GetComponent<StateMachine>().enabled = body.GetComponent<Moveset>().enabled = false;
 			actor = body.AddComponent<Enemy.AsterionActor>();
-			Cutscene("Asterion02", new CutsceneManager.Action { actor = body, method = "leaveScreen", trigger = "" },
+			Boss.Cutscene("Asterion02", new CutsceneManager.Action { actor = body, method = "leaveScreen", trigger = "" },
 				new CutsceneManager.Action { actor = body, method = "transformHuman", trigger = "AsterionReachPosition" },
 				new CutsceneManager.Action { actor = body, method = "giveWeapon", trigger = "AsterionReachPosition", delay = 0.5f });
 		});
@@ -347,13 +246,13 @@ public class BossTests3
 		Assert.True(actor.transform.position.x > 2);
 
 		// off screen he comes back from the right bound and stops at the talk point
-		StepUntil(() => animator.GetBool("Human"));
+		Boss.Until(() => animator.GetBool("Human"));
 		Assert.Equal(new Vector3(4, -2, 0), actor.transform.position);
 		Assert.Equal(1, actor.transform.localScale.x);
 		Assert.False(animator.GetBool("Run"));
 		Engine.Step(5);
 		Assert.Equal(new Vector3(4, -2, 0), actor.transform.position);
-		StepUntil(() => animator.GetBool("GiveWeapon"));
+		Boss.Until(() => animator.GetBool("GiveWeapon"));
 	}
 
 	// The Giant with his spear arm, shield, armour and head collider; beside him the button and six traps.
@@ -366,7 +265,7 @@ public class BossTests3
 		button.GetComponent<GiantButton>().deactiveButton = Engine.BlankSprite("ButtonOff");
 		Transform traps = Game.Obj("Traps", arena).transform;
 		for (int i = 0; i < 6; i++) Stage.Sprite("" + i, traps).AddComponent<Animator>().gameObject.AddComponent<GiantTrap>().prepareTime = 0.2f;
-		GameObject body = Body("Giant", arena, 5, 2, 31, "GiantBossBeaten", typeof(CircleCollider2D), typeof(GiantActor));
+		GameObject body = Boss.Body("Giant", arena, 5, 2, 31, "GiantBossBeaten", typeof(CircleCollider2D), typeof(GiantActor));
 		body.GetComponent<BoxCollider2D>().size = new Vector2(2, 2);
 		body.GetComponent<CircleCollider2D>().offset = new Vector2(0, 1.5f);
 		body.GetComponent<CircleCollider2D>().radius = 0.4f;
@@ -398,22 +297,22 @@ public class BossTests3
 	public void J46_GiantTracksKnightSetsTrapsLosesArmourAndDies()
 	{
 		Game.Fresh();
-		Giant giant = Fight("Giant", BuildGiant, "Giant02");
+		Giant giant = Boss.Fight("Giant", BuildGiant, "Giant02");
 		Animator animator = giant.GetComponent<Animator>();
 		Transform arm = giant.transform.Find("Arm_Pivot/Rotation_Pivot");
 		Animator spear = arm.Find("Arm").GetComponent<Animator>();
 
 		// the spear turns towards the knight (down-left of him: 192.5 degrees), then returns to rest
-		StepUntil(() => spear.GetBool("Prepare"));
+		Boss.Until(() => spear.GetBool("Prepare"));
 		arm.Find("Arm").SendMessage("OnPrepareAnimationEnd");
 		Engine.StepSeconds(0.4f);
 		Assert.InRange(arm.eulerAngles.z, 189.5f, 195.5f);
-		StepUntil(() => !spear.GetBool("Prepare"));
+		Boss.Until(() => !spear.GetBool("Prepare"));
 		arm.Find("Arm").SendMessage("OnAttackAnimationEnd");
-		StepUntil(() => arm.eulerAngles.z == 180);
+		Boss.Until(() => arm.eulerAngles.z == 180);
 
 		// the trap phase: the button lights and the six traps rise one after another
-		StepUntil(() => spear.GetBool("Trap"));
+		Boss.Until(() => spear.GetBool("Trap"));
 		arm.Find("Arm").SendMessage("OnTrapAnimationEvent");
 		Assert.Equal("ButtonOn", GameObject.Find("Button").GetComponent<SpriteRenderer>().sprite.name);
 		Engine.StepSeconds(0.25f);
@@ -424,22 +323,22 @@ public class BossTests3
 		Assert.Equal("ButtonOff", GameObject.Find("Button").GetComponent<SpriteRenderer>().sprite.name);
 
 		// armour falls off: legs, chest, helmet; then only the head can be hit
-		Shoot(giant, 12);
+		Boss.Shoot(giant, 12);
 		Assert.False(giant.transform.Find("Legs").GetComponent<Renderer>().enabled);
-		Shoot(giant, 10);
+		Boss.Shoot(giant, 10);
 		Assert.False(giant.transform.Find("ChestArmor").GetComponent<Renderer>().enabled);
-		Shoot(giant, 4);
+		Boss.Shoot(giant, 4);
 		Assert.False(giant.transform.Find("Helmet").GetComponent<Renderer>().enabled);
 		Assert.True(giant.transform.Find("Glow").GetComponent<Renderer>().enabled);
 		Assert.False(giant.GetComponent<BoxCollider2D>().enabled);
-		Shoot(giant, 5);
+		Boss.Shoot(giant, 5);
 		Assert.Equal(5, giant.GetComponent<Enemy.Enemy>().HP);
-		Shoot(giant, 5, 1.5f);
+		Boss.Shoot(giant, 5, 1.5f);
 
 		// the shield sinks to the ground, the arm rests, then the defeat
-		StepUntil(() => animator.GetBool("Defeat"));
+		Boss.Until(() => animator.GetBool("Defeat"));
 		Assert.Equal(0, giant.transform.Find("Shield").position.y);
-		AssertBossDeath("Giant02", AchievementConstants.AC_TEMPLE_STAGE_PART_1, AchievementConstants.AC_NO_HIT_ON_TEMPLE_STAGE_PART_1, "GiantBossBeaten");
+		Boss.AssertBossDeath("Giant02", AchievementConstants.AC_TEMPLE_STAGE_PART_1, "GiantBossBeaten", AchievementConstants.AC_NO_HIT_ON_TEMPLE_STAGE_PART_1);
 		Assert.Empty(GameObject.Find("Traps/0").GetComponents<Collider2D>());
 
 		// the death clip's own OnDeathAnimation event does not start the ending again
@@ -448,28 +347,23 @@ public class BossTests3
 		Assert.False(animator.GetBool("Defeat"));
 	}
 
-	static Transition Go(string to, int parameter, Condition.NumericalComparison comparison, int integerValue, float floatValue)
-	{
-		return new Transition { name = to, conditions = new[] { new Condition { parameterIndex = parameter, nComparison = comparison, integerValue = integerValue, floatValue = floatValue } } };
-	}
-
 	// Dawid on his lion: a ground start P0 linked to the platform P2, linked to the ground P1, linked back to P0;
 	// the sling's stones gather at Center then follow StonePattern; two summoning spawners.
 	static Enemy.DawidMelekh BuildDawid(Transform root)
 	{
 		Transform arena = Game.Obj("DawidArena", root).transform;
-		Transform p0 = Point("P0", arena, 3, -3), p1 = Point("P1", arena, 7, -3), p2 = Point("P2", arena, 5, 0);
-		Point("Center", arena, 0, 2);
+		Transform p0 = Boss.Point("P0", arena, 3, -3), p1 = Boss.Point("P1", arena, 7, -3), p2 = Boss.Point("P2", arena, 5, 0);
+		Boss.Point("Center", arena, 0, 2);
 		Transform pattern = Game.Obj("StonePattern", arena).transform;
-		Point("0", pattern, 0, 0);
-		Point("1", pattern, -4, 0);
-		GameObject imp = Stage.Prefab(Body("Imp", null, 0, 0, 1, null));
+		Boss.Point("0", pattern, 0, 0);
+		Boss.Point("1", pattern, -4, 0);
+		GameObject imp = Stage.Prefab(Boss.Body("Imp", null, 0, 0, 1, null));
 		imp.tag = "Enemy";
 		List<GameObject> spawners = new List<GameObject>();
 		for (int i = 0; i < 2; i++)
 		{
 			SpawnerTimed spawner = Game.Obj("Spawner" + i, arena, typeof(SpawnerTimed)).GetComponent<SpawnerTimed>();
-			Point("SpawnPosition", spawner.transform, 2 + 4 * i, 3);
+			Boss.Point("SpawnPosition", spawner.transform, 2 + 4 * i, 3);
 			spawner.spawningObject = imp;
 			spawner.numberOfObjects = 1;
 			spawner.transformOptions = new List<Spawner.TransformOption>();
@@ -486,18 +380,14 @@ public class BossTests3
 		fly.timeToReachNode = 0.5f;
 		fly.enabled = false;
 
-		GameObject body = Body("Dawid", arena, 3, -3, 10, "HebrewBossBeaten", typeof(DawidActor));
-		Point("ShotPivot", Game.Obj("ArmPivot", body.transform).transform, 3, -2);
+		GameObject body = Boss.Body("Dawid", arena, 3, -3, 10, "HebrewBossBeaten", typeof(DawidActor));
+		Boss.Point("ShotPivot", Game.Obj("ArmPivot", body.transform).transform, 3, -2);
 		Enemy.DawidMelekh dawid = body.AddComponent<Enemy.DawidMelekh>();
-		Brain(body, dawid, new[] { "Waiting", "Thinking", "Moving", "Running", "Jumping", "PreparingAttack", "Attacking", "Summoning", "Dying", "Surrendering" },
-			"Move", "move", "JumpWait", "jumpWait", "PrepareAttack", "prepareAttack", "LookToCenter", "lookToCenter");
-		StateMachine machine = body.GetComponent<StateMachine>();
-		machine.parameters = new[] {
-			new Parameter { name = "maxConsecutiveMoves", type = Parameter.ParameterType.Integer },
-			new Parameter { name = "prepareAttackDuration", type = Parameter.ParameterType.Float } };
-		machine.states[1].transitions = new[] { Go("Moving", 0, Condition.NumericalComparison.Greater, 0, 0), Go("PreparingAttack", 0, Condition.NumericalComparison.Equal, 0, 0) };
-		machine.states[5].transitions = new[] { Go("Attacking", 1, Condition.NumericalComparison.Greater, 0, 0.5f) };
-		dawid.bossGUI = BossBar(root);
+		Boss.Machine(body, "if", "maxConsecutiveMoves prepareAttackDuration",
+			new[] { "Waiting", "Thinking", "Moving", "Running", "Jumping", "PreparingAttack", "Attacking", "Summoning", "Dying", "Surrendering" },
+			"Thinking>Moving:maxConsecutiveMoves>0", "Thinking>PreparingAttack:maxConsecutiveMoves=0", "PreparingAttack>Attacking:prepareAttackDuration>0.5");
+		Boss.Moves(body, dawid, "Move:move", "JumpWait:jumpWait", "PrepareAttack:prepareAttack", "LookToCenter:lookToCenter");
+		dawid.bossGUI = Boss.gui;
 		dawid.projectiles = new List<GameObject> { stone };
 		dawid.spawners = spawners;
 		dawid.speed = 6;
@@ -520,20 +410,20 @@ public class BossTests3
 	public void J47_DawidSlingsSummonsHopsAndSurrenders()
 	{
 		Game.Fresh();
-		Enemy.DawidMelekh dawid = Fight("Dawid", BuildDawid, "Hebrew02WeaponPrize", "Hebrew02WeaponOwned");
+		Enemy.DawidMelekh dawid = Boss.Fight("Dawid", BuildDawid, "Hebrew02WeaponPrize", "Hebrew02WeaponOwned");
 		Animator animator = dawid.GetComponent<Animator>();
 		StateMachine machine = dawid.GetComponent<StateMachine>();
 		Assert.True(animator.GetBool("Mount"));
 
 		// first an attack: the sling is readied, then two stones gather at the centre and fly their pattern
-		StepUntil(() => machine.getCurrentState().name == "PreparingAttack");
+		Boss.Until(() => machine.getCurrentState().name == "PreparingAttack");
 		Assert.True(animator.GetBool("PrepareSlingAttack"));
-		StepUntil(() => machine.getCurrentState().name == "Attacking");
+		Boss.Until(() => machine.getCurrentState().name == "Attacking");
 		Assert.True(animator.GetBool("SlingAttack"));
 		dawid.SendMessage("OnSlingAttack");
 		dawid.SendMessage("OnSlingAttack");
 		GameObject stone = GameObject.Find("Stone(Clone)");
-		StepUntil(() => stone.GetComponent<Enemy.FlyPatterns>().enabled);
+		Boss.Until(() => stone.GetComponent<Enemy.FlyPatterns>().enabled);
 		Assert.Equal(new Vector3(0, 2, 0), stone.transform.position);
 		Engine.StepSeconds(0.3f);
 		Assert.True(stone.transform.position.x < 0);
@@ -548,23 +438,23 @@ public class BossTests3
 		dawid.SendMessage("OnSummonAnimationEnd");
 		Assert.Equal("Jumping", machine.getCurrentState().name);
 		dawid.SendMessage("OnJumpStartAnimationEnd");
-		StepUntil(() => machine.getCurrentState().name == "PreparingAttack");
+		Boss.Until(() => machine.getCurrentState().name == "PreparingAttack");
 		Assert.Equal(new Vector3(5, 0, 0), dawid.transform.position);
 
 		dawid.bossGUI.SendMessage("BCShowBossGUI");
-		Shoot(dawid, 5);
+		Boss.Shoot(dawid, 5);
 		Assert.Equal(2, GameObject.Find("BossGUI/HPBar/Bar").transform.localScale.x);
-		Shoot(dawid, 5);
+		Boss.Shoot(dawid, 5);
 		Engine.Step(1);
 		Assert.Equal("Dying", machine.getCurrentState().name);
 		Assert.True(animator.GetBool("Defeated"));
-		AssertBossDeath("Hebrew02WeaponPrize", AchievementConstants.AC_TEMPLE_STAGE_PART_2, AchievementConstants.AC_NO_HIT_ON_TEMPLE_STAGE_PART_2, "HebrewBossBeaten");
+		Boss.AssertBossDeath("Hebrew02WeaponPrize", AchievementConstants.AC_TEMPLE_STAGE_PART_2, "HebrewBossBeaten", AchievementConstants.AC_NO_HIT_ON_TEMPLE_STAGE_PART_2);
 		Assert.Contains("Dawid", GameState.GetStringArray("Collections" + AchievementConstants.ST_KILL_ALL_BOSSES_WITH_CROSSBUSTER));
 
 		// the defeat clip ends: he leaps back to where he started and surrenders
 		dawid.SendMessage("OnReviveAnimationEnd");
 		dawid.SendMessage("OnJumpStartAnimationEnd");
-		StepUntil(() => machine.getCurrentState().name == "Surrendering");
+		Boss.Until(() => machine.getCurrentState().name == "Surrendering");
 		Assert.Equal(new Vector3(3, -3, 0), dawid.transform.position);
 	}
 
@@ -574,19 +464,19 @@ public class BossTests3
 	{
 		Transform arena = Game.Obj("DragonArena", root).transform;
 		Transform shooters = Game.Obj("ShooterPivots", arena).transform, blocks = Game.Obj("BlockPivots", arena).transform;
-		for (int i = 0; i < 3; i++) Point("" + i, shooters, -2 + 2 * i, 3);
-		for (int i = 0; i < 4; i++) Point("" + i, blocks, -3 + 2 * i, 4.5f);
-		Transform pivot = Point("DragonPivot", arena, 5, 1);
-		Point("HeadLimitUp", pivot, 5, 3);
-		Point("HeadLimitDown", pivot, 5, -1);
-		Point("HeadbuttLimit", pivot, 2, 1);
-		GameObject body = Body("Dragon", pivot, 5, 1, 40, "DragonBossBeaten", typeof(DragonActor));
-		Point("BreathPivot", body.transform, 4.5f, 1);
-		Point("EyePivot", body.transform, 5, 1.5f);
-		Point("FX", body.transform, 5, 1);
-		GameObject claw = Body("ClawPivot", body.transform, 3, -3, 1000, null, typeof(Claw));
-		Point("FX", Game.Obj("Claw", claw.transform).transform, 3, -3);
-		Point("FX", Game.Obj("BackClaw", claw.transform.Find("Claw")).transform, 3, -3);
+		for (int i = 0; i < 3; i++) Boss.Point("" + i, shooters, -2 + 2 * i, 3);
+		for (int i = 0; i < 4; i++) Boss.Point("" + i, blocks, -3 + 2 * i, 4.5f);
+		Transform pivot = Boss.Point("DragonPivot", arena, 5, 1);
+		Boss.Point("HeadLimitUp", pivot, 5, 3);
+		Boss.Point("HeadLimitDown", pivot, 5, -1);
+		Boss.Point("HeadbuttLimit", pivot, 2, 1);
+		GameObject body = Boss.Body("Dragon", pivot, 5, 1, 40, "DragonBossBeaten", typeof(DragonActor));
+		Boss.Point("BreathPivot", body.transform, 4.5f, 1);
+		Boss.Point("EyePivot", body.transform, 5, 1.5f);
+		Boss.Point("FX", body.transform, 5, 1);
+		GameObject claw = Boss.Body("ClawPivot", body.transform, 3, -3, 1000, null, typeof(Claw));
+		Boss.Point("FX", Game.Obj("Claw", claw.transform).transform, 3, -3);
+		Boss.Point("FX", Game.Obj("BackClaw", claw.transform.Find("Claw")).transform, 3, -3);
 		for (int i = 1; i <= 3; i++)
 		{
 			Stage.Sprite("Horn" + i, body.transform);
@@ -596,7 +486,7 @@ public class BossTests3
 		dragon.mainCamera = Stage.Camera;
 		dragon.clawPunchFX = dragon.hornFX1 = dragon.hornFX2 = dragon.hornFX3 = dragon.smokeExplosionFX = dragon.headFallingFX = Stage.Prefab(Game.Obj("DragonFX", null));
 		dragon.blockModel = Stage.Prefab(Stage.Sprite("Block", null));
-		GameObject shooter = Stage.Prefab(Body("RotatingTrap", null, 0, 0, 3, null, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(EdgeCollider2D), typeof(RotatingTrap)));
+		GameObject shooter = Stage.Prefab(Boss.Body("RotatingTrap", null, 0, 0, 3, null, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(EdgeCollider2D), typeof(RotatingTrap)));
 		shooter.GetComponent<BoxCollider2D>().enabled = shooter.GetComponent<CircleCollider2D>().enabled = shooter.GetComponent<EdgeCollider2D>().enabled = false;
 		shooter.GetComponent<RotatingTrap>().enabled = false;
 		shooter.AddComponent<DragonShooter>().timeToReachPosition = 0.3f;
@@ -622,7 +512,7 @@ public class BossTests3
 	public void J48_DragonShootsBreathesHeadbuttsLosesHornsAndEnds()
 	{
 		Game.Fresh();
-		Dragon dragon = Fight("Dragon", BuildDragon, "Ending");
+		Dragon dragon = Boss.Fight("Dragon", BuildDragon, "Ending");
 		Animator animator = dragon.GetComponent<Animator>();
 		Transform pivot = dragon.transform.parent;
 
@@ -630,13 +520,13 @@ public class BossTests3
 		List<string> moves = new List<string>();
 		for (int move = 0; move < 2; move++)
 		{
-			StepUntil(() => animator.GetBool("EyeAttack") || animator.GetBool("ClawAttack"));
+			Boss.Until(() => animator.GetBool("EyeAttack") || animator.GetBool("ClawAttack"));
 			moves.Add(animator.GetBool("EyeAttack") ? "EyeAttack" : "ClawAttack");
 			animator.ResetTrigger(moves[move]);
 			if (moves[move] == "EyeAttack")
 			{
 				dragon.SendMessage("OnEyeAnimationEvent");
-				StepUntil(() => GameObject.Find("RotatingTrap(Clone)") != null && GameObject.Find("RotatingTrap(Clone)").tag == "Enemy");
+				Boss.Until(() => GameObject.Find("RotatingTrap(Clone)") != null && GameObject.Find("RotatingTrap(Clone)").tag == "Enemy");
 				Assert.True(GameObject.Find("RotatingTrap(Clone)").GetComponent<Animator>().GetBool("Arrive"));
 				Assert.Equal("ShooterPivots", GameObject.Find("RotatingTrap(Clone)").transform.parent.parent.name);
 			}
@@ -651,13 +541,13 @@ public class BossTests3
 		Assert.NotEqual(moves[0], moves[1]);
 
 		// after the moves, the breath: rays out while the head sweeps, then back to its place
-		StepUntil(() => animator.GetBool("BreathAttack"));
+		Boss.Until(() => animator.GetBool("BreathAttack"));
 		dragon.SendMessage("OnBreathAnimationEvent");
 		Engine.Step(2);
 		Assert.NotNull(dragon.transform.Find("DragonRay(Clone)"));
 		Assert.NotEqual(new Vector3(5, 1, 0), pivot.position);
-		StepUntil(() => !animator.GetBool("BreathAttack"));
-		StepUntil(() => pivot.position == new Vector3(5, 1, 0));
+		Boss.Until(() => !animator.GetBool("BreathAttack"));
+		Boss.Until(() => pivot.position == new Vector3(5, 1, 0));
 
 		// the knight past the headbutt limit is butted back two units
 		Stage.Knight.transform.position = new Vector3(3, 1, 10);
@@ -673,17 +563,17 @@ public class BossTests3
 		Assert.False(animator.GetBool("Headbutt"));
 
 		// horns break at 3/4 (a hit on the claw counts), 1/2 and 1/4 of his HP
-		Shoot(dragon.transform.Find("ClawPivot"), 11);
+		Boss.Shoot(dragon.transform.Find("ClawPivot"), 11);
 		Assert.Equal(29, dragon.GetComponent<Enemy.Enemy>().HP);
 		Assert.True(dragon.transform.Find("BrokenHorn1").GetComponent<Renderer>().enabled);
-		Shoot(dragon, 10);
+		Boss.Shoot(dragon, 10);
 		Assert.True(dragon.transform.Find("BrokenHorn2").GetComponent<Renderer>().enabled);
 		Assert.Equal(dragon.shooterQuantityHard, dragon.shooterQuantity);
-		Shoot(dragon, 10);
+		Boss.Shoot(dragon, 10);
 		Assert.False(dragon.transform.Find("Horn3").GetComponent<Renderer>().enabled);
-		StepUntil(() => pivot.position == new Vector3(5, 1, 0));
-		Shoot(dragon, 9);
-		AssertBossDeath("Ending", null, null, "DragonBossBeaten");
+		Boss.Until(() => pivot.position == new Vector3(5, 1, 0));
+		Boss.Shoot(dragon, 9);
+		Boss.AssertBossDeath("Ending", null, "DragonBossBeaten");
 		Assert.True(animator.GetBool("Defeat"));
 		Assert.False(dragon.transform.Find("BrokenHorn3").GetComponent<Renderer>().enabled);
 	}
@@ -692,7 +582,7 @@ public class BossTests3
 	public void J48_NineDragonStonesReachTheShadow()
 	{
 		Game.Fresh();
-		GameObject specter = null, stones = null;
+		GameObject specter = null, stones = null, blank = null;
 		Stage.Build(root => {
 			blank = Stage.Sprite("BlankScreen", root);
 			blank.AddComponent<GUI.BlankScreen>();
@@ -718,7 +608,7 @@ public class BossTests3
 				stone.FX = fx;
 				stone.mainCamera = Stage.Camera;
 			}
-			Cutscene("ShadowToDragon", new CutsceneManager.Action { actor = specter, method = "startShake", trigger = "" },
+			Boss.Cutscene("ShadowToDragon", new CutsceneManager.Action { actor = specter, method = "startShake", trigger = "" },
 				new CutsceneManager.Action { actor = stones, method = "riseStones", trigger = "" },
 				new CutsceneManager.Action { actor = stones, method = "wait", trigger = "allStonesArrived" });
 		});
@@ -730,8 +620,8 @@ public class BossTests3
 		Assert.True(GameObject.Find("DragonStones/Stone0").transform.position.y > -4);
 
 		// the stones rise off screen, then fly in from above around the (shaking) shadow
-		StepUntil(() => GameObject.Find("DragonStones/Stone0").GetComponent<Renderer>().isVisible == false);
-		StepUntil(() => arrived.activated);
+		Boss.Until(() => GameObject.Find("DragonStones/Stone0").GetComponent<Renderer>().isVisible == false);
+		Boss.Until(() => arrived.activated);
 		for (int i = 0; i < 9; i++)
 			Assert.True(Vector3.Distance(new Vector3(2 + (i - 4) * 0.3f, 1, 0), GameObject.Find("DragonStones/Stone" + i).transform.position) < 0.1f);
 		Engine.Step(2);
@@ -760,9 +650,9 @@ public class BossTests3
 	public void ArmourAndHornsBreakOnePieceAtEachThreshold(string boss, int damage, string broken, params int[] more)
 	{
 		Game.Fresh();
-		Component body = boss == "Giant" ? (Component)Fight("Giant", BuildGiant, "Giant02") : Fight("Dragon", BuildDragon, "Ending");
-		Shoot(body, damage);
-		foreach (int hit in more) Shoot(body, hit);
+		Component body = boss == "Giant" ? (Component)Boss.Fight("Giant", BuildGiant, "Giant02") : Boss.Fight("Dragon", BuildDragon, "Ending");
+		Boss.Shoot(body, damage);
+		foreach (int hit in more) Boss.Shoot(body, hit);
 		foreach (string part in new[] { "Legs", "ChestArmor", "Helmet", "Horn1", "Horn2", "Horn3" })
 			if (body.transform.Find(part) != null) Assert.Equal(!("," + broken + ",").Contains("," + part + ","), body.transform.Find(part).GetComponent<Renderer>().enabled);
 	}
@@ -774,7 +664,7 @@ public class BossTests3
 	public void DragonRepeatsEyeOrClawAtMostItsLimitThenBreathes(int consecutive, int movesToBreath)
 	{
 		Game.Fresh();
-		Dragon dragon = Fight("Dragon", root => {
+		Dragon dragon = Boss.Fight("Dragon", root => {
 			Dragon d = BuildDragon(root);
 			d.consecutiveEye = d.consecutiveClaw = consecutive;
 			d.minimumMovesToBreath = d.maximumMovesToBreath = movesToBreath;
@@ -784,7 +674,7 @@ public class BossTests3
 		string moves = "";
 		while (!animator.GetBool("BreathAttack"))
 		{
-			StepUntil(() => animator.GetBool("EyeAttack") || animator.GetBool("ClawAttack") || animator.GetBool("BreathAttack"));
+			Boss.Until(() => animator.GetBool("EyeAttack") || animator.GetBool("ClawAttack") || animator.GetBool("BreathAttack"));
 			foreach (string move in new[] { "EyeAttack", "ClawAttack" })
 				if (animator.GetBool(move)) { moves += move[0]; animator.ResetTrigger(move); dragon.SendMessage("waitingAnimationFinish"); }
 		}
@@ -797,19 +687,19 @@ public class BossTests3
 	public void DragonKilledAwayFromItsPlaceReturnsThereFirst()
 	{
 		Game.Fresh();
-		Dragon dragon = Fight("Dragon", root => {
+		Dragon dragon = Boss.Fight("Dragon", root => {
 			Dragon d = BuildDragon(root);
 			d.minimumMovesToBreath = d.maximumMovesToBreath = 0;
 			return d;
 		}, "Ending");
 		Transform pivot = dragon.transform.parent;
-		StepUntil(() => dragon.GetComponent<Animator>().GetBool("BreathAttack"));
+		Boss.Until(() => dragon.GetComponent<Animator>().GetBool("BreathAttack"));
 		Engine.StepSeconds(0.2f);
 		Assert.NotEqual(new Vector3(5, 1, 0), pivot.position);
-		Shoot(dragon, 40);
+		Boss.Shoot(dragon, 40);
 		Assert.Null(Stage.Root.GetComponent<CutsceneManager>().currentCutscene);
-		StepUntil(() => pivot.position == new Vector3(5, 1, 0));
-		AssertBossDeath("Ending", null, null, "DragonBossBeaten");
+		Boss.Until(() => pivot.position == new Vector3(5, 1, 0));
+		Boss.AssertBossDeath("Ending", null, "DragonBossBeaten");
 		Assert.DoesNotContain(Engine.log, line => line.Contains("Exception"));
 	}
 
@@ -820,13 +710,13 @@ public class BossTests3
 	public void ElephantSendsOneSoldierPerLivingKnightWithinItsLimits(int knightsAlive, int max, int soldiers)
 	{
 		Game.Fresh();
-		WarElephant elephant = Fight("WarElephant", root => {
+		WarElephant elephant = Boss.Fight("WarElephant", root => {
 			WarElephant e = BuildElephant(root);
 			e.maxVikingSoldierSpawned = max;
 			foreach (Knight knight in root.GetComponentsInChildren<Knight>()) knight.HP = knightsAlive-- > 0 ? 1 : 0;
 			return e;
 		}, "WarElephant02");
-		StepUntil(() => GameObject.Find("VikingSoldier(Clone)") != null);
+		Boss.Until(() => GameObject.Find("VikingSoldier(Clone)") != null);
 		Assert.Equal(soldiers, System.Array.FindAll(Object.FindObjectsOfType<Enemy.VikingSoldier>(), v => v.name == "VikingSoldier(Clone)").Length);
 	}
 
@@ -836,7 +726,7 @@ public class BossTests3
 	public void ElephantChargesAfterItsMoves(int moves)
 	{
 		Game.Fresh();
-		WarElephant elephant = Fight("WarElephant", root => {
+		WarElephant elephant = Boss.Fight("WarElephant", root => {
 			WarElephant e = BuildElephant(root);
 			e.minimumMovesToCharge = e.maximumMovesToCharge = moves;
 			return e;
@@ -845,7 +735,7 @@ public class BossTests3
 		int attacks = 0;
 		while (!animator.GetBool("PrepareCharge"))
 		{
-			StepUntil(() => animator.GetBool("PrepareAttack1") || animator.GetBool("PrepareAttack2") || animator.GetBool("PrepareCharge"));
+			Boss.Until(() => animator.GetBool("PrepareAttack1") || animator.GetBool("PrepareAttack2") || animator.GetBool("PrepareCharge"));
 			foreach (string attack in new[] { "PrepareAttack1", "PrepareAttack2" })
 				if (animator.GetBool(attack)) { attacks++; animator.ResetTrigger(attack); }
 		}
@@ -856,20 +746,20 @@ public class BossTests3
 	public void ElephantKilledWhileChargingFallsWhenTheChargeEnds()
 	{
 		Game.Fresh();
-		WarElephant elephant = Fight("WarElephant", root => {
+		WarElephant elephant = Boss.Fight("WarElephant", root => {
 			WarElephant e = BuildElephant(root);
 			e.numberOfWaves = 1;
 			e.minimumMovesToCharge = e.maximumMovesToCharge = 1;
 			return e;
-		}, new[] { "waitKnight", "chargeKnight" }, "WarElephant02");
+		}, Charging, "WarElephant02");
 		Animator animator = elephant.GetComponent<Animator>();
 		elephant.SendMessage("OnKnightHit");
 		Engine.StepSeconds(1);
 		List<Enemy.Enemy> wave = Boarded(elephant);
-		StepUntil(() => animator.GetBool("Charge"));
+		Boss.Until(() => animator.GetBool("Charge"));
 		foreach (Enemy.Enemy viking in wave) viking.takeDamage(1, Stage.Knight.weaponInUse.projectile);
 		Assert.False(animator.GetBool("Death"));
-		StepUntil(() => animator.GetBool("StopCharge"));
+		Boss.Until(() => animator.GetBool("StopCharge"));
 		Assert.True(animator.GetBool("Death"));
 		Assert.Equal("WarElephant02", Stage.Root.GetComponent<CutsceneManager>().currentCutscene.name);
 	}
@@ -880,7 +770,7 @@ public class BossTests3
 	public void DawidSummonsAgainOnceASummonIsGone(string how)
 	{
 		Game.Fresh();
-		Enemy.DawidMelekh dawid = Fight("Dawid", root => {
+		Enemy.DawidMelekh dawid = Boss.Fight("Dawid", root => {
 			Enemy.DawidMelekh d = BuildDawid(root);
 			d.numberOfSummons = 1;
 			d.spawners.RemoveAt(1);
@@ -888,7 +778,7 @@ public class BossTests3
 		}, "Hebrew02WeaponPrize");
 		StateMachine machine = dawid.GetComponent<StateMachine>();
 		System.Func<Enemy.Enemy[]> imps = () => System.Array.FindAll(Object.FindObjectsOfType<Enemy.Enemy>(), e => e.name == "Imp(Clone)" && !e.isDead);
-		StepUntil(() => machine.getCurrentState().name == "Attacking");
+		Boss.Until(() => machine.getCurrentState().name == "Attacking");
 		dawid.SendMessage("OnSlingAttack");
 		dawid.SendMessage("OnSlingAttack");
 		dawid.SendMessage("OnFinishedAttack");
@@ -902,7 +792,7 @@ public class BossTests3
 		dawid.SendMessage("OnFinishedAttack");
 		Assert.NotEqual("Summoning", machine.getCurrentState().name);
 
-		if (how == "killed") Shoot(imp, 1);
+		if (how == "killed") Boss.Shoot(imp, 1);
 		else Object.Destroy(imp.gameObject);
 		Engine.StepSeconds(0.2f);
 		machine.switchState("Attacking");
