@@ -23,7 +23,7 @@ public class PlatformTests
 		GameState.Clear();
 		Assert.False(GameState.HasKey("windowed"));
 		steam.StartCoroutine(GameState.loadPermanentKeys());
-		Engine.Step();
+		Engine.Step(1);
 		Assert.Equal("Yes", GameState.GetString("windowed"));
 		Assert.Equal(1, GameState.GetInt("KnightSkin"));
 		Assert.False(GameState.HasKey("Money"));

@@ -14,7 +14,6 @@ namespace UnityEngine
 		// Every line Debug wrote, for the tests and the host.
 		public static readonly List<string> log = new List<string>();
 		public static bool echo = true;
-		public static int errorCount;
 
 		private static readonly List<GameObject> objects = new List<GameObject>();
 		private static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
@@ -51,7 +50,6 @@ namespace UnityEngine
 			invokes.Clear();
 			contacts.Clear();
 			log.Clear();
-			errorCount = 0;
 			building = 0;
 			pendingScene = null;
 			frameCount = 0;
@@ -102,8 +100,6 @@ namespace UnityEngine
 			Time.timeSinceLevelLoad = 0f;
 			Build(builder);
 		}
-
-		public static void Step() { Step(1); }
 
 		public static void Step(int frames)
 		{
@@ -171,16 +167,16 @@ namespace UnityEngine
 			Time.advance(frameStep);
 			foreach (MonoBehaviour mb in behaviours())
 			{
-				if (mb.started || !mb.enabledField || mb.destroyed || !mb.gameObject.activeInHierarchy) continue;
+				if (mb.started || !running(mb)) continue;
 				mb.started = true;
 				callMagic(mb, "Start");
 			}
 			foreach (Rigidbody2D body in all<Rigidbody2D>()) body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
 			triggers();
-			foreach (MonoBehaviour mb in behaviours()) if (mb.started && mb.enabledField && !mb.destroyed && mb.gameObject.activeInHierarchy) callMagic(mb, "Update");
+			foreach (MonoBehaviour mb in behaviours()) if (mb.started && running(mb)) callMagic(mb, "Update");
 			runInvokes();
 			runRoutines(false);
-			foreach (MonoBehaviour mb in behaviours()) if (mb.started && mb.enabledField && !mb.destroyed && mb.gameObject.activeInHierarchy) callMagic(mb, "LateUpdate");
+			foreach (MonoBehaviour mb in behaviours()) if (mb.started && running(mb)) callMagic(mb, "LateUpdate");
 			runRoutines(true);
 			foreach (KeyValuePair<Object, float> p in pendingDestroy.ToArray())
 			{
@@ -194,6 +190,12 @@ namespace UnityEngine
 				pendingScene = null;
 				LoadScene(name);
 			}
+		}
+
+		// Enabled, not destroyed, on an active object: what Start, Update and LateUpdate reach.
+		private static bool running(MonoBehaviour mb)
+		{
+			return mb.enabledField && !mb.destroyed && mb.gameObject.activeInHierarchy;
 		}
 
 		internal static IEnumerable<T> all<T>() where T : Component
@@ -306,7 +308,7 @@ namespace UnityEngine
 					case 4: ready = c.waitingOn.done; break;
 					default: ready = !endOfFrame && c.yieldFrame < frameCount; break;
 				}
-				if (ready && (c.kind != 3 || endOfFrame)) advance(c);
+				if (ready) advance(c);
 			}
 			routines.RemoveAll(c => c.done);
 		}

@@ -113,7 +113,7 @@ namespace UnityEngine
 		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { write("[warning]", message); }
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
-		public static void LogError(object message) { Engine.errorCount++; write("[error]", message); }
+		public static void LogError(object message) { write("[error]", message); }
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { LogError(exception); }
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
