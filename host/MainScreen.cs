@@ -24,16 +24,7 @@ public static class MainScreen
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0, 0, -10);
 
-		// the input root first: its ControllerAssigner starts before the InputListener asks it for the players;
-		// like Rewired's input manager it outlives scene loads
-		if (GameObject.FindGameObjectWithTag("InputRoot") == null)
-		{
-			GameObject inputRoot = Scene.Obj("InputRoot", null, typeof(ControllerAssigner), typeof(CoopActivator), typeof(InputMapperConfirmation));
-			inputRoot.tag = "InputRoot";
-			Scene.Set(inputRoot.GetComponent<ControllerAssigner>(), "_coopActivator", inputRoot.GetComponent<CoopActivator>());
-			inputRoot.GetComponent<InputMapperConfirmation>().confirmMenu = Confirm("ReplaceKeyMenu", "Key in use. Replace?");
-			UnityEngine.Object.DontDestroyOnLoad(inputRoot);
-		}
+		InputRoot();
 
 		GameObject assets = Scene.Obj("PlatformAssets", null, typeof(PlatformAssets));
 		assets.GetComponent<PlatformAssets>().assetList = new List<PlatformAssets.Asset> {
@@ -70,6 +61,19 @@ public static class MainScreen
 		main.extrasMenu = CostumeMenu();
 		main.openingSlideShow = SlideShow();
 		main.creditsMainMenu = Credits();
+	}
+
+	// The input root first: its ControllerAssigner starts before the InputListener asks it for the players. Like
+	// Rewired's input manager it outlives scene loads, so a scene holds one only when none is loaded yet.
+	internal static void InputRoot()
+	{
+		if (GameObject.FindGameObjectWithTag("InputRoot") != null) return;
+		GameObject inputRoot = Scene.Obj("InputRoot", null, typeof(ControllerAssigner), typeof(CoopActivator), typeof(InputMapperConfirmation));
+		inputRoot.tag = "InputRoot";
+		Scene.Set(inputRoot.GetComponent<ControllerAssigner>(), "_coopActivator", inputRoot.GetComponent<CoopActivator>());
+		inputRoot.GetComponent<CoopActivator>().CoopAvatarPrefab = StageScene.CoopAvatar();
+		inputRoot.GetComponent<InputMapperConfirmation>().confirmMenu = Confirm("ReplaceKeyMenu", "Key in use. Replace?");
+		UnityEngine.Object.DontDestroyOnLoad(inputRoot);
 	}
 
 	private static InputListener.Key Bind(string action, string pad, string key, params string[] broadcasts)

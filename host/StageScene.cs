@@ -105,19 +105,11 @@ public static class StageScene
 		spawner.scriptOptions = new List<Spawner.ScriptOption>();
 	}
 
-	// Root with the input listener, sounds, bundle loader and black screen; then the scene's own components on Root.
-	// The InputRoot (Rewired's input manager) outlives scene loads, so a scene holds one only when none is loaded
-	// yet; it is built first, so that its Start caches the players before the InputListener asks for them.
+	// The input root when none is loaded yet, then Root with the input listener, sounds, bundle loader and black
+	// screen; then the scene's own components on Root.
 	internal static GameObject Root(params Type[] components)
 	{
-		if (GameObject.FindGameObjectWithTag("InputRoot") == null)
-		{
-			GameObject inputRoot = Scene.Obj("InputRoot", null, typeof(CoopActivator), typeof(ControllerAssigner));
-			inputRoot.tag = "InputRoot";
-			Scene.Set(inputRoot.GetComponent<ControllerAssigner>(), "_coopActivator", inputRoot.GetComponent<CoopActivator>());
-			UnityEngine.Object.DontDestroyOnLoad(inputRoot);
-		}
-
+		MainScreen.InputRoot();
 		GameObject root = Scene.Obj("Root", null, typeof(BundleLoader), typeof(SFXManager), typeof(InputListener), typeof(CutsceneManager));
 		foreach (Type type in components) root.AddComponent(type);
 		root.GetComponent<CutsceneManager>().cutscenes = new List<CutsceneManager.Cutscene>();
@@ -246,17 +238,37 @@ public static class StageScene
 		GryphonKnight.Weapon w = weapon.AddComponent<GryphonKnight.Weapon>();
 		w.shotSFXName = "Crossbuster_Shot";
 		w.shotChargedSFXName = w.shotPartiallyChargedSFXName = "";
-		GameObject shot = Scene.Sprite("CrossbusterProjectile", null);
-		shot.tag = "Projectile";
-		shot.AddComponent<Rigidbody2D>();
-		shot.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.3f);
-		shot.AddComponent<GryphonKnight.Projectile>();
-		w.projectile = w.partialChargedProjectile = w.chargedProjectile = Engine.MakePrefab(shot);
+		w.projectile = w.partialChargedProjectile = w.chargedProjectile = Shot("CrossbusterProjectile");
 		Clip clip = weapon.AddComponent<Clip>();
 		clip.trigger = "Shoot";
 		clip.events.Add("OnProjectileSpawn");
 		clip.events.Add("OnShootAnimationEnd");
 		return Engine.MakePrefab(weapon);
+	}
+
+	static GameObject Shot(string name)
+	{
+		GameObject shot = Scene.Sprite(name, null);
+		shot.tag = "Projectile";
+		shot.AddComponent<Rigidbody2D>();
+		shot.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.3f);
+		shot.AddComponent<GryphonKnight.Projectile>();
+		return Engine.MakePrefab(shot);
+	}
+
+	// The second player's squire avatar (CoopActivator's prefab): it flies and shoots beside the knight, picks
+	// collectables, and enemies reach it through its HurtBox's parent.
+	internal static GameObject CoopAvatar()
+	{
+		GameObject avatar = Scene.Sprite("CoopAvatar", null);
+		avatar.tag = "PlayerBounds";
+		foreach (Type t in new[] { typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(Squire), typeof(CoopAvatar), typeof(CoopAnimator), typeof(CoopConditions) }) avatar.AddComponent(t);
+		avatar.GetComponent<Squire>().powerLevels = new List<int> { 2, 5, 9 };
+		avatar.GetComponent<Squire>().IsCoopSquire = true;
+		avatar.GetComponent<CoopAvatar>().UiSprite = Engine.BlankSprite("CoopAvatarIcon");
+		avatar.GetComponent<CoopAvatar>().projectile = Shot("CoopProjectile");
+		Scene.Obj("HurtBox", avatar.transform, typeof(BoxCollider2D)).tag = "Player";
+		return Engine.MakePrefab(avatar);
 	}
 
 	static Inventory Inventory(string name, params GameObject[] items)

@@ -328,7 +328,10 @@ public class KnightTests
 	public void J25_ConditionsReachTheKnightAndTheCoopAvatar()
 	{
 		Game.Fresh();
-		GryphonKnight.GryphonKnight knight = Stage.Build(root => Stage.Coop.CoopAvatarPrefab = CoopAvatar());
+		GryphonKnight.GryphonKnight knight = Stage.Build(root => {
+			Stage.Coop.CoopAvatarPrefab = CoopAvatar();
+			Boss.Cutscene("Talk", Boss.Act(Stage.Knight.gameObject, "stopInput"), new CutsceneManager.Action { actor = Stage.Knight.gameObject, method = "resumeInput", trigger = "", delay = 1 });
+		});
 		Stage.Ready();
 		Assert.True(Stage.Coop.SetCoopEnabled(true, false));
 		CoopAvatar avatar = Stage.Coop.CoopAvatar;
@@ -352,6 +355,26 @@ public class KnightTests
 		Assert.True(Stage.Coop.SetCoopEnabled(false, false));
 		Engine.Step(1);
 		Assert.True(avatar == null);
+
+		// an ordinary cutscene holds coop while it plays; once it is over the avatar comes back
+		Assert.True(Stage.Coop.SetCoopEnabled(true, false));
+		Stage.Root.GetComponent<CutsceneManager>().startCutscene("Talk");
+		Engine.Step(2);
+		Assert.False(Stage.Coop.CanToggleCoop());
+		Assert.False(Stage.Coop.CoopAvatar.gameObject.activeSelf);
+		Engine.StepSeconds(1.1f);
+		Assert.True(Stage.Coop.CoopAvatar.gameObject.activeSelf);
+		Assert.True(Stage.Coop.SetCoopEnabled(false, false));
+
+		// a beaten stage holds it until the stage is gone; in the next stage it toggles again
+		Stage.Root.BroadcastMessage("BCStageBeaten");
+		Assert.False(Stage.Coop.SetCoopEnabled(true, false));
+		UnityEngine.Object.Destroy(Stage.Root);
+		Engine.Step(1);
+		Stage.Build();
+		Stage.Ready();
+		Assert.True(Stage.Coop.SetCoopEnabled(true, false));
+		Assert.NotNull(Stage.Coop.CoopAvatar);
 	}
 
 	[Fact]

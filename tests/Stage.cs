@@ -29,11 +29,14 @@ public static class Stage
 		if (!GameState.HasKey("Weapon")) GameState.SetIntArray("Weapon", new int[] { 0 });
 
 		Engine.Build(() => {
-			// built first, so that its Start caches the players before InputListener asks for them
-			GameObject inputRoot = Game.Obj("InputRoot", null, typeof(CoopActivator), typeof(ControllerAssigner));
-			inputRoot.tag = "InputRoot";
-			Coop = inputRoot.GetComponent<CoopActivator>();
-			typeof(ControllerAssigner).GetField("_coopActivator", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(inputRoot.GetComponent<ControllerAssigner>(), Coop);
+			// built first, so that its Start caches the players before InputListener asks for them; it outlives a stage
+			if (Coop == null)
+			{
+				GameObject inputRoot = Game.Obj("InputRoot", null, typeof(CoopActivator), typeof(ControllerAssigner));
+				inputRoot.tag = "InputRoot";
+				Coop = inputRoot.GetComponent<CoopActivator>();
+				typeof(ControllerAssigner).GetField("_coopActivator", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(inputRoot.GetComponent<ControllerAssigner>(), Coop);
+			}
 
 			Root = Game.Obj("Root", null, typeof(SFXManager), typeof(InputListener), typeof(CutsceneManager), typeof(BundleLoader), typeof(GameController));
 			Root.GetComponent<CutsceneManager>().cutscenes = new List<CutsceneManager.Cutscene>();

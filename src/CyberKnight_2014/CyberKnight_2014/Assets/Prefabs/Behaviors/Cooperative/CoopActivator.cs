@@ -61,11 +61,25 @@ public class CoopActivator : MonoBehaviour {
 		_coopAvatar.speed = speedToUse;
 	}
 
+	// A cutscene's OnCutsceneOver does not reach the InputRoot: it is over once none plays and the knight has input again
+	void Update () {
+		GryphonKnight.GryphonKnight knight = GryphonKnight.GryphonKnight.instance;
+		if (_inCutscene && knight != null && knight.inputEnabled && !GameObject.Find("Root").GetComponent<CutsceneManager>().playing) {
+			CutsceneOver();
+		}
+	}
+
 	public void DestroyCoopSquire () {
 		if (_coopAvatar != null) {
 			Destroy(_coopAvatar.gameObject);
 		}
 		_coopAvatar = null;
+
+		// the knight is gone (its OnDestroy clears the instance first): its cutscene and stage end are over
+		if (GryphonKnight.GryphonKnight.instance == null) {
+			_inCutscene = false;
+			_stageBeaten = false;
+		}
 	}
 
 	public void CutsceneStart () {
