@@ -164,7 +164,7 @@ public class BossTests1
 	public void J37_LorraineShootsThrowsBombsAndDies()
 	{
 		Game.Fresh();
-		Enemy.LorraineLearn lorraine = Boss.Fight("Lorraine", BuildLorraine, "Lorraine02");
+		Enemy.LorraineLearn lorraine = Boss.Fight("Lorraine", BuildLorraine, "Lorraine02WeaponPrize", "Lorraine02WeaponOwned");
 		Animator weapon = lorraine.GetComponentInChildren<Enemy.LorraineWeapon>().GetComponent<Animator>();
 		Enemy.Enemy enemy = lorraine.GetComponent<Enemy.Enemy>();
 
@@ -191,7 +191,8 @@ public class BossTests1
 		Assert.Equal(29, enemy.HP);
 		Assert.True(BarScale() < 4);
 		Boss.Hit(enemy, 29);
-		Boss.AssertBossDeath("Lorraine02", AchievementConstants.AC_SEA_STAGE_PART_2, "LorraineBossBeaten");
+		Boss.AssertBossDeath("Lorraine02WeaponPrize", null, "LorraineBossBeaten");
+		Assert.Empty(Steamworks.SteamUserStats.Achievements);
 		Assert.True(lorraine.GetComponent<Animator>().GetBool("Defeated"));
 		weapon.parameters.Clear();
 		weapon.SendMessage("OnShootWeapon1AnimationEnd");
@@ -362,7 +363,8 @@ public class BossTests1
 		GameObject cannonPivot = Game.Obj("CannonPivot", body.transform);
 		Enemy.DoragoMurasaki ninja = body.AddComponent<Enemy.DoragoMurasaki>();
 		Set(body.AddComponent<DoragoMurasakiActor>(), "_sicklePivot", sicklePivot.transform);
-		Boss.Machine(body, "ttttttt", "shoot_sickle idle teleport unmount dash shoot_pattern mount", System.Enum.GetNames(typeof(Enemy.DoragoMurasaki.States)),
+		Boss.Machine(body, "ttttttt", "shoot_sickle idle teleport unmount dash shoot_pattern mount", new[] { "Idle", "MountedShoot", "MountedTeleportAndAttack",
+			"UnmountAndDash", "UnmountedAttackKnight", "UnmountedShootPattern", "Mount", "Defeated" },
 			"*>MountedShoot:shoot_sickle", "*>Idle:idle", "*>MountedTeleportAndAttack:teleport", "*>UnmountAndDash:unmount", "*>UnmountedAttackKnight:dash",
 			"*>UnmountedShootPattern:shoot_pattern", "*>Mount:mount");
 		Boss.Moves(body, ninja, Moves(typeof(Enemy.DoragoMurasaki.Moves)));

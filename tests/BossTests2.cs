@@ -13,7 +13,7 @@ public class BossTests2
 		return found;
 	}
 
-	// Treant: six fungi on its body, ten fungus pivots, landing pivot mirrored across the arena.
+	// Treant: six fungi (boss parts) on its body, ten fungus pivots, landing pivot mirrored across the arena.
 	static Treant BuildTreant(Transform root)
 	{
 		GameObject body = Boss.Part("Treant", root, 4, -2, typeof(Animator), typeof(Rigidbody2D), typeof(BoxCollider2D));
@@ -32,7 +32,7 @@ public class BossTests2
 		Game.Obj("LandingPivot", body.transform).transform.position = new Vector3(-4, -2, 0);
 		Game.Obj("SmokeFXPivot", body.transform);
 		Game.Obj("Eyes_Treant", Game.Obj("EyePivot", body.transform).transform, typeof(Animator));
-		for (int i = 0; i < 6; i++) Boss.Body("Fungus" + i, body.transform, 3 + i * 0.3f, -1 + i * 0.5f, 1, "Fungus", typeof(Fungus)).GetComponent<Enemy.Enemy>().boss = false;
+		for (int i = 0; i < 6; i++) Boss.Body("Fungus" + i, body.transform, 3 + i * 0.3f, -1 + i * 0.5f, 1, null, typeof(Fungus)).GetComponent<Enemy.Enemy>().boss = true;
 		return treant;
 	}
 
@@ -71,6 +71,17 @@ public class BossTests2
 		Boss.AssertBossDeath("Treestache02", AchievementConstants.AC_FOREST_STAGE_PART_1, "TreeStacheBossBeaten");
 		Assert.True(treant.transform.Find("EyePivot/Eyes_Treant").GetComponent<Animator>().GetBool("Cured"));
 		Assert.False(rootShot.GetComponent<Collider2D>().enabled);
+		// each fungus counted once: after its defeat the Treant leaps back and attacks no more
+		Assert.Equal(6, Engine.log.FindAll(line => line.Contains("[sound] Treant_Death")).Count);
+		animator.ResetTrigger("Jump");
+		animator.ResetTrigger("Land");
+		Engine.StepSeconds(10);
+		Boss.Until(() => animator.GetBool("Jump"));
+		treant.SendMessage("OnJumpAnimationEnd");
+		Boss.Until(() => animator.GetBool("Land"));
+		foreach (string attack in new[] { "Attack1", "Attack2", "Attack3" }) animator.ResetTrigger(attack);
+		Engine.StepSeconds(10);
+		Assert.False(animator.GetBool("Attack1") || animator.GetBool("Attack2") || animator.GetBool("Attack3"));
 	}
 
 	// Elf and gorilla: the gorilla hops between three branches (the last where the knight waits), the elf rides it.
@@ -300,7 +311,7 @@ public class BossTests2
 			new Enemy.EugeniaFrischengust.CloneColor { color = Color.green, projectile = shot, ROF = 1 } };
 		eugenia.mirrorImage = Stage.Prefab(Sorceress("MirrorImage", null, 1, null, typeof(EugeniaClone)));
 		eugenia.hoverAttackProjectile = Stage.Prefab(Boss.Part("Flower", null, 0, 0, typeof(Animator), typeof(Enemy.EugeniaProjectile)));
-		eugenia.puzzlePatterns = new List<GameObject> { Stage.Prefab(Game.Obj("Puzzle0", null)), Stage.Prefab(Game.Obj("Puzzle1", null)) };
+		eugenia.puzzlePatterns = new List<GameObject> { Stage.Prefab(Game.Obj("Puzzle0", null)), Stage.Prefab(Game.Obj("Puzzle1", null)), Stage.Prefab(Game.Obj("Puzzle2", null)) };
 		eugenia.lightningBarrier = Stage.Prefab(Game.Obj("LightningBarrier", null));
 		Game.Obj("Barrier", eugenia.lightningBarrier.transform, typeof(Animator));
 		return eugenia;
@@ -337,7 +348,7 @@ public class BossTests2
 			animator.ResetTrigger("HoverShoot");
 			Engine.Step(1);
 		}
-		Assert.Equal("Puzzle1(Clone)", arena.Find("PuzzlePatternsPoint").GetChild(0).name);
+		Assert.Equal("Puzzle2(Clone)", arena.Find("PuzzlePatternsPoint").GetChild(0).name);
 
 		Boss.Shoot(eugenia);
 		Boss.Hit(eugenia.GetComponent<Enemy.Enemy>(), 5);

@@ -290,6 +290,7 @@ public class EnemyTests
 			SamuraiOni oni = go.AddComponent<SamuraiOni>();
 			oni.node = node;
 			oni.distanceToStop = 2;
+			oni.delayToStart = 0.01f;
 			oni.frontProjectile = Stage.Prefab(Stage.Sprite("OniShot", null));
 			Child(go, "AttackRange1", 0, 0, 6, typeof(AttackRangeSamurai)).GetComponent<AttackRangeSamurai>().samurai = oni;
 		}, typeof(Animator), typeof(Rigidbody2D));

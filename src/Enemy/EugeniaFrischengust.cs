@@ -363,7 +363,7 @@ namespace Enemy
             else
             {
                 index = lastPuzzleIndex;
-                while (index == lastPuzzleIndex && puzzlePatterns.Count > 1)
+                while (index == lastPuzzleIndex)
                 {
                     index = UnityEngine.Random.Range(0, puzzlePatterns.Count);
                 }

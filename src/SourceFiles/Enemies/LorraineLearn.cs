@@ -10,6 +10,7 @@ namespace Enemy
         private static readonly string[] attacks = { "ShootWeapon1", "ShootWeapon2", "Bomb" };
 
         public GameObject bossGUI;
+        public int weaponAwardedIndex = 2;
 
         private GameObject root;
         private LorraineWeapon weapon;
@@ -66,11 +67,13 @@ namespace Enemy
 
             root.BroadcastMessage("OnBlink", new object[] { 0f, 0.2f, 0.4f, 0.5f });
             Time.timeScale = 0.3f;
-            root.BroadcastMessage("startCutscene", "Lorraine02");
-
-            if (Application.loadedLevelName != "FinalStage")
+            if (!GryphonKnight.GryphonKnight.instance.weaponInventory.ownedItems.Contains(weaponAwardedIndex))
             {
-                Achievement.unlockAchievement(AchievementConstants.AC_SEA_STAGE_PART_2);
+                root.BroadcastMessage("startCutscene", "Lorraine02WeaponPrize");
+            }
+            else
+            {
+                root.BroadcastMessage("startCutscene", "Lorraine02WeaponOwned");
             }
             GameState.SetBool("IsHit", false);
         }

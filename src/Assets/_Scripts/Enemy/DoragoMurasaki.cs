@@ -765,7 +765,7 @@ namespace Enemy
             Idle,
             MountedShoot,
             MountedTeleportAndAttack,
-            UnmountAndDash,
+            Unmount,
             UnmountedAttackKnight,
             UnmountedShootPattern,
             Mount,

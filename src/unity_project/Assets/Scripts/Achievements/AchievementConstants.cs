@@ -39,7 +39,6 @@ public static class AchievementConstants {
     public const string AC_NO_HIT_ON_WAR_STAGE_PART_1 = "AC_NO_HIT_ON_WAR_STAGE_PART_1";
     public const string AC_REVIVE_FAIRY = "AC_REVIVE_FAIRY";
     public const string AC_SEA_STAGE_PART_1 = "AC_SEA_STAGE_PART_1";
-    public const string AC_SEA_STAGE_PART_2 = "AC_SEA_STAGE_PART_2";
     public const string AC_SECRET_ENDING = "AC_SECRET_ENDING";
     public const string AC_SPEED_RUN = "AC_SPEED_RUN";
     public const string AC_TEMPLE_STAGE_PART_1 = "AC_TEMPLE_STAGE_PART_1";

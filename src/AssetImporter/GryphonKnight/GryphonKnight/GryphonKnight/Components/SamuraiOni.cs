@@ -42,7 +42,7 @@ public class SamuraiOni : MonoBehaviour
 		{
 			if (waiting)
 			{
-				if (delayToStart >= 0f)
+				if (delayToStart > 0f)
 				{
 					delayToStart -= Time.deltaTime;
 					if (delayToStart <= 0f)

@@ -1,0 +1,6 @@
+public enum GameDifficulty
+{
+	Squire,
+	Knight,
+	Epic
+}
