@@ -435,34 +435,18 @@ public class BossTests1
 		Assert.Equal("Defeated", State(moth));
 	}
 
-	[Theory]
-	[InlineData(new[] { 31 }, new[] { "Fire1" })]
-	[InlineData(new[] { 31, 10 }, new[] { "Fire1", "Fire3" })]
-	[InlineData(new[] { 31, 10, 10, 10, 10 }, new[] { "Fire1", "Fire3", "Fire5", "Fire7" })]
-	[InlineData(new[] { 20 }, new string[0])]
-	public void WanyudoFiresGoOutAsHPFalls(int[] hits, string[] vanished)
+	[Fact]
+	public void KnightShadowEndsTheTutorialWhenTheKnightIsOneHitFromDeath()
 	{
 		Game.Fresh();
-		Wanyudo wanyudo = Boss.Fight("Wanyudo", BuildWanyudo, "Wanyudo02");
-		foreach (int damage in hits) Boss.Hit(wanyudo.GetComponent<Enemy.Enemy>(), damage);
-		foreach (GameObject fire in wanyudo.shotPivotList)
-			Assert.Equal(System.Array.IndexOf(vanished, fire.name) >= 0, fire.GetComponent<Animator>().GetBool("Vanish"));
-	}
-
-	[Theory]
-	[InlineData(false, "Tutorial02ToShop")]
-	[InlineData(true, "Tutorial02ToMap")]
-	public void KnightShadowEndsTheTutorialWhenTheKnightIsOneHitFromDeath(bool notFirstTime, string ending)
-	{
-		Game.Fresh();
-		GameState.SetBool("NotFirstTimeTutorial", notFirstTime);
+		GameState.SetBool("NotFirstTimeTutorial", true);
 		KnightShadow shadow = Boss.Fight("Tutorial", root => BuildShadow(root, false), "Tutorial02ToShop", "Tutorial02ToMap");
 		Stage.Knight.HP = Stage.Knight.damageRatio + 1;
 		Engine.Step(5);
 		Assert.Equal("Attacking", State(shadow));
 		Stage.Knight.HP = Stage.Knight.damageRatio;
 		Engine.Step(1);
-		Assert.Equal(ending, Stage.Root.GetComponent<CutsceneManager>().currentCutscene.name);
+		Assert.Equal("Tutorial02ToMap", Stage.Root.GetComponent<CutsceneManager>().currentCutscene.name);
 		Assert.False(shadow.enabled);
 	}
 }

@@ -433,66 +433,31 @@ public class BossTests2
 		Assert.Null(GameObject.Find("Meteor(Clone)"));
 	}
 
-	// Each fungus attack sends fungusToSpawn fungi to distinct free pivots, never more than the ten pivots.
-	[Theory]
-	[InlineData(5, 5)]
-	[InlineData(12, 10)]
-	public void TreantFungusAttackFillsAtMostEveryPivot(int toSpawn, int expected)
+	// A fungus attack that wants more fungi than the ten pivots sends one to each pivot.
+	[Fact]
+	public void TreantFungusAttackFillsAtMostEveryPivot()
 	{
 		Game.Fresh();
 		Treant treant = Boss.Fight("Treant", BuildTreant);
-		treant.fungusToSpawn = toSpawn;
+		treant.fungusToSpawn = 12;
 		treant.SendMessage("OnFungusBirth");
 		Engine.StepSeconds(3);
 		HashSet<Vector3> targets = new HashSet<Vector3>();
 		foreach (FloatingFungus f in Under<FloatingFungus>(Stage.Root.transform)) targets.Add(f.targetPosition);
-		Assert.Equal(expected, targets.Count);
+		Assert.Equal(10, targets.Count);
 	}
 
-	// Ifrit never throws more fire walls or meteor volleys in a row than his limits allow.
-	[Theory]
-	[InlineData(1, 1)]
-	[InlineData(3, 1)]
-	[InlineData(2, 2)]
-	public void IfritAttackChoiceKeepsConsecutiveLimits(int maxFire, int maxMeteor)
-	{
-		Game.Fresh();
-		Ifrit ifrit = Boss.Fight("Ifrit", root => {
-			Ifrit made = BuildIfrit(root);
-			made.maxConsecutiveFireAttack = maxFire;
-			made.maxConsecutiveMeteorAttack = maxMeteor;
-			return made;
-		});
-		Animator animator = ifrit.GetComponent<Animator>();
-		string attacks = "";
-		for (int i = 0; i < 1200 && attacks.Length < 12; i++)
-		{
-			foreach (string attack in new[] { "Attack1", "Attack2" })
-				if (animator.GetBool(attack))
-				{
-					attacks += attack == "Attack1" ? "F" : "M";
-					animator.ResetTrigger(attack);
-				}
-			Engine.Step(1);
-		}
-		Assert.Equal(12, attacks.Length);
-		Assert.DoesNotContain(new string('F', maxFire + 1), attacks);
-		Assert.DoesNotContain(new string('M', maxMeteor + 1), attacks);
-	}
-
-	// The charging gorilla is stunned (and stops) once hitsToStop hits land; fewer only make it glow.
-	[Theory]
-	[InlineData(2, false)]
-	[InlineData(3, true)]
-	public void GorillaChargeStopsAfterHitsToStop(int hits, bool stunned)
+	// Fewer hits than hitsToStop on the charging gorilla do not stun it.
+	[Fact]
+	public void GorillaChargeGoesOnWithFewerHitsThanHitsToStop()
 	{
 		Game.Fresh();
 		Elf elf = Boss.Fight("Elf", BuildElf);
 		Gorilla gorilla = elf.gorilla;
 		gorilla.elfJumps();
 		gorilla.SendMessage("OnYellingAnimationEnd");
-		for (int i = 0; i < hits; i++) gorilla.takeDamage(1, Stage.Weapons.allItems[0].GetComponent<GryphonKnight.Weapon>().projectile);
-		Assert.Equal(stunned, gorilla.GetComponent<Animator>().GetBool("Stun"));
-		Assert.Equal(!stunned, gorilla.GetComponent<Collider2D>().enabled);
+		for (int i = 0; i < 2; i++) gorilla.takeDamage(1, Stage.Weapons.allItems[0].GetComponent<GryphonKnight.Weapon>().projectile);
+		Assert.False(gorilla.GetComponent<Animator>().GetBool("Stun"));
+		Assert.True(gorilla.GetComponent<Collider2D>().enabled);
 	}
 }

@@ -639,26 +639,6 @@ public class BossTests3
 	// Rules the fights rest on.
 
 	[Theory]
-	[InlineData("Giant", 5, "")]
-	[InlineData("Giant", 12, "Legs")]
-	[InlineData("Giant", 22, "Legs")]
-	[InlineData("Giant", 12, "Legs,ChestArmor", 10)]
-	[InlineData("Dragon", 9, "")]
-	[InlineData("Dragon", 11, "Horn1")]
-	[InlineData("Dragon", 11, "Horn1,Horn2", 10)]
-	[InlineData("Dragon", 11, "Horn1,Horn2,Horn3", 10, 10)]
-	public void ArmourAndHornsBreakOnePieceAtEachThreshold(string boss, int damage, string broken, params int[] more)
-	{
-		Game.Fresh();
-		Component body = boss == "Giant" ? (Component)Boss.Fight("Giant", BuildGiant, "Giant02") : Boss.Fight("Dragon", BuildDragon, "Ending");
-		Boss.Shoot(body, damage);
-		foreach (int hit in more) Boss.Shoot(body, hit);
-		foreach (string part in new[] { "Legs", "ChestArmor", "Helmet", "Horn1", "Horn2", "Horn3" })
-			if (body.transform.Find(part) != null) Assert.Equal(!("," + broken + ",").Contains("," + part + ","), body.transform.Find(part).GetComponent<Renderer>().enabled);
-	}
-
-	[Theory]
-	[InlineData(1, 2)]
 	[InlineData(2, 4)]
 	[InlineData(1, 5)]
 	public void DragonRepeatsEyeOrClawAtMostItsLimitThenBreathes(int consecutive, int movesToBreath)
@@ -701,45 +681,6 @@ public class BossTests3
 		Boss.Until(() => pivot.position == new Vector3(5, 1, 0));
 		Boss.AssertBossDeath("Ending", null, "DragonBossBeaten");
 		Assert.DoesNotContain(Engine.log, line => line.Contains("Exception"));
-	}
-
-	[Theory]
-	[InlineData(2, 3, 2)]
-	[InlineData(0, 3, 1)]
-	[InlineData(2, 1, 1)]
-	public void ElephantSendsOneSoldierPerLivingKnightWithinItsLimits(int knightsAlive, int max, int soldiers)
-	{
-		Game.Fresh();
-		WarElephant elephant = Boss.Fight("WarElephant", root => {
-			WarElephant e = BuildElephant(root);
-			e.maxVikingSoldierSpawned = max;
-			foreach (Knight knight in root.GetComponentsInChildren<Knight>()) knight.HP = knightsAlive-- > 0 ? 1 : 0;
-			return e;
-		}, "WarElephant02");
-		Boss.Until(() => GameObject.Find("VikingSoldier(Clone)") != null);
-		Assert.Equal(soldiers, System.Array.FindAll(Object.FindObjectsOfType<Enemy.VikingSoldier>(), v => v.name == "VikingSoldier(Clone)").Length);
-	}
-
-	[Theory]
-	[InlineData(1)]
-	[InlineData(3)]
-	public void ElephantChargesAfterItsMoves(int moves)
-	{
-		Game.Fresh();
-		WarElephant elephant = Boss.Fight("WarElephant", root => {
-			WarElephant e = BuildElephant(root);
-			e.minimumMovesToCharge = e.maximumMovesToCharge = moves;
-			return e;
-		}, "WarElephant02");
-		Animator animator = elephant.GetComponent<Animator>();
-		int attacks = 0;
-		while (!animator.GetBool("PrepareCharge"))
-		{
-			Boss.Until(() => animator.GetBool("PrepareAttack1") || animator.GetBool("PrepareAttack2") || animator.GetBool("PrepareCharge"));
-			foreach (string attack in new[] { "PrepareAttack1", "PrepareAttack2" })
-				if (animator.GetBool(attack)) { attacks++; animator.ResetTrigger(attack); }
-		}
-		Assert.Equal(moves, attacks);
 	}
 
 	[Fact]

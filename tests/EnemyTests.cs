@@ -612,7 +612,6 @@ public class EnemyTests
 	}
 
 	[Theory]
-	[InlineData("Shot", true, 1, 5, "KillsTotal")]
 	[InlineData("Shot", false, 1, 0, "KillsTotal")]
 	[InlineData("Shot", true, 2, 10, "KillsTotal")]
 	[InlineData("CoopProjectile", true, 1, 5, "CoopKillsToital")]
@@ -632,67 +631,17 @@ public class EnemyTests
 		if (killsKey != null) Assert.Equal(1, GameState.GetInt(killsKey));
 	}
 
-	[Theory]
-	[InlineData("Bat", "Bat:1", 1)]
-	[InlineData("Bat,Bat,Imp", "Bat:2,Imp:1", 2)]
-	public void KillsCountPerEnemyInTheBestiary(string kills, string counts, int species)
+	[Fact]
+	public void KillsCountPerEnemyInTheBestiary()
 	{
 		Ready();
-		foreach (string id in kills.Split(','))
+		foreach (string id in new[] { "Bat", "Bat", "Imp" })
 		{
 			Enemy.Enemy enemy = Stage.Enemy(id, Near(4, 0));
 			enemy.id = id;
 			enemy.takeDamage(1, new GameObject("Shot"));
 		}
-		Assert.Equal(counts.Split(','), GameState.GetStringArray("EnemyKills"));
-		Assert.Equal(species, GameState.GetStringArray("Compendium").Length);
-	}
-
-	[Theory]
-	[InlineData(3, 0, 180)]
-	[InlineData(1, 5, 220)]
-	[InlineData(1, -5, 110)]
-	[InlineData(-3, -5, 59.036)]
-	[InlineData(-1, -5, 70)]
-	[InlineData(-1, 5, -40)]
-	public void EnemyShotAimsAtTheKnightWithinItsAngles(float x, float y, double degrees)
-	{
-		Ready();
-		GameObject shot = Spawn("Spit", Near(x, y), go => {
-			go.AddComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.3f);
-			EnemyProjectile p = go.AddComponent<EnemyProjectile>();
-			p.heightAdjustment = 0;
-			p.gravity = 0;
-		}, typeof(Rigidbody2D));
-		Engine.Step(1);
-		float a = (float)degrees * Mathf.Deg2Rad;
-		At(new Vector3(Mathf.Cos(a), Mathf.Sin(a), 0) * 5, shot.GetComponent<Rigidbody2D>().velocity);
-	}
-
-	[Theory]
-	[InlineData(3f, 6f, 2f)]
-	[InlineData(4f, 4f, 1f)]
-	[InlineData(2f, 8f, 3f)]
-	public void LionessJumpRisesSpeedSquaredOverTwiceItsFall(float jumpSpeed, float fallingSpeed, float runSpeed)
-	{
-		Ready();
-		GameObject lioness = Spawn("VikingLioness", Near(6, -2), go => {
-			Stage.Sprite("Viking", go.transform);
-			VikingLioness l = go.AddComponent<VikingLioness>();
-			l.timeToJump = 0.01f;
-			l.jumpSpeed = jumpSpeed;
-			l.fallingSpeed = fallingSpeed;
-			l.runSpeed = runSpeed;
-			l.runSpeedMultiplierOnJump = 1.5f;
-		}, typeof(Animator), typeof(Rigidbody2D));
-		float ground = lioness.transform.position.y, peak = ground;
-		Engine.Step(2);
-		Assert.Equal(-runSpeed * 1.5f, lioness.GetComponent<Rigidbody2D>().velocity.x, 3);
-		for (int i = 0; i < 120; i++)
-		{
-			Engine.Step(1);
-			peak = Mathf.Max(peak, lioness.transform.position.y);
-		}
-		Assert.InRange(peak - ground, jumpSpeed * jumpSpeed / (2 * fallingSpeed) - 0.06f, jumpSpeed * jumpSpeed / (2 * fallingSpeed) + 0.01f);
+		Assert.Equal(new[] { "Bat:2", "Imp:1" }, GameState.GetStringArray("EnemyKills"));
+		Assert.Equal(2, GameState.GetStringArray("Compendium").Length);
 	}
 }

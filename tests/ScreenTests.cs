@@ -65,9 +65,12 @@ public class ScreenTests
 	public void J49_HardRunEarnsTheSpecterCrossbusterThenSavesAndRestarts()
 	{
 		Credits("ForestStage:2,DesertStage:2", 3, 2);
+		GameState.SetInt("TimePlayed", 5400);
 		GameObject.Find("Root").SendMessage("unlockAchievements");
+		Assert.Contains(AchievementConstants.AC_FINAL_STAGE, Steamworks.SteamUserStats.Achievements);
 		Assert.Contains(AchievementConstants.AC_COMPLETE_ON_HARD, Steamworks.SteamUserStats.Achievements);
 		Assert.Contains(AchievementConstants.AC_NO_HIT_ON_FINAL_STAGE, Steamworks.SteamUserStats.Achievements);
+		Assert.Contains(AchievementConstants.AC_SPEED_RUN, Steamworks.SteamUserStats.Achievements);
 		GameObject.Find("Root").BroadcastMessage("OnSlideShowLastSlideFinish");
 		Engine.StepSeconds(1f);
 		Assert.Equal(9, GameState.GetIntArray("Weapon").Length);
