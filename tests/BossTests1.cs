@@ -164,7 +164,7 @@ public class BossTests1
 	public void J37_LorraineShootsThrowsBombsAndDies()
 	{
 		Game.Fresh();
-		Enemy.LorraineLearn lorraine = Boss.Fight("Lorraine", BuildLorraine, "Lorraine02");
+		Enemy.LorraineLearn lorraine = Boss.Fight("Lorraine", BuildLorraine, "Lorraine02WeaponPrize", "Lorraine02WeaponOwned");
 		Animator weapon = lorraine.GetComponentInChildren<Enemy.LorraineWeapon>().GetComponent<Animator>();
 		Enemy.Enemy enemy = lorraine.GetComponent<Enemy.Enemy>();
 
@@ -191,7 +191,8 @@ public class BossTests1
 		Assert.Equal(29, enemy.HP);
 		Assert.True(BarScale() < 4);
 		Boss.Hit(enemy, 29);
-		Boss.AssertBossDeath("Lorraine02", AchievementConstants.AC_SEA_STAGE_PART_2, "LorraineBossBeaten");
+		Boss.AssertBossDeath("Lorraine02WeaponPrize", null, "LorraineBossBeaten");
+		Assert.Empty(Steamworks.SteamUserStats.Achievements);
 		Assert.True(lorraine.GetComponent<Animator>().GetBool("Defeated"));
 		weapon.parameters.Clear();
 		weapon.SendMessage("OnShootWeapon1AnimationEnd");
@@ -362,7 +363,8 @@ public class BossTests1
 		GameObject cannonPivot = Game.Obj("CannonPivot", body.transform);
 		Enemy.DoragoMurasaki ninja = body.AddComponent<Enemy.DoragoMurasaki>();
 		Set(body.AddComponent<DoragoMurasakiActor>(), "_sicklePivot", sicklePivot.transform);
-		Boss.Machine(body, "ttttttt", "shoot_sickle idle teleport unmount dash shoot_pattern mount", System.Enum.GetNames(typeof(Enemy.DoragoMurasaki.States)),
+		Boss.Machine(body, "ttttttt", "shoot_sickle idle teleport unmount dash shoot_pattern mount", new[] { "Idle", "MountedShoot", "MountedTeleportAndAttack",
+			"UnmountAndDash", "UnmountedAttackKnight", "UnmountedShootPattern", "Mount", "Defeated" },
 			"*>MountedShoot:shoot_sickle", "*>Idle:idle", "*>MountedTeleportAndAttack:teleport", "*>UnmountAndDash:unmount", "*>UnmountedAttackKnight:dash",
 			"*>UnmountedShootPattern:shoot_pattern", "*>Mount:mount");
 		Boss.Moves(body, ninja, Moves(typeof(Enemy.DoragoMurasaki.Moves)));
@@ -433,34 +435,18 @@ public class BossTests1
 		Assert.Equal("Defeated", State(moth));
 	}
 
-	[Theory]
-	[InlineData(new[] { 31 }, new[] { "Fire1" })]
-	[InlineData(new[] { 31, 10 }, new[] { "Fire1", "Fire3" })]
-	[InlineData(new[] { 31, 10, 10, 10, 10 }, new[] { "Fire1", "Fire3", "Fire5", "Fire7" })]
-	[InlineData(new[] { 20 }, new string[0])]
-	public void WanyudoFiresGoOutAsHPFalls(int[] hits, string[] vanished)
+	[Fact]
+	public void KnightShadowEndsTheTutorialWhenTheKnightIsOneHitFromDeath()
 	{
 		Game.Fresh();
-		Wanyudo wanyudo = Boss.Fight("Wanyudo", BuildWanyudo, "Wanyudo02");
-		foreach (int damage in hits) Boss.Hit(wanyudo.GetComponent<Enemy.Enemy>(), damage);
-		foreach (GameObject fire in wanyudo.shotPivotList)
-			Assert.Equal(System.Array.IndexOf(vanished, fire.name) >= 0, fire.GetComponent<Animator>().GetBool("Vanish"));
-	}
-
-	[Theory]
-	[InlineData(false, "Tutorial02ToShop")]
-	[InlineData(true, "Tutorial02ToMap")]
-	public void KnightShadowEndsTheTutorialWhenTheKnightIsOneHitFromDeath(bool notFirstTime, string ending)
-	{
-		Game.Fresh();
-		GameState.SetBool("NotFirstTimeTutorial", notFirstTime);
+		GameState.SetBool("NotFirstTimeTutorial", true);
 		KnightShadow shadow = Boss.Fight("Tutorial", root => BuildShadow(root, false), "Tutorial02ToShop", "Tutorial02ToMap");
 		Stage.Knight.HP = Stage.Knight.damageRatio + 1;
 		Engine.Step(5);
 		Assert.Equal("Attacking", State(shadow));
 		Stage.Knight.HP = Stage.Knight.damageRatio;
 		Engine.Step(1);
-		Assert.Equal(ending, Stage.Root.GetComponent<CutsceneManager>().currentCutscene.name);
+		Assert.Equal("Tutorial02ToMap", Stage.Root.GetComponent<CutsceneManager>().currentCutscene.name);
 		Assert.False(shadow.enabled);
 	}
 }

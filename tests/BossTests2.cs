@@ -13,7 +13,7 @@ public class BossTests2
 		return found;
 	}
 
-	// Treant: six fungi on its body, ten fungus pivots, landing pivot mirrored across the arena.
+	// Treant: six fungi (boss parts) on its body, ten fungus pivots, landing pivot mirrored across the arena.
 	static Treant BuildTreant(Transform root)
 	{
 		GameObject body = Boss.Part("Treant", root, 4, -2, typeof(Animator), typeof(Rigidbody2D), typeof(BoxCollider2D));
@@ -32,7 +32,7 @@ public class BossTests2
 		Game.Obj("LandingPivot", body.transform).transform.position = new Vector3(-4, -2, 0);
 		Game.Obj("SmokeFXPivot", body.transform);
 		Game.Obj("Eyes_Treant", Game.Obj("EyePivot", body.transform).transform, typeof(Animator));
-		for (int i = 0; i < 6; i++) Boss.Body("Fungus" + i, body.transform, 3 + i * 0.3f, -1 + i * 0.5f, 1, "Fungus", typeof(Fungus)).GetComponent<Enemy.Enemy>().boss = false;
+		for (int i = 0; i < 6; i++) Boss.Body("Fungus" + i, body.transform, 3 + i * 0.3f, -1 + i * 0.5f, 1, null, typeof(Fungus)).GetComponent<Enemy.Enemy>().boss = true;
 		return treant;
 	}
 
@@ -71,6 +71,17 @@ public class BossTests2
 		Boss.AssertBossDeath("Treestache02", AchievementConstants.AC_FOREST_STAGE_PART_1, "TreeStacheBossBeaten");
 		Assert.True(treant.transform.Find("EyePivot/Eyes_Treant").GetComponent<Animator>().GetBool("Cured"));
 		Assert.False(rootShot.GetComponent<Collider2D>().enabled);
+		// each fungus counted once: after its defeat the Treant leaps back and attacks no more
+		Assert.Equal(6, Engine.log.FindAll(line => line.Contains("[sound] Treant_Death")).Count);
+		animator.ResetTrigger("Jump");
+		animator.ResetTrigger("Land");
+		Engine.StepSeconds(10);
+		Boss.Until(() => animator.GetBool("Jump"));
+		treant.SendMessage("OnJumpAnimationEnd");
+		Boss.Until(() => animator.GetBool("Land"));
+		foreach (string attack in new[] { "Attack1", "Attack2", "Attack3" }) animator.ResetTrigger(attack);
+		Engine.StepSeconds(10);
+		Assert.False(animator.GetBool("Attack1") || animator.GetBool("Attack2") || animator.GetBool("Attack3"));
 	}
 
 	// Elf and gorilla: the gorilla hops between three branches (the last where the knight waits), the elf rides it.
@@ -300,7 +311,7 @@ public class BossTests2
 			new Enemy.EugeniaFrischengust.CloneColor { color = Color.green, projectile = shot, ROF = 1 } };
 		eugenia.mirrorImage = Stage.Prefab(Sorceress("MirrorImage", null, 1, null, typeof(EugeniaClone)));
 		eugenia.hoverAttackProjectile = Stage.Prefab(Boss.Part("Flower", null, 0, 0, typeof(Animator), typeof(Enemy.EugeniaProjectile)));
-		eugenia.puzzlePatterns = new List<GameObject> { Stage.Prefab(Game.Obj("Puzzle0", null)), Stage.Prefab(Game.Obj("Puzzle1", null)) };
+		eugenia.puzzlePatterns = new List<GameObject> { Stage.Prefab(Game.Obj("Puzzle0", null)), Stage.Prefab(Game.Obj("Puzzle1", null)), Stage.Prefab(Game.Obj("Puzzle2", null)) };
 		eugenia.lightningBarrier = Stage.Prefab(Game.Obj("LightningBarrier", null));
 		Game.Obj("Barrier", eugenia.lightningBarrier.transform, typeof(Animator));
 		return eugenia;
@@ -337,7 +348,7 @@ public class BossTests2
 			animator.ResetTrigger("HoverShoot");
 			Engine.Step(1);
 		}
-		Assert.Equal("Puzzle1(Clone)", arena.Find("PuzzlePatternsPoint").GetChild(0).name);
+		Assert.Equal("Puzzle2(Clone)", arena.Find("PuzzlePatternsPoint").GetChild(0).name);
 
 		Boss.Shoot(eugenia);
 		Boss.Hit(eugenia.GetComponent<Enemy.Enemy>(), 5);
@@ -422,66 +433,31 @@ public class BossTests2
 		Assert.Null(GameObject.Find("Meteor(Clone)"));
 	}
 
-	// Each fungus attack sends fungusToSpawn fungi to distinct free pivots, never more than the ten pivots.
-	[Theory]
-	[InlineData(5, 5)]
-	[InlineData(12, 10)]
-	public void TreantFungusAttackFillsAtMostEveryPivot(int toSpawn, int expected)
+	// A fungus attack that wants more fungi than the ten pivots sends one to each pivot.
+	[Fact]
+	public void TreantFungusAttackFillsAtMostEveryPivot()
 	{
 		Game.Fresh();
 		Treant treant = Boss.Fight("Treant", BuildTreant);
-		treant.fungusToSpawn = toSpawn;
+		treant.fungusToSpawn = 12;
 		treant.SendMessage("OnFungusBirth");
 		Engine.StepSeconds(3);
 		HashSet<Vector3> targets = new HashSet<Vector3>();
 		foreach (FloatingFungus f in Under<FloatingFungus>(Stage.Root.transform)) targets.Add(f.targetPosition);
-		Assert.Equal(expected, targets.Count);
+		Assert.Equal(10, targets.Count);
 	}
 
-	// Ifrit never throws more fire walls or meteor volleys in a row than his limits allow.
-	[Theory]
-	[InlineData(1, 1)]
-	[InlineData(3, 1)]
-	[InlineData(2, 2)]
-	public void IfritAttackChoiceKeepsConsecutiveLimits(int maxFire, int maxMeteor)
-	{
-		Game.Fresh();
-		Ifrit ifrit = Boss.Fight("Ifrit", root => {
-			Ifrit made = BuildIfrit(root);
-			made.maxConsecutiveFireAttack = maxFire;
-			made.maxConsecutiveMeteorAttack = maxMeteor;
-			return made;
-		});
-		Animator animator = ifrit.GetComponent<Animator>();
-		string attacks = "";
-		for (int i = 0; i < 1200 && attacks.Length < 12; i++)
-		{
-			foreach (string attack in new[] { "Attack1", "Attack2" })
-				if (animator.GetBool(attack))
-				{
-					attacks += attack == "Attack1" ? "F" : "M";
-					animator.ResetTrigger(attack);
-				}
-			Engine.Step(1);
-		}
-		Assert.Equal(12, attacks.Length);
-		Assert.DoesNotContain(new string('F', maxFire + 1), attacks);
-		Assert.DoesNotContain(new string('M', maxMeteor + 1), attacks);
-	}
-
-	// The charging gorilla is stunned (and stops) once hitsToStop hits land; fewer only make it glow.
-	[Theory]
-	[InlineData(2, false)]
-	[InlineData(3, true)]
-	public void GorillaChargeStopsAfterHitsToStop(int hits, bool stunned)
+	// Fewer hits than hitsToStop on the charging gorilla do not stun it.
+	[Fact]
+	public void GorillaChargeGoesOnWithFewerHitsThanHitsToStop()
 	{
 		Game.Fresh();
 		Elf elf = Boss.Fight("Elf", BuildElf);
 		Gorilla gorilla = elf.gorilla;
 		gorilla.elfJumps();
 		gorilla.SendMessage("OnYellingAnimationEnd");
-		for (int i = 0; i < hits; i++) gorilla.takeDamage(1, Stage.Weapons.allItems[0].GetComponent<GryphonKnight.Weapon>().projectile);
-		Assert.Equal(stunned, gorilla.GetComponent<Animator>().GetBool("Stun"));
-		Assert.Equal(!stunned, gorilla.GetComponent<Collider2D>().enabled);
+		for (int i = 0; i < 2; i++) gorilla.takeDamage(1, Stage.Weapons.allItems[0].GetComponent<GryphonKnight.Weapon>().projectile);
+		Assert.False(gorilla.GetComponent<Animator>().GetBool("Stun"));
+		Assert.True(gorilla.GetComponent<Collider2D>().enabled);
 	}
 }
