@@ -20,7 +20,6 @@ namespace UnityEngine
 
 	public class TextAsset : Object
 	{
-		public TextAsset() { }
 		public TextAsset(string text) { this.text = text; }
 		public string text;
 	}
@@ -46,8 +45,7 @@ namespace UnityEngine
 
 	public class AssetBundle : Object
 	{
-		public Object[] assets = new Object[0];
-		public Object[] LoadAllAssets() { return assets; }
+		public Object[] LoadAllAssets() { return new Object[0]; }
 	}
 
 	public class Renderer : Component
@@ -110,14 +108,12 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public float characterSize = 1f;
 		public float lineSpacing = 1f;
-		public int fontSize;
 		public Font font;
 	}
 
 	public struct AnimatorStateInfo
 	{
 		internal int hash;
-		[Obsolete("Use AnimatorStateInfo.fullPathHash instead.")]
 		public int nameHash { get { return hash; } }
 	}
 
@@ -138,7 +134,6 @@ namespace UnityEngine
 		// Layer names; Play(state, layer) sets a layer's current state.
 		public List<string> layers = new List<string> { "Base Layer" };
 		private Dictionary<int, int> states = new Dictionary<int, int>();
-		public float speed = 1f;
 
 		public void SetTrigger(string name) { parameters[name] = true; }
 		public void ResetTrigger(string name) { parameters[name] = false; }
@@ -213,11 +208,6 @@ namespace UnityEngine
 	public class Rigidbody2D : Component
 	{
 		public Vector2 velocity;
-	}
-
-	public class Collider : Component
-	{
-		public bool enabled = true;
 	}
 
 	public class Collider2D : Behaviour
@@ -331,37 +321,5 @@ namespace UnityEngine
 	public class HeaderAttribute : Attribute
 	{
 		public HeaderAttribute(string header) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class TooltipAttribute : Attribute
-	{
-		public TooltipAttribute(string tooltip) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class RangeAttribute : Attribute
-	{
-		public RangeAttribute(float min, float max) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class TextAreaAttribute : Attribute
-	{
-		public TextAreaAttribute() { }
-		public TextAreaAttribute(int minLines, int maxLines) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public class SpaceAttribute : Attribute
-	{
-		public SpaceAttribute() { }
-		public SpaceAttribute(float height) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		public RequireComponent(Type type) { }
 	}
 }

@@ -378,7 +378,7 @@ namespace UnityEngine
 		}
 
 		// Instantiate: a deep copy of the hierarchy; serialized fields copied, references inside the copy remapped.
-		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent)
+		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			GameObject source = original as GameObject ?? (original as Component).gameObject;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
@@ -389,7 +389,6 @@ namespace UnityEngine
 			copy.transform.localPosition = position ?? source.transform.position;
 			copy.transform.localRotation = rotation ?? source.transform.rotation;
 			copy.transform.localScale = source.transform.localScale;
-			if (parent != null) copy.transform.SetParent(parent, position.HasValue);
 			Activate(copy);
 			return map[original];
 		}

@@ -55,13 +55,10 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static bool quitRequested { get; internal set; }
 
-		[Obsolete("Use SceneManager.GetActiveScene")]
 		public static string loadedLevelName { get; internal set; } = "";
 
-		[Obsolete("Use SceneManager.LoadScene")]
 		public static void LoadLevel(string name) { Engine.pendingScene = name; }
 
-		[Obsolete("Use SceneManager to determine what scenes have been loaded")]
 		public static bool CanStreamedLevelBeLoaded(string levelName) { return Engine.HasScene(levelName); }
 
 		public static void Quit()
@@ -110,11 +107,8 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) { write("[log]", message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { write("[warning]", message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { write("[error]", message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { LogError(exception); }
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
@@ -137,11 +131,8 @@ namespace UnityEngine.SceneManagement
 
 	public static class SceneManager
 	{
-		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.pendingScene = sceneName; }
-#pragma warning disable 618
 		public static Scene GetActiveScene() { return new Scene { name = Application.loadedLevelName }; }
-#pragma warning restore 618
 	}
 }
 
@@ -158,6 +149,5 @@ namespace UnityEngine.Assertions
 {
 	public static class Assert
 	{
-		public static void IsTrue(bool condition) { if (!condition) Debug.LogError("Assertion failed"); }
 	}
 }
