@@ -1,10 +1,9 @@
 using UnityEngine;
 
-// Outlines its TextMesh with eight copies of the text behind it, in outlineColor, offset by outlineWidth.
+// Outlines its TextMesh with eight copies of the text behind it, in outlineColor, offset by 0.01.
 public class TextOutline : MonoBehaviour
 {
     public Color outlineColor = new Color(0, 0, 0);
-    public float outlineWidth = 0.01f;
 
     private TextMesh textMesh;
     private TextMesh[] outlines = new TextMesh[8];
@@ -18,7 +17,7 @@ public class TextOutline : MonoBehaviour
             outline.layer = gameObject.layer;
             outline.transform.parent = transform;
             float angle = i * Mathf.PI / 4;
-            outline.transform.localPosition = new Vector3(Mathf.Cos(angle) * outlineWidth, Mathf.Sin(angle) * outlineWidth, 0.001f);
+            outline.transform.localPosition = new Vector3(Mathf.Cos(angle) * 0.01f, Mathf.Sin(angle) * 0.01f, 0.001f);
             outlines[i] = outline.AddComponent<TextMesh>();
         }
     }
