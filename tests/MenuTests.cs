@@ -410,13 +410,17 @@ public class MenuTests
 		ReInput.SetButton("Down", false);
 		Engine.Step(1);
 		Assert.Equal(2, cursor.currentSelection);
+		Joystick pad = ReInput.AddJoystick();
 		Press("Up", "Up", "Confirm");
 		Engine.StepSeconds(0.6f);
 		Press("Confirm", "Right", "Right", "Confirm");
 		Assert.False(ReInput.players.GetPlayer("Oliver").isPlaying);
-		Press("Confirm");
+		ReInput.SetButton("Confirm", true, pad);
+		Engine.Step(1);
+		ReInput.SetButton("Confirm", false, pad);
 		Assert.True(ReInput.players.GetPlayer("Oliver").isPlaying);
-		Assert.Equal(1, GameState.GetInt("InputPreset"));
+		Assert.Contains(pad, ReInput.players.GetPlayer("Oliver").controllers.Joysticks);
+		Assert.Equal(0, GameState.GetInt("InputPreset"));
 		Press("ToggleSquire");
 		Assert.False(ReInput.players.GetPlayer("Squire").isPlaying);
 	}

@@ -51,11 +51,6 @@ namespace Rewired
 			_motorLevels[motorIndex] = motorLevel;
 		}
 
-		public float GetVibration(int motorIndex)
-		{
-			return _motorLevels[motorIndex];
-		}
-
 		public void StopVibration()
 		{
 			Array.Clear(_motorLevels, 0, _motorLevels.Length);

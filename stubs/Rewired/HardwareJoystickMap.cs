@@ -6,6 +6,6 @@ namespace Rewired.Data.Mapping
 {
 	public class HardwareJoystickMap : ScriptableObject
 	{
-		public Guid Guid { get; set; }
+		public Guid Guid { get; }
 	}
 }

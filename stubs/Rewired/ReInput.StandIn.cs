@@ -80,7 +80,6 @@ namespace Rewired
 			_states = new Dictionary<(Controller, string), ActionState>();
 			_inputCount = 0;
 			ControllerConnectedEvent = null;
-			ControllerDisconnectedEvent = null;
 			InputMapper.running.Clear();
 			var all = new List<Player>();
 			foreach (var data in PlayerData)
@@ -131,17 +130,6 @@ namespace Rewired
 			_joysticks.Add(joystick);
 			ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick));
 			return joystick;
-		}
-
-		// stand-in only: unplug a joystick (taken from every player), then ControllerDisconnectedEvent
-		public static void RemoveJoystick(Joystick joystick)
-		{
-			_joysticks.Remove(joystick);
-			foreach (Player player in players.all)
-			{
-				player.controllers.RemoveJoystick(joystick);
-			}
-			ControllerDisconnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick));
 		}
 
 		// stand-in only: press one element of a controller for the running InputMappers (keyboard element id = (int)KeyCode)
