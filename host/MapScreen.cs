@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using GUI;
 using UnityEngine;
 
-// Builds the scene "MapScreen" in code, as the scene file would hold it: the map with a tutorial token and a forest
-// token (two sub-stages), the sub-stage and difficulty pickers it opens, the HUD, and the map's pause menu.
+// Builds the scene "MapScreen" in code, as the scene file would hold it: the map with a tutorial token, a forest
+// token (two sub-stages), the shop and bestiary tokens, the sub-stage and difficulty pickers it opens, the HUD, and
+// the map's pause menu.
 public static class MapScreen
 {
 	public static void Register()
@@ -30,11 +31,15 @@ public static class MapScreen
 		Map.Token tutorial = Token(mapObject.transform, "TutorialToken", new Vector3(-3, 0, 0), "TutorialStage");
 		Map.Token forest = Token(mapObject.transform, "ForestToken", new Vector3(3, 1, 0), "ForestStage1", "ForestStage1", "ForestStage2");
 		Map.Token shop = Token(mapObject.transform, "ShopToken", new Vector3(-3, -2, 0), "Shop");
+		Map.Token bestiary = Token(mapObject.transform, "BestiaryToken", new Vector3(3, -2, 0), "Bestiary");
 		tutorial.right = forest.thisToken;
 		forest.left = tutorial.thisToken;
 		tutorial.down = shop.thisToken;
 		shop.up = tutorial.thisToken;
-		map.mapTokens = new List<Map.Token> { tutorial, forest, shop };
+		forest.down = shop.right = bestiary.thisToken;
+		bestiary.up = forest.thisToken;
+		bestiary.left = shop.thisToken;
+		map.mapTokens = new List<Map.Token> { tutorial, forest, shop, bestiary };
 	}
 
 	// A token: its highlight, magical stone and completion badge; the stage it loads and its sub-stages.

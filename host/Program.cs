@@ -19,6 +19,7 @@ public static class Program
 		MapScreen.Register();
 		StageScene.Register();
 		ShopScene.Register();
+		BestiaryScene.Register();
 		Engine.echo = true;
 		Engine.LoadScene("MainScreen");
 		// the splash screens play until the main menu takes input

@@ -3,17 +3,13 @@ using GUI;
 using UnityEngine;
 
 // Builds the scene "Shop" in code, as the scene file would hold it: Shop on Root selling artifacts and potions from a
-// scroller, the clerk and the HUD; and the Resources pause menus of the shop and the bestiary.
+// scroller, the clerk and the HUD; and the Resources pause menu of the shop.
 public static class ShopScene
 {
 	public static void Register()
 	{
 		Engine.RegisterScene("Shop", Build);
-		Engine.Build(() =>
-		{
-			Engine.RegisterResource("ShopPauseMenu", MapScreen.PauseMenu("ShopPauseMenu"));
-			Engine.RegisterResource("BestiaryPauseMenu", MapScreen.PauseMenu("BestiaryPauseMenu"));
-		});
+		Engine.Build(() => Engine.RegisterResource("ShopPauseMenu", MapScreen.PauseMenu("ShopPauseMenu")));
 	}
 
 	static void Build()
@@ -34,16 +30,7 @@ public static class ShopScene
 		shop.inventories[1].allItems[0].maxAvailable = 3;
 		shop.shopItemModel = ShopItemModel();
 
-		Scroller scroller = Scene.Obj("Scroller", StageScene.Path(root.transform, "Shop/Grid"), typeof(Scroller)).GetComponent<Scroller>();
-		scroller.vertical = true;
-		scroller.items = new List<GameObject>();
-		scroller.slots = new List<Transform>();
-		for (int i = 0; i < 3; i++)
-		{
-			Transform slot = Scene.Obj("Slot" + i, scroller.transform).transform;
-			slot.localPosition = new Vector3(0, 1 - i, 0);
-			scroller.slots.Add(slot);
-		}
+		List("Scroller", StageScene.Path(root.transform, "Shop/Grid"), 3);
 
 		ClerkDialog clerk = Scene.Obj("Clerk", root.transform, typeof(ClerkDialog)).GetComponent<ClerkDialog>();
 		clerk.width = 5;
@@ -57,6 +44,22 @@ public static class ShopScene
 		{
 			clerk.dialogs.Add(new ClerkDialog.Dialog { name = line[0], textObject = Scene.Text(line[0], clerk.transform, line[1]).gameObject, next = "" });
 		}
+	}
+
+	// A vertical scroller with its slots, one under the other.
+	internal static Scroller List(string name, Transform parent, int slots)
+	{
+		Scroller scroller = Scene.Obj(name, parent, typeof(Scroller)).GetComponent<Scroller>();
+		scroller.vertical = true;
+		scroller.items = new List<GameObject>();
+		scroller.slots = new List<Transform>();
+		for (int i = 0; i < slots; i++)
+		{
+			Transform slot = Scene.Obj("Slot" + i, scroller.transform).transform;
+			slot.localPosition = new Vector3(0, -i, 0);
+			scroller.slots.Add(slot);
+		}
+		return scroller;
 	}
 
 	static Inventory Inventory(Transform root, string name, params Item[] items)

@@ -221,6 +221,7 @@ public static class StageScene
 		enemy.AddComponent<BoxCollider2D>();
 		enemy.tag = "Enemy";
 		enemy.AddComponent<Enemy.Enemy>().HP = 2;
+		enemy.GetComponent<Enemy.Enemy>().id = "Bat";
 		enemy.GetComponent<Enemy.Enemy>().moneyValue = 10;
 		enemy.GetComponent<Enemy.Enemy>().paysOutsideCombo = true;
 		enemy.AddComponent<PlatformObject>();

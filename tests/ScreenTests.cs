@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using GUI;
 using MelteLor;
@@ -59,6 +60,16 @@ public class ScreenTests
 		List<GameObject> shown = GameObject.Find("Root/Bestiary/Scroller").GetComponent<Scroller>().items;
 		Assert.Equal(new[] { "Slime", "???" }, shown.ConvertAll(l => l.transform.Find("Name").GetComponent<TextMesh>().text));
 		Assert.Equal("???", shown[1].transform.Find("Display/Description").GetComponent<TextMesh>().text);
+
+		// the known lore's ten lines fill two pages of eight; Right turns the page, Confirm cycles back
+		TextMesh description = shown[0].transform.Find("Display/Description").GetComponent<TextMesh>();
+		TextMesh pages = shown[0].transform.Find("Display/Pages(Clone)").GetComponent<TextMesh>();
+		Assert.Equal("1/2", pages.text);
+		Press("OnRight");
+		Assert.Equal("2/2", pages.text);
+		Assert.Equal("Slime lore 9" + System.Environment.NewLine + "Slime lore 10", description.text);
+		Press("OnConfirm");
+		Assert.Equal("1/2", pages.text);
 	}
 
 	[Fact]
@@ -252,7 +263,7 @@ public class ScreenTests
 		GameObject lore = Game.Obj(name, null, typeof(Animator), typeof(Lore));
 		Transform display = Game.Obj("Display", lore.transform).transform;
 		Text("Title", display, name);
-		Text("Description", display, name + " lore");
+		Text("Description", display, string.Join(System.Environment.NewLine, Enumerable.Range(1, 10).Select(i => name + " lore " + i)));
 		Game.Obj("SpriteDisplayPoint", display);
 		Text("Name", lore.transform, name);
 		Lore l = lore.GetComponent<Lore>();
