@@ -36,7 +36,8 @@ public static class Scene
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 	}
 
-	// Animation clips do not exist: a clip's event is called by name, length seconds after its trigger is set on an object with a T.
+	// Animation clips do not exist: a clip's event is called by name, length seconds after its trigger is set on an object
+	// with a T (a clip with several events registers each of them, in order).
 	private class Clip
 	{
 		public Func<Component[]> owners;
@@ -56,16 +57,18 @@ public static class Scene
 	// Called after each frame: takes set triggers as a clip would and calls the events that are due.
 	public static void PlayClips()
 	{
+		List<KeyValuePair<Animator, string>> played = new List<KeyValuePair<Animator, string>>();
 		foreach (Clip clip in clips)
 		{
 			foreach (Component owner in clip.owners())
 			{
 				Animator animator = owner.GetComponent<Animator>();
 				if (animator == null || !animator.GetBool(clip.trigger)) continue;
-				animator.ResetTrigger(clip.trigger);
+				played.Add(new KeyValuePair<Animator, string>(animator, clip.trigger));
 				due.Add(new KeyValuePair<float, KeyValuePair<GameObject, string>>(Time.unscaledTime + clip.length, new KeyValuePair<GameObject, string>(owner.gameObject, clip.method)));
 			}
 		}
+		foreach (var clip in played) clip.Key.ResetTrigger(clip.Value);
 		foreach (var call in due.ToArray())
 		{
 			if (call.Key > Time.unscaledTime) continue;

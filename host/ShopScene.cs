@@ -22,12 +22,7 @@ public static class ShopScene
 		shop.discountsPercentages = new List<float> { 0, 10, 25, 50 };
 		shop.charismaRuneIndex = 0;
 		shop.spaceRuneIndex = 3;
-		shop.inventories = new List<Inventory> {
-			Inventory(root.transform, "Artifact", Item("Charisma rune", 0, 100, 200), Item("Boots", 100), Item("Ring", 250)),
-			Inventory(root.transform, "Consumable", Item("Potion", 50))
-		};
-		shop.inventories[1].allItems[0].canBuyMultiples = true;
-		shop.inventories[1].allItems[0].maxAvailable = 3;
+		shop.inventories = new List<Inventory> { StageScene.Artifacts, StageScene.Consumables };
 		shop.shopItemModel = ShopItemModel();
 
 		List("Scroller", StageScene.Path(root.transform, "Shop/Grid"), 3);
@@ -62,17 +57,8 @@ public static class ShopScene
 		return scroller;
 	}
 
-	static Inventory Inventory(Transform root, string name, params Item[] items)
-	{
-		Inventory inventory = Scene.Obj(name + "Inventory", root, typeof(Inventory)).GetComponent<Inventory>();
-		inventory.name = name;
-		inventory.allItems = new List<Item>(items);
-		inventory.ownedItems = new List<int>();
-		return inventory;
-	}
-
-	// An item prefab with its displayer: icon, title, description; an upgradable one has a description per level.
-	static Item Item(string title, int price, params int[] upgradePrices)
+	// An item prefab with its displayer: icon, title, description; a description per level (one when it has no upgrades).
+	internal static Item Item(string title, int price, params int[] upgradePrices)
 	{
 		Item item = Engine.MakePrefab(Scene.Obj(title, null, typeof(Item))).GetComponent<Item>();
 		item.price = price;
@@ -88,6 +74,7 @@ public static class ShopScene
 			Scene.Text(i.ToString(), StageScene.Path(displayer.transform, "Levels"), "Level " + (i + 1) + ": " + (10 * i) + "% off");
 			Scene.Text(i.ToString(), StageScene.Path(displayer.transform, "Descriptions"), "Level " + i + ": prices " + (10 * i) + "% off");
 		}
+		if (upgradePrices.Length == 0) Scene.Text("1", StageScene.Path(displayer.transform, "Descriptions"), title + ": a fine thing.");
 		item.itemDisplayer = Engine.MakePrefab(displayer);
 		return item;
 	}

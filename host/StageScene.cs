@@ -6,37 +6,44 @@ using UnityEngine;
 
 // Builds the stage scenes in code, as their scene files would hold them: "TutorialStage" and the forest stages the
 // map's forest token loads. One stage: the knight flies in, an initial node sends the camera right, a node with a
-// spawner of one enemy stops it, and that node's exit, which sends the camera nowhere, ends the stage.
+// spawner of one enemy stops it, and that node's exit, which sends the camera nowhere, ends the stage. Above that
+// node, the forest stages hold a magical stone with the charisma rune.
 public static class StageScene
 {
 	public static readonly string[] Stages = { "TutorialStage", "ForestStage1", "ForestStage2" };
 
+	// the item prefabs of the game, shared by the stages, the shop and the inventory menu
+	internal static Inventory Weapons, Consumables, Squires, Artifacts;
+	static GameObject inventoryMenu, popup;
+
 	public static void Register()
 	{
 		foreach (string stage in Stages) Engine.RegisterScene(stage, Build);
-		Engine.Build(() => Engine.RegisterResource("PauseMenu", MapScreen.PauseMenu("PauseMenu")));
-	}
-
-	// Stand-in for the events of animation clips (Unity's part): when the clip's trigger is set, the clip plays at
-	// once and sends its events in order.
-	public class Clip : MonoBehaviour
-	{
-		public string trigger;
-		public List<string> events = new List<string>();
-
-		void LateUpdate()
+		Engine.Build(() =>
 		{
-			Animator animator = GetComponent<Animator>();
-			if (!animator.GetBool(trigger)) return;
-			animator.ResetTrigger(trigger);
-			foreach (string name in events) SendMessage(name, SendMessageOptions.DontRequireReceiver);
-		}
+			Engine.RegisterResource("PauseMenu", MapScreen.PauseMenu("PauseMenu"));
+			Weapons = Inventory("Weapon", Weapon());
+			Consumables = Inventory("Consumable", ShopScene.Item("Potion", 10).gameObject);
+			Consumables.allItems[0].canBuyMultiples = true;
+			Consumables.allItems[0].maxAvailable = 3;
+			Squires = Inventory("Squire");
+			Artifacts = Inventory("Artifact", ShopScene.Item("Charisma rune", 0, 10, 100).gameObject, ShopScene.Item("Boots", 30).gameObject, ShopScene.Item("Ring", 250).gameObject);
+			inventoryMenu = InventoryMenu();
+			popup = PopUp();
+		});
+		// the clips whose events the game waits for
+		Scene.OnTrigger<GryphonKnight.GryphonKnight>("Turn", "OnReturnToIdle", 0);
+		Scene.OnTrigger<GryphonKnight.Weapon>("Shoot", "OnProjectileSpawn", 0);
+		Scene.OnTrigger<GryphonKnight.Weapon>("Shoot", "OnShootAnimationEnd", 0);
+		Scene.OnTrigger<MagicalStone>("Activate", "showPopup", 1);
+		Scene.OnTrigger<InventoryMenu>("Exit", "OnExitAnimationFinish", 0.3f);
 	}
 
 	static void Build()
 	{
 		GameObject root = Root(typeof(GameController));
 		GameController game = root.GetComponent<GameController>();
+		game.inventoryMenu = inventoryMenu;
 
 		GameObject cameras = Scene.Obj("GameCamera", root.transform);
 		GameObject camera = Scene.Obj("3-MainCamera", cameras.transform, typeof(Camera), typeof(MainCameraBahavior), typeof(BoxCollider2D), typeof(Rigidbody2D));
@@ -54,11 +61,8 @@ public static class StageScene
 		background.speedMultiplierY = 1;
 		game.mainCamera = camera.GetComponent<MainCameraBahavior>();
 
-		Inventory weapons = Inventory("Weapon", Weapon());
-		GameObject knight = Scene.Obj("GryphonKnight", root.transform, typeof(Animator), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(GryphonKnight.KnightActor), typeof(KnightConditions), typeof(GryphonKnight.GryphonKnight), typeof(Clip));
+		GameObject knight = Scene.Obj("GryphonKnight", root.transform, typeof(Animator), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(GryphonKnight.KnightActor), typeof(KnightConditions), typeof(GryphonKnight.GryphonKnight));
 		knight.tag = "PlayerBounds";
-		knight.GetComponent<Clip>().trigger = "Turn";
-		knight.GetComponent<Clip>().events.Add("OnReturnToIdle");
 		Scene.Obj("WeaponPivot", knight.transform).transform.localPosition = new Vector3(0.5f, 0, 0);
 		Scene.Sprite("GryphonWing", knight.transform);
 		GameObject hurtBox = Scene.Obj("HurtBox", knight.transform, typeof(BoxCollider2D), typeof(KnightHurtBox));
@@ -77,13 +81,13 @@ public static class StageScene
 		k.chargeBlinkDuration = 0.05f;
 		k.chargeBlinkInterval = 0.1f;
 		k.chargeFX = Engine.MakePrefab(Scene.Obj("ChargeFX", null, typeof(Animator)));
-		k.weaponInventory = weapons;
-		k.consumablesInventory = Inventory("Consumable");
-		k.squireInventory = Inventory("Squire");
-		k.artifactInventory = Inventory("Artifact");
+		k.weaponInventory = Weapons;
+		k.consumablesInventory = Consumables;
+		k.squireInventory = Squires;
+		k.artifactInventory = Artifacts;
 
 		GameObject gui = Scene.Obj("GUI", root.transform);
-		KnightGUI(gui.transform, k.artifactInventory, weapons);
+		KnightGUI(gui.transform, Artifacts, Weapons);
 		ComboGUI(gui.transform);
 		GameObject hands = Scene.Obj("GoHand", gui.transform, typeof(GoHand));
 		foreach (string way in new[] { "Up", "Down", "Left", "Right" })
@@ -103,6 +107,16 @@ public static class StageScene
 		spawner.numberOfObjects = 1;
 		spawner.transformOptions = new List<Spawner.TransformOption>();
 		spawner.scriptOptions = new List<Spawner.ScriptOption>();
+
+		if (Application.loadedLevelName == "TutorialStage") return;
+		GameObject stone = Scene.Sprite("MagicalStone", root.transform);
+		stone.transform.position = new Vector3(8, 2.5f, 0);
+		stone.AddComponent<Animator>();
+		stone.AddComponent<BoxCollider2D>();
+		Scene.Obj("SFXArea", stone.transform, typeof(BoxCollider2D));
+		MagicalStone magical = stone.AddComponent<MagicalStone>();
+		magical.inventory = Artifacts;
+		magical.popup = popup;
 	}
 
 	// The input root when none is loaded yet, then Root with the input listener, sounds, bundle loader and black
@@ -119,7 +133,7 @@ public static class StageScene
 			new[] { "Confirm", "OnConfirm" }, new[] { "Cancel", "OnCancel" }, new[] { "ContextXGUI", "OnContextX" },
 			new[] { "ContextYGUI", "OnContextY" }, new[] { "Start", "OnStartButton" }, new[] { "Shoot", "OnShoot" },
 			new[] { "Turn", "OnTurn" }, new[] { "Use", "OnUse" }, new[] { "ShootCrossbuster", "OnShootCrossbuster" },
-			new[] { "ChangeWeaponLeft", "OnChangeWeaponLeft" }, new[] { "ChangeWeaponRight", "OnChangeWeaponRight" } })
+			new[] { "ChangeWeaponLeft", "OnChangeWeaponLeft" }, new[] { "ChangeWeaponRight", "OnChangeWeaponRight" }, new[] { "Select", "OnSelectButton" } })
 		{
 			input.keys.Add(new InputListener.Key { name = k[0], buttons = new List<string>(), broadcasts = new List<string> { k[1] }, turboBroadcasts = new List<string>() });
 		}
@@ -240,10 +254,6 @@ public static class StageScene
 		w.shotSFXName = "Crossbuster_Shot";
 		w.shotChargedSFXName = w.shotPartiallyChargedSFXName = "";
 		w.projectile = w.partialChargedProjectile = w.chargedProjectile = Shot("CrossbusterProjectile");
-		Clip clip = weapon.AddComponent<Clip>();
-		clip.trigger = "Shoot";
-		clip.events.Add("OnProjectileSpawn");
-		clip.events.Add("OnShootAnimationEnd");
 		return Engine.MakePrefab(weapon);
 	}
 
@@ -280,6 +290,45 @@ public static class StageScene
 		foreach (GameObject item in items) inventory.allItems.Add(item.GetComponent<Item>());
 		inventory.ownedItems = new List<int>();
 		return inventory;
+	}
+
+	// The found-item popup: the item's icon, title and first description.
+	static GameObject PopUp()
+	{
+		GameObject popup = Scene.Obj("PopUp", null);
+		Path(popup.transform, "Header/Icon");
+		Path(popup.transform, "Header/Labels");
+		Scene.Text("Title", popup.transform.Find("Header"), "");
+		Scene.Text("Description", popup.transform.Find("Header"), "");
+		popup.AddComponent<PopUp>();
+		return Engine.MakePrefab(popup);
+	}
+
+	// The in-stage inventory menu: one row of slots (the weapon, the potion, the three runes), the rune first chosen,
+	// and the chosen item's title and description.
+	static GameObject InventoryMenu()
+	{
+		GameObject menu = Scene.Obj("InventoryMenu", null, typeof(Animator));
+		Path(menu.transform, "SquiresAndPotions/SquiresSlots");
+		InventorySlot last = null;
+		foreach (string path in new[] { "Weapons/Slots/0", "SquiresAndPotions/PotionsSlots/0", "Runes/Slots/0", "Runes/Slots/1", "Runes/Slots/2" })
+		{
+			InventorySlot slot = Path(menu.transform, path).gameObject.AddComponent<InventorySlot>();
+			slot.gameObject.AddComponent<Animator>();
+			slot.leftSlot = last;
+			if (last != null) last.rightSlot = slot;
+			last = slot;
+		}
+		Scene.Text("PotionQuantity", menu.transform.Find("SquiresAndPotions/PotionsSlots/0"), "");
+		menu.transform.Find("Runes/Slots/0").GetComponent<InventorySlot>().selected = true;
+		Scene.Text("SelectedTitle", Path(menu.transform, "Description"), "");
+		Scene.Text("SelectedDescription", menu.transform.Find("Description"), "");
+		InventoryMenu inventory = menu.AddComponent<InventoryMenu>();
+		inventory.weaponInventory = Weapons;
+		inventory.consumableInventory = Consumables;
+		inventory.squireInventory = Squires;
+		inventory.artifactInventory = Artifacts;
+		return Engine.MakePrefab(menu);
 	}
 
 	// The object at path under parent, made with its missing parts.

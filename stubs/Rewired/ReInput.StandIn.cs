@@ -10,7 +10,7 @@ namespace Rewired
 	{
 		private static readonly string[] Actions = {
 			"Up", "Down", "Left", "Right", "Confirm", "Cancel", "Start", "Shoot", "Turn", "Use",
-			"ShootCrossbuster", "ToggleSquire", "ContextXGUI", "ContextYGUI", "ChangeWeaponLeft", "ChangeWeaponRight"
+			"ShootCrossbuster", "ToggleSquire", "ContextXGUI", "ContextYGUI", "ChangeWeaponLeft", "ChangeWeaponRight", "Select"
 		};
 
 		private static readonly Dictionary<string, int> Categories = new Dictionary<string, int> {
@@ -50,7 +50,7 @@ namespace Rewired
 				("Up", (int)KeyCode.UpArrow), ("Down", (int)KeyCode.DownArrow), ("Left", (int)KeyCode.LeftArrow), ("Right", (int)KeyCode.RightArrow),
 				("Shoot", (int)KeyCode.Z), ("Start", (int)KeyCode.Escape), ("Start", (int)KeyCode.Return), ("Turn", (int)KeyCode.X),
 				("Use", (int)KeyCode.C), ("ShootCrossbuster", (int)KeyCode.V), ("ChangeWeaponLeft", (int)KeyCode.Q),
-				("ChangeWeaponRight", (int)KeyCode.E), ("ToggleSquire", (int)KeyCode.Tab) } },
+				("ChangeWeaponRight", (int)KeyCode.E), ("ToggleSquire", (int)KeyCode.Tab), ("Select", (int)KeyCode.I) } },
 			{ (ControllerType.Keyboard, "Menu"), new[] {
 				("Cancel", (int)KeyCode.Escape), ("Confirm", (int)KeyCode.Return), ("Confirm", (int)KeyCode.Z), ("Cancel", (int)KeyCode.X),
 				("ContextXGUI", (int)KeyCode.C), ("ContextYGUI", (int)KeyCode.V),
