@@ -108,6 +108,7 @@ public static class StageScene
 		spawner.transformOptions = new List<Spawner.TransformOption>();
 		spawner.scriptOptions = new List<Spawner.ScriptOption>();
 
+		// the forest stages' magical stone, above the enemy's node: flying into it gives the charisma rune (artifact 0)
 		if (Application.loadedLevelName == "TutorialStage") return;
 		GameObject stone = Scene.Sprite("MagicalStone", root.transform);
 		stone.transform.position = new Vector3(8, 2.5f, 0);
