@@ -24,10 +24,13 @@ public static class StageScene
 			Engine.RegisterResource("PauseMenu", MapScreen.PauseMenu("PauseMenu"));
 			Weapons = Inventory("Weapon", Weapon());
 			Consumables = Inventory("Consumable", ShopScene.Item("Potion", 10).gameObject);
+			Consumables.allItems[0].gameObject.AddComponent<ShrinkPotion>().GFX = Engine.MakePrefab(Scene.Sprite("ShrinkGlint", null));
 			Consumables.allItems[0].canBuyMultiples = true;
 			Consumables.allItems[0].maxAvailable = 3;
 			Squires = Inventory("Squire");
 			Artifacts = Inventory("Artifact", ShopScene.Item("Charisma rune", 0, 10, 100).gameObject, ShopScene.Item("Boots", 30).gameObject, ShopScene.Item("Ring", 250).gameObject);
+			Artifacts.allItems[1].gameObject.AddComponent<GryphonKnight.SpeedArtifact>();
+			Artifacts.allItems[2].gameObject.AddComponent<GryphonKnight.HealthArtifact>();
 			inventoryMenu = InventoryMenu();
 			popup = PopUp();
 		});
