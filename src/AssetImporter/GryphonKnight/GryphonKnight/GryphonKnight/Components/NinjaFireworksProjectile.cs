@@ -34,7 +34,7 @@ public class NinjaFireworksProjectile : UnityEngine.MonoBehaviour
         direction.Normalize();
         _velocity = direction * _speed;
 
-        var angle = UnityEngine.Mathf.Acos(UnityEngine.Vector2.Dot(transform.right, direction)) * UnityEngine.Mathf.Rad2Deg;
+        var angle = UnityEngine.Vector2.SignedAngle(transform.right, direction);
         transform.Rotate(0f, 0f, angle);
     }
 
