@@ -58,7 +58,7 @@ namespace GryphonKnight
             string[] currentKills = MelteLor.GameState.GetStringArray("WeaponKills");
             for (int i = 0; i < currentKills.Length; i++)
             {
-                if (currentKills[i].Contains("WeaponFound" + weaponIndex))
+                if (currentKills[i].StartsWith("WeaponFound" + weaponIndex + ":"))
                 {
                     currentKills[i] = "WeaponFound" + weaponIndex + ":" + (int.Parse(currentKills[i].Split(':')[1]) + 1);
 
@@ -80,7 +80,7 @@ namespace GryphonKnight
             int nofShots = 0;
             for (int i = 0; i < currentShots.Length; i++)
             {
-                if (currentShots[i].Contains("WeaponFound" + weaponIndex))
+                if (currentShots[i].StartsWith("WeaponFound" + weaponIndex + ":"))
                 {
                     nofShots = int.Parse(currentShots[i].Split(':')[1]);
                     break;
@@ -92,14 +92,14 @@ namespace GryphonKnight
             string[] currentAccuracy = MelteLor.GameState.GetStringArray("WeaponsAccuracy");
             for (int i = 0; i < currentHits.Length; i++)
             {
-                if (currentHits[i].Contains("WeaponFound" + weaponIndex))
+                if (currentHits[i].StartsWith("WeaponFound" + weaponIndex + ":"))
                 {
                     int hits;
                     currentHits[i] = "WeaponFound" + weaponIndex + ":" + (hits = (int.Parse(currentHits[i].Split(':')[1]) + 1));
 
                     for (int j = 0; j < currentAccuracy.Length; j++)
                     {
-                        if (currentAccuracy[j].Contains(("WeaponFound" + weaponIndex)))
+                        if (currentAccuracy[j].StartsWith("WeaponFound" + weaponIndex + ":"))
                         {
                             currentAccuracy[j] = "WeaponFound" + weaponIndex + ":" + ((int)(((float)hits / (float)nofShots) * 100)) + "%";
                         }
@@ -355,7 +355,7 @@ namespace GryphonKnight
             string[] currentInteractions = MelteLor.GameState.GetStringArray("WeaponShots");
             for (int i = 0; i < currentInteractions.Length; i++)
             {
-                if (currentInteractions[i].Contains("WeaponFound" + GetComponent<Item>().index))
+                if (currentInteractions[i].StartsWith("WeaponFound" + GetComponent<Item>().index + ":"))
                 {
                     int tempInteraction = int.Parse(currentInteractions[i].Split(':')[1]);
                     tempInteraction++;
