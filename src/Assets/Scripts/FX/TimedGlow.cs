@@ -89,6 +89,7 @@ namespace MelteLor.FX {
 
         public void killPulsingGlow(Renderer obj) {
             obj.material = fxPulsingMaterial[obj];
+            fxPulsingMaterial.Remove(obj);
             pulsingFX.RemoveAll(fx => fx.renderer == obj);
         }
 
@@ -194,11 +195,12 @@ namespace MelteLor.FX {
             pulsingGlow.duration = duration;
             pulsingGlow.maxAlpha = maxAlpha;
             pulsingGlow.minAlpha = minAlpha;
-            pulsingGlow.step = (maxAlpha - minAlpha) / duration;
+            pulsingGlow.step = (startAscending ? 1 : -1) * (maxAlpha - minAlpha) / duration;
 
-            fxPulsingMaterial[obj] = obj.material;
+            if (!fxPulsingMaterial.ContainsKey(obj)) fxPulsingMaterial[obj] = obj.material;
 
-            if (!pulsingFX.Contains(pulsingGlow)) pulsingFX.Add(pulsingGlow);
+            pulsingFX.RemoveAll(fx => fx.renderer == obj);
+            pulsingFX.Add(pulsingGlow);
 
             color.a = startAscending ? minAlpha : maxAlpha;
 
