@@ -59,6 +59,7 @@ namespace UnityEngine
 			get { if (materialField == null) materialField = new Material((Shader)null); return materialField; }
 			set { materialField = value; }
 		}
+		public Material sharedMaterial { get { return material; } set { material = value; } }
 
 		// The world box the renderer covers: one unit square scaled by the transform.
 		public virtual Bounds bounds
@@ -109,7 +110,16 @@ namespace UnityEngine
 		public float characterSize = 1f;
 		public float lineSpacing = 1f;
 		public Font font;
+		public TextAnchor anchor;
+		public TextAlignment alignment;
+		public int fontSize;
+		public FontStyle fontStyle;
 	}
+
+	// TextMesh layout settings: the game copies them and names no value.
+	public enum TextAnchor { }
+	public enum TextAlignment { }
+	public enum FontStyle { }
 
 	public struct AnimatorStateInfo
 	{

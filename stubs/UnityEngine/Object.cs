@@ -112,6 +112,8 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
+			// As in Unity, a TextMesh comes with the MeshRenderer that draws it.
+			if (type == typeof(TextMesh) && GetComponent<MeshRenderer>() == null) AddComponent(typeof(MeshRenderer));
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.attachTo(this);
 			Engine.Awaken(c);

@@ -28,6 +28,11 @@ public class TextOutline : MonoBehaviour
         {
             outline.text = textMesh.text;
             outline.font = textMesh.font;
+            outline.GetComponent<MeshRenderer>().sharedMaterial = textMesh.GetComponent<MeshRenderer>().sharedMaterial;
+            outline.anchor = textMesh.anchor;
+            outline.alignment = textMesh.alignment;
+            outline.fontSize = textMesh.fontSize;
+            outline.fontStyle = textMesh.fontStyle;
             outline.characterSize = textMesh.characterSize;
             outline.lineSpacing = textMesh.lineSpacing;
             outline.color = outlineColor;
