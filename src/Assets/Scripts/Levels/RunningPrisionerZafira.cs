@@ -5,6 +5,7 @@ public class RunningPrisionerZafira : MonoBehaviour
 {
     private GameObject root;
     public Vector2 speed;
+    private bool hasBeenVisible;
 
     // Start is called before the first frame update
     void Start()
@@ -17,7 +18,9 @@ public class RunningPrisionerZafira : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (!GetComponent<Renderer>().isVisible)
+        if (GetComponent<Renderer>().isVisible)
+            hasBeenVisible = true;
+        else if (hasBeenVisible)
         {
             root.transform.Find("GlobalSFX").GetComponent<SFXManager>().stopSFX("Prisioner_Steps");
             Destroy(gameObject);
