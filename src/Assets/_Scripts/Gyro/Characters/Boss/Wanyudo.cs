@@ -453,7 +453,7 @@ public class Wanyudo : MonoBehaviour
 		}
 		else if(actualHP < damageThreshold*3 && lastThreshold > damageThreshold*3)
 		{
-			transform.Find("Wanyudo_Wheel/Fire3").GetComponent<Animator>().SetTrigger("Vanish");
+			transform.Find("Wanyudo_Wheel/Fire4").GetComponent<Animator>().SetTrigger("Vanish");
 			root.GetComponent<MelteLor.SFXManager>().playSound("Wanyudo_FireVanish",this.gameObject);
 			lastThreshold = actualHP;
 		}
