@@ -177,10 +177,10 @@ public class MainCameraBahavior : MonoBehaviour{
             (x.transform.parent != null && x.transform.parent.GetComponent<Renderer>() != null && ! x.transform.parent.GetComponent<Renderer>().isVisible));
         if (visibleHazards.Count == 0 && ! _isBoosting && ! inNode && _canBoost) {
             _isBoosting = true;
-            preBoostingVelocity = new Vector2(speedx, speedy);
+            preBoostingVelocity = new Vector2(speedx, speedy) / (1 + _currentBoost);
             _currentBoost = 0.0f;
             StartCoroutine(startSpeedBoost());
-        } else if ((visibleHazards.Count > 0 || timeToStopOnCutscene > 0) && (preBoostingVelocity != Vector2.zero)) {
+        } else if ((visibleHazards.Count > 0 || timeToStopOnCutscene > 0) && (preBoostingVelocity != Vector2.zero) && _isBoosting) {
             _isBoosting = false;
             StartCoroutine(stopSpeedBoost());
         } else if (moveVector == Vector3.zero) {
@@ -242,13 +242,13 @@ public class MainCameraBahavior : MonoBehaviour{
         UpdateShakeForPlayer(Players.Squire);
 
         if (_playersShakeDuration.Count == 0) {
-            transform.localPosition = originalPos;
+            transform.position = oldPosition;
             oldPosition = transform.position;
             root.BroadcastMessage("OnCameraChangeVelocity", (Vector2)moveVector);
         } else {
 
-            transform.localPosition =
-             originalPos + Random.insideUnitSphere * SHAKE_AMOUNT * shakeIntensityModifier;
+            transform.position =
+             oldPosition + Random.insideUnitSphere * SHAKE_AMOUNT * shakeIntensityModifier;
         }
          
     }
@@ -291,9 +291,9 @@ public class MainCameraBahavior : MonoBehaviour{
         if (other.tag == "EnemyProjectile" || other.tag == "HazardProjectile" || other.tag == "Hazard" || other.tag == "Enemy" || (
                 other.transform.parent != null &&
                 (other.transform.parent.tag == "EnemyProjectile" ||
-                other.transform.tag == "HazardProjectile" ||
-                other.transform.tag == "Hazard" ||
-                other.transform.tag == "Enemy")))
+                other.transform.parent.tag == "HazardProjectile" ||
+                other.transform.parent.tag == "Hazard" ||
+                other.transform.parent.tag == "Enemy")))
         {
             visibleHazards.Remove(other.gameObject);
         }
@@ -303,9 +303,9 @@ public class MainCameraBahavior : MonoBehaviour{
         if (other.tag == "EnemyProjectile" || other.tag == "HazardProjectile" || other.tag == "Hazard" || other.tag == "Enemy" || (
                 other.transform.parent != null &&
                 (other.transform.parent.tag == "EnemyProjectile" ||
-                other.transform.tag == "HazardProjectile" ||
-                other.transform.tag == "Hazard" ||
-                other.transform.tag == "Enemy")) && timeToStopOnCutscene == 0)
+                other.transform.parent.tag == "HazardProjectile" ||
+                other.transform.parent.tag == "Hazard" ||
+                other.transform.parent.tag == "Enemy")) && timeToStopOnCutscene == 0)
         {
                 _canBoost = true;
                 visibleHazards.Add(other.gameObject);
@@ -470,6 +470,7 @@ public class MainCameraBahavior : MonoBehaviour{
 
     void moveToPosition(Vector2 position){
         float totalMoveTime = 0;
+        speedx = speedy = 0;
         position = CameraBahavior.snapToNearestPixel(position, GetComponent<Camera>());
 
         if (transform.position.x != position.x) {
@@ -508,6 +509,7 @@ public class MainCameraBahavior : MonoBehaviour{
     
     void moveToPositionVertical(Vector2 position){
         float totalMoveTime = 0;
+        speedx = speedy = 0;
         position = CameraBahavior.snapToNearestPixel(position, GetComponent<Camera>());
 
         if (transform.position.y != position.y) {
