@@ -97,7 +97,7 @@ namespace Enemy
 					currentIndex ++;
 					changeStage(stages[currentIndex]);
 				}
-				else if(timeSinceLastStage >= stages[currentIndex].duration)
+				else if(currentIndex > 0 && timeSinceLastStage >= stages[currentIndex].duration)
 				{
 					timeSinceLastStage = 0;
 					currentIndex --;
