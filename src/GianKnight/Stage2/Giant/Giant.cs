@@ -106,7 +106,10 @@ public class Giant : MonoBehaviour {
 
 	void spearReturn(){
 		float originalRotation = 180f;
-		float correctionDirection = (originalRotation - arm.transform.eulerAngles.z) / Mathf.Abs (originalRotation - arm.transform.eulerAngles.z) * (armAngleSpeed *2 * Time.deltaTime);
+		float correctionDirection = 0f;
+		if (arm.transform.eulerAngles.z != originalRotation) {
+			correctionDirection = (originalRotation - arm.transform.eulerAngles.z) / Mathf.Abs (originalRotation - arm.transform.eulerAngles.z) * (armAngleSpeed *2 * Time.deltaTime);
+		}
 		arm.transform.eulerAngles = new Vector3 (arm.transform.eulerAngles.x, arm.transform.eulerAngles.y, arm.transform.eulerAngles.z + correctionDirection);
 
 		if (Mathf.Abs (originalRotation - arm.transform.eulerAngles.z) < spearAngleThreshold / 2f) {
