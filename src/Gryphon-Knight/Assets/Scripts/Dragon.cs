@@ -324,7 +324,7 @@ public class Dragon : MonoBehaviour
 				breathSpeed = -breathSpeed;
 			}
 
-			repositionTime = (startingPosition.y - transform.parent.transform.position.y)/Mathf.Abs(breathSpeed);
+			repositionTime = Mathf.Abs(startingPosition.y - transform.parent.transform.position.y)/Mathf.Abs(breathSpeed);
 			shouldReposition = false;
 		}
 
