@@ -112,6 +112,9 @@ namespace MelteLor {
 					break;
 				}
 			}
+			if(handler == null){
+				return handler;
+			}
 			if(handler.file != null && handler.file.values.Count == file.values.Count){
 				bool same = true;
 				foreach(DictionaryEntry p in file.values){
