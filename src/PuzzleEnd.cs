@@ -22,7 +22,10 @@ public class PuzzleEnd : MonoBehaviour
 			if(stagePuzzles.Contains("shotPuzzleSolved"))
 			{
 				GetComponent<Animator>().SetTrigger("Solved");
-				node.leftIsMain = true;
+				if(node != null)
+				{
+					node.leftIsMain = true;
+				}
 				solved = true;
 			}
 		}
