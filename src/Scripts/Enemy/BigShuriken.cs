@@ -55,11 +55,11 @@ namespace Enemy
                 rigidBody.velocity = new Vector2(speed, verticalSpeed);
             }
 
-            if (forBoss)
+            if (father != null && forBoss)
             {
                 returnShurikenPivot = father.transform.Find("Pivots/ShurikenReturnPivot").gameObject;
             }
-            else
+            else if (father != null)
             {
                 returnShurikenPivot = father.transform.Find("ShurikenReturnPivot").gameObject; 
             }
@@ -79,9 +79,9 @@ namespace Enemy
             }
             else
             {
-                if (father.GetComponent<DoragoMurasakiActor>() != null ||
+                if (father != null && (father.GetComponent<DoragoMurasakiActor>() != null ||
                     (father.GetComponent<ShootingJumpingEnemy>() != null &&
-                    !father.GetComponent<ShootingJumpingEnemy>().isDead))
+                    !father.GetComponent<ShootingJumpingEnemy>().isDead)))
                 {
                     Vector2 vectorToKnight = (Vector2)returnShurikenPivot.transform.position - (Vector2)transform.position;
                     exitAngle = Mathf.Atan2(vectorToKnight.y + vectorToKnight.magnitude * 0, vectorToKnight.x);
