@@ -163,7 +163,7 @@ namespace Enemy
 		{
 			if (!this.dead)
 			{
-				if (delay > 0 && movementType == MovementType.CONSTANT)
+				if (delay > 0)
 				{
 					delay -= Time.deltaTime;
 					this.setDestination();
