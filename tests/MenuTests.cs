@@ -285,7 +285,10 @@ public class MenuTests
 
 		Press("ContextYGUI", "Confirm");
 		Assert.True(File.Exists(Save(1)));
-		Press("ContextXGUI", "Confirm");
+		// Copying slot 2 over slot 1 (Delete while copying) leaves slot 1 showing the copy.
+		Press("ContextYGUI", "Up", "ContextXGUI", "Confirm");
+		Assert.True(slots.Find("Buttons/Slot1/Buttons/Data").gameObject.activeSelf);
+		Press("Down", "ContextXGUI", "Confirm");
 		Assert.False(File.Exists(Save(1)));
 		Assert.Same(slots.gameObject, Focus());
 

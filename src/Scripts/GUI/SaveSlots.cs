@@ -344,7 +344,7 @@ public class SaveSlots : MonoBehaviour
 
     public static IIOHandler<Slot> load(int slotIndex)
     {
-        IIOHandler<Slot> handler = handlers["slot" + GameState.GetInt("SelectedSlot", 0)];
+        IIOHandler<Slot> handler = handlers["slot" + slotIndex];
         handler.load();
         return handler;
     }
@@ -580,7 +580,6 @@ public class SaveSlots : MonoBehaviour
 
         if (copyingSlot != null)
         {
-            copySlot(copyingSlot, selectedSlot);
             transform.Find("Cursor").GetComponent<MenuCursor>().enableOption(copyingSlotIndex);
             transform.Find("Buttons/Slot" + (copyingSlotIndex + 1)).GetComponent<Animator>().SetBool("Copying", false);
         }
@@ -604,6 +603,11 @@ public class SaveSlots : MonoBehaviour
         slots[selectedSlot] = null;
         transform.Find("Buttons/Slot" + (selectedSlot + 1) + "/Buttons/Data").gameObject.SetActive(false);
         transform.Find("Buttons/Slot" + (selectedSlot + 1) + "/Header").gameObject.SetActive(true);
+
+        if (copyingSlot != null)
+        {
+            copySlot(copyingSlot, selectedSlot);
+        }
 
         afterDelete();
     }
