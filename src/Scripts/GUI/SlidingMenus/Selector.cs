@@ -354,7 +354,18 @@ namespace GUI
 				}else
 				{
 					currentIndex = 0;
-					selectorObject.transform.Find("Value").GetComponent<TextMesh>().text = stringOptions[currentIndex];
+					if(type == SelectorType.OBJECTS)
+					{
+						// swap the active selected object
+						currentSelectedObject.localPosition = new Vector3(0.0f, 0.0f, 1.0f);
+						currentSelectedObject.gameObject.SetActive(false);
+						currentSelectedObject = selectorObject.transform.Find("Value").Find(stringOptions[currentIndex]);
+						currentSelectedObject.localPosition = new Vector3(0.0f, 0.0f, -1.0f);
+						currentSelectedObject.gameObject.SetActive(true);
+					}else
+					{
+						selectorObject.transform.Find("Value").GetComponent<TextMesh>().text = stringOptions[currentIndex];
+					}
 					GameState.SetString(prefsKey, stringOptions[currentIndex]);
 					
 					// inform sliding menu of value change
