@@ -128,6 +128,8 @@ namespace GUI
 			// Here we are just setting the desired slot to the slot that the cursor should move to
 			// Notice that instead of having every possible combination, we just test each possible direction
 			InventorySlot desire = null;
+			if (selectedSlot == null)
+				return;
 			if (_upPressedThisFrame && selectedSlot.upSlot != null)
 				desire = selectedSlot.upSlot;
 			else if (_downPressedThisFrame && selectedSlot.downSlot != null)
@@ -417,7 +419,7 @@ namespace GUI
 
                     int currentlyEquiped = GameState.GetInt ("equipedWeapon");
 
-                    if (currentlyEquiped != 0) {
+                    if (Inventories [0].ownedItems.IndexOf (currentlyEquiped) > 0) {
                         currentlyEquiped = Inventories [0].ownedItems [Inventories [0].ownedItems.IndexOf (currentlyEquiped) - 1];
                     } else {
                         currentlyEquiped = Inventories [0].ownedItems [Inventories [0].ownedItems.Count - 1];
