@@ -252,6 +252,7 @@ namespace Enemy
         void DoStun()
         {
             _velocity = Vector2.zero;
+            _cancelMelee = false;
 
             _counterStunEndTime = Time.time + _meleeCounterStunDuration;
             _moveset.clearAndActivateMove((int)Moves.CounterStun);
