@@ -232,6 +232,13 @@ public class EnemyTests
 		Assert.Equal("Defeated", states.getCurrentState().name);
 		Engine.Step(120);
 		At(target.transform.position, moth.transform.position);
+
+		// A trigger that one transition checks while its other condition fails is left for the next transition.
+		GameObject door = Game.Obj("Door", null);
+		Boss.Machine(door, "ti", "open locked", new[] { "Shut" }, "Shut>Locked:open locked>0", "Shut>Open:open");
+		Engine.Step(1);
+		door.GetComponent<StateMachine>().setTrigger("open");
+		Assert.Equal("Open", door.GetComponent<StateMachine>().getCurrentState().name);
 	}
 	// ---------- J32 ----------
 

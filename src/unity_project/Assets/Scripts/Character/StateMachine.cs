@@ -189,6 +189,11 @@ namespace MelteLor {
                     }
                 }
                 if(activateTransition) {
+                    foreach(Condition condition in transition.conditions) {
+                        if(condition.parameter.type == Parameter.ParameterType.Trigger) {
+                            condition.parameter.triggered = false;
+                        }
+                    }
                     currentState = (State)stateByName[transition.name];
                     if(currentState == null) {
                         throw new KeyNotFoundException(transition.name + " does not exist in States list");
@@ -225,7 +230,6 @@ namespace MelteLor {
 
                 case Parameter.ParameterType.Trigger:
                 if(condition.parameter.triggered) {
-                    condition.parameter.triggered = false;
                     return true;
                 }
                 break;
