@@ -88,7 +88,7 @@ namespace MelteLor {
         }
 
         public void OnStartTextAnimation(TextMesh mesh) {
-            textAnimations = new Dictionary<AnimationContainer, TextAnimation>();
+            if(textAnimations == null) textAnimations = new Dictionary<AnimationContainer, TextAnimation>();
             foreach(AnimationContainer container in animationsContainers) {
                 if(mesh == container.textContainer) {
                     startAnimation(container);
@@ -106,7 +106,7 @@ namespace MelteLor {
         public bool isAnimating(TextMesh mesh) {
             foreach(AnimationContainer container in animationsContainers) {
                 if(container.textContainer == mesh) {
-                    return textAnimations[container].isAnimating;
+                    return textAnimations != null && textAnimations.ContainsKey(container) && textAnimations[container].isAnimating;
                 }
             }
             return false;
@@ -116,7 +116,7 @@ namespace MelteLor {
             sfxManager = null;
             foreach(AnimationContainer container in animationsContainers) {
                 if(container.textContainer == mesh) {
-                    if(textAnimations[container].isAnimating) {
+                    if(textAnimations != null && textAnimations.ContainsKey(container) && textAnimations[container].isAnimating) {
                         textAnimations[container].timeBetweenCharacters /= SKIP_SPEED_INCREASE;
                     }
                 }
