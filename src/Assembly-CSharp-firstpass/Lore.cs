@@ -265,7 +265,7 @@ public class Lore : MonoBehaviour
                 transform.Find(source.textObjectName).GetComponent<TextMesh>().text = label + " " + GameState.GetInt(source.propertyName, 0);
                 foreach (string s in GameState.GetStringArray(source.propertyName)) {
                     string key = string.IsNullOrEmpty(source.key) ? id : source.key;
-                    if (s.Contains(key)) {
+                    if (s.StartsWith(key + ":")) {
                         transform.Find(source.textObjectName).GetComponent<TextMesh>().text = label + " " + s.Split(':')[1];
                         break;
                     }

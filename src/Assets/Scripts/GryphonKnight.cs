@@ -749,7 +749,7 @@ namespace GryphonKnight
 						string[] potionsArray = GameState.GetStringArray("PotionsUsed");
 						for (int i = 0; i < potionsArray.Length; i++)
 						{
-							if (potionsArray[i].Contains("ConsumableFound" + consumableIndex))
+							if (potionsArray[i].StartsWith("ConsumableFound" + consumableIndex + ":"))
 							{
 								int newPotions = int.Parse(potionsArray[i].Split(':')[1]) + 1;
 								potionsArray[i] = potionsArray[i].Split(':')[0] + ":" + newPotions;
