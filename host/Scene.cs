@@ -25,7 +25,7 @@ public static class Scene
 	// An object with a TextMesh showing text.
 	public static TextMesh Text(string name, Transform parent, string text)
 	{
-		TextMesh mesh = Obj(name, parent, typeof(TextMesh), typeof(MeshRenderer)).GetComponent<TextMesh>();
+		TextMesh mesh = Obj(name, parent, typeof(TextMesh)).GetComponent<TextMesh>();
 		mesh.text = text;
 		return mesh;
 	}

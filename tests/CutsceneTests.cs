@@ -200,7 +200,7 @@ public class CutsceneTests
 		{
 			GameObject container = Game.Obj("Speaker" + i, go.transform, typeof(Animator));
 			Game.Obj("Portrait", container.transform, typeof(Animator));
-			GameObject textBox = Game.Obj("Text", container.transform, typeof(TextMesh), typeof(MeshRenderer));
+			GameObject textBox = Game.Obj("Text", container.transform, typeof(TextMesh));
 			Game.Obj("Title", container.transform, typeof(TextMesh));
 			Game.Obj("DialogCursor", container.transform, typeof(Animator));
 			box.speakers[i] = new DialogBox.Speaker { container = container };
@@ -216,7 +216,7 @@ public class CutsceneTests
 		GameObject show = Game.Obj("SlideShow", null, typeof(Animator));
 		foreach (string child in new[] { "Text", "Slide" }) Game.Obj(child, show.transform);
 		Game.Obj("DialogCursor", show.transform, typeof(Animator));
-		GameObject text = Game.Obj("SlideText", null, typeof(TextMesh), typeof(MeshRenderer), typeof(Animator), typeof(AnimatedText), typeof(SlideTextTemplate));
+		GameObject text = Game.Obj("SlideText", null, typeof(TextMesh), typeof(Animator), typeof(AnimatedText), typeof(SlideTextTemplate));
 		text.GetComponent<TextMesh>().text = "Long ago";
 		text.GetComponent<AnimatedText>().animationsContainers = new List<AnimatedText.AnimationContainer> {
 			new AnimatedText.AnimationContainer { textContainer = text.GetComponent<TextMesh>(), timeBetweenCharacters = 0.05f, maxWidth = 10 } };

@@ -61,7 +61,7 @@ public class MenuTests
 	private static MenuCursor Cursor(GameObject menu, params string[] options)
 	{
 		MenuCursor cursor = Game.Obj("Cursor", menu.transform, typeof(MenuCursor)).GetComponent<MenuCursor>();
-		foreach (string option in options) cursor.cursorOptions.Add(Game.Obj(option, menu.transform, typeof(TextMesh), typeof(MeshRenderer)));
+		foreach (string option in options) cursor.cursorOptions.Add(Game.Obj(option, menu.transform, typeof(TextMesh)));
 		return cursor;
 	}
 
@@ -202,7 +202,7 @@ public class MenuTests
 	{
 		GameObject show = Game.Obj("Opening", null, typeof(Animator), typeof(SlideShow));
 		SlideShow slides = show.GetComponent<SlideShow>();
-		GameObject text = Game.Obj("Line", null, typeof(TextMesh), typeof(MeshRenderer), typeof(Animator), typeof(SlideTextTemplate), typeof(AnimatedText));
+		GameObject text = Game.Obj("Line", null, typeof(TextMesh), typeof(Animator), typeof(SlideTextTemplate), typeof(AnimatedText));
 		text.GetComponent<TextMesh>().text = "Long ago";
 		text.GetComponent<AnimatedText>().animationsContainers = new List<AnimatedText.AnimationContainer> {
 			new AnimatedText.AnimationContainer { textContainer = text.GetComponent<TextMesh>(), timeBetweenCharacters = 0.01f, maxWidth = 10f } };

@@ -156,7 +156,7 @@ public class ScreenTests
 
 	private static TextMesh Text(string name, Transform parent, string text)
 	{
-		TextMesh mesh = Game.Obj(name, parent, typeof(TextMesh), typeof(MeshRenderer)).GetComponent<TextMesh>();
+		TextMesh mesh = Game.Obj(name, parent, typeof(TextMesh)).GetComponent<TextMesh>();
 		mesh.text = text;
 		return mesh;
 	}

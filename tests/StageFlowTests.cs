@@ -354,6 +354,6 @@ public class StageFlowTests
 
 	static TextMesh Text(string name, Transform parent)
 	{
-		return Game.Obj(name, parent, typeof(TextMesh), typeof(MeshRenderer)).GetComponent<TextMesh>();
+		return Game.Obj(name, parent, typeof(TextMesh)).GetComponent<TextMesh>();
 	}
 }
