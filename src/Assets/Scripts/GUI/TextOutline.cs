@@ -24,11 +24,12 @@ public class TextOutline : MonoBehaviour
 
     private void LateUpdate()
     {
+        Material material = textMesh.GetComponent<MeshRenderer>().sharedMaterial;
         foreach (TextMesh outline in outlines)
         {
             outline.text = textMesh.text;
             outline.font = textMesh.font;
-            outline.GetComponent<MeshRenderer>().sharedMaterial = textMesh.GetComponent<MeshRenderer>().sharedMaterial;
+            outline.GetComponent<MeshRenderer>().sharedMaterial = material;
             outline.anchor = textMesh.anchor;
             outline.alignment = textMesh.alignment;
             outline.fontSize = textMesh.fontSize;
