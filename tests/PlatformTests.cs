@@ -30,6 +30,17 @@ public class PlatformTests
 	}
 
 	[Fact]
+	public void J9_ASaveFileHoldingAnotherClassIsRefusedBeforeItIsBuilt()
+	{
+		Game.Fresh();
+		Game.Platform();
+		GameState.Save();
+		File.Copy(Path.Combine(Application.persistentDataPath, "options_de.sav"), Path.Combine(Application.persistentDataPath, "slot_de0.sav"));
+		IIOHandler<SaveSlots.Slot> handler = Platform.instance.getIOHandler<SaveSlots.Slot>("slot_de0");
+		Assert.Throws<System.Runtime.Serialization.SerializationException>(() => handler.load());
+	}
+
+	[Fact]
 	public void GameStateKeepsEachTypeApartAndReadsMissingArraysAsEmpty()
 	{
 		Game.Fresh();

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Rewired;
@@ -382,6 +383,7 @@ namespace MelteLor.Platforms
             {
 
                 BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new SaveFileBinder();
                 T temp = default(T);
                 if (File.Exists(_filename))
                 {
@@ -407,6 +409,24 @@ namespace MelteLor.Platforms
             public T file
             {
                 get { return _slot; }
+            }
+
+            // A save file may hold only its own class and the values that class stores.
+            private class SaveFileBinder : SerializationBinder
+            {
+                private static readonly System.Type[] savedTypes = { typeof(T), typeof(Vector2), typeof(Vector3), typeof(Vector2[]), typeof(Vector3[]) };
+
+                public override System.Type BindToType(string assemblyName, string typeName)
+                {
+                    foreach (System.Type type in savedTypes)
+                    {
+                        if (type.FullName == typeName)
+                        {
+                            return type;
+                        }
+                    }
+                    throw new SerializationException("A save file cannot hold " + typeName);
+                }
             }
 
             public bool done

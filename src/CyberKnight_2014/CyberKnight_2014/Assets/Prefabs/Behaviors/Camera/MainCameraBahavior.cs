@@ -461,7 +461,7 @@ public class MainCameraBahavior : MonoBehaviour{
         Vector2 speedVector = (position - (Vector2)transform.position) / time;
         speedx = speedVector.x;
         speedy = speedVector.y;
-        moveVector = new Vector3(speedx * direction, speedy, 0f);
+        moveVector = new Vector3(speedx, speedy, 0f);
         root.BroadcastMessage("OnCameraChangeVelocity", (Vector2)speedVector);
         positionAtTheEndOfCutscene = (Vector3)position;
         positionAtTheEndOfCutscene.z = transform.position.z;
