@@ -414,7 +414,7 @@ namespace MelteLor.Platforms
             // A save file may hold only its own class and the values that class stores.
             private class SaveFileBinder : SerializationBinder
             {
-                private static readonly System.Type[] savedTypes = { typeof(T), typeof(Vector2), typeof(Vector3), typeof(Vector2[]), typeof(Vector3[]) };
+                private static readonly System.Type[] savedTypes = { typeof(T), typeof(Vector2), typeof(Vector3) };
 
                 public override System.Type BindToType(string assemblyName, string typeName)
                 {
